@@ -1,0 +1,9 @@
+using System.Runtime.CompilerServices;
+
+namespace MapLibNET
+{
+    /// <summary>
+    /// A native begin callback, which carries a pointer and the top progress value.
+    /// </summary>
+    internal unsafe delegate void fpOnProgressBegin(void* __unnamed000, int __unnamed001);
+}

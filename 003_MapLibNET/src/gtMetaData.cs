@@ -1,0 +1,160 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace MapLibNET
+{
+	internal class gtMetaData : gtObject
+	{
+		private gtLinkedList m_listMetaData;
+		public int GetTotalMetaDataSize()
+		{
+			if (this.m_err_num != 0)
+			{
+				this.m_clear_err0();
+			}
+			gtKeyValue pMetaData;
+			int pSize = 0;
+			pMetaData = (gtKeyValue)this.m_listMetaData.First();
+			if (pMetaData != null)
+			{
+				do
+				{
+					if (pMetaData != null)
+					{
+						gtString key = pMetaData.GetKey();
+						if (key != null)
+						{
+							pSize = pMetaData.GetValueSize() + pSize + 8;
+							pSize = key.Len() + pSize;
+							if ((key != null) && (!Environment.HasShutdownStarted) && (key.ReleaseObject() == 0))
+							{
+								key.__dtor();
+							}
+						}
+						if ((pMetaData != null) && (!Environment.HasShutdownStarted) && (pMetaData.ReleaseObject() == 0))
+						{
+							pMetaData.__dtor();
+						}
+					}
+					pMetaData = (gtKeyValue)this.m_listMetaData.Next();
+				} while (pMetaData != null);
+			}
+			return pSize;
+		}
+		public gtKeyValue GetMetaData(int index)
+		{
+			if (this.m_err_num != 0)
+			{
+				this.m_clear_err0();
+			}
+			gtObject object_ = this.m_listMetaData.GetByIndex(index);
+			this.m_copy_err(this.m_listMetaData);
+			return (gtKeyValue)object_;
+		}
+		public gtKeyValue GetMetaData(gtString strName)
+		{
+			if (this.m_err_num != 0)
+			{
+				this.m_clear_err0();
+			}
+			gtKeyValue metaData = (gtKeyValue)this.m_listMetaData.First();
+			while (metaData != null)
+			{
+				gtString listMetaDataKey = metaData.GetKey();
+				if (listMetaDataKey != null)
+				{
+					bool found = listMetaDataKey.Compare(strName);
+					if ((!Environment.HasShutdownStarted) && (listMetaDataKey.ReleaseObject() == 0))
+					{
+						listMetaDataKey.__dtor();
+					}
+					if (found)
+					{
+						break;
+					}
+				}
+				if ((!Environment.HasShutdownStarted) && (metaData.ReleaseObject() == 0))
+				{
+					metaData.__dtor();
+				}
+				metaData = (gtKeyValue)this.m_listMetaData.Next();
+			}
+			return metaData;
+		}
+		public int GetCount()
+		{
+			if (this.m_err_num != 0)
+			{
+				this.m_clear_err0();
+			}
+			int result = this.m_listMetaData.Count();
+			this.m_copy_err(this.m_listMetaData);
+			return result;
+		}
+		public unsafe void SetMetaData(gtString strName, sbyte* pBuffer, int iBufferSize)
+		{
+			if (this.m_err_num != 0)
+			{
+				this.m_clear_err0();
+			}
+			gtKeyValue pMetaData = this.GetMetaData(strName);
+			if ((this.m_copy_err(pMetaData) == 0) && (pMetaData != null))
+			{
+				pMetaData.SetValue(pBuffer, iBufferSize);
+				if (!Environment.HasShutdownStarted)
+				{
+					if (pMetaData.ReleaseObject() == 0)
+					{
+						pMetaData.__dtor();
+					}
+					pMetaData = null;
+				}
+				this.m_copy_err(pMetaData);
+			}
+			else
+			{
+				pMetaData = new gtKeyValue(strName, pBuffer, iBufferSize);
+				this.m_listMetaData.Insert(pMetaData);
+				if ((pMetaData != null) && (!Environment.HasShutdownStarted))
+				{
+					if (pMetaData.ReleaseObject() == 0)
+					{
+						pMetaData.__dtor();
+					}
+					pMetaData = null;
+				}
+				this.m_copy_err(this.m_listMetaData);
+			}
+			if ((pMetaData != null) && (!Environment.HasShutdownStarted) && (pMetaData.ReleaseObject() == 0))
+			{
+				pMetaData.__dtor();
+			}
+		}
+		[return: MarshalAs(UnmanagedType.U1)]
+		public bool Remove(gtString strName)
+		{
+			if (this.m_err_num != 0)
+			{
+				this.m_clear_err0();
+			}
+			gtKeyValue pMetaData;
+			bool result = false;
+			pMetaData = this.GetMetaData(strName);
+			if (this.m_copy_err(pMetaData) == 0)
+			{
+				result = this.m_listMetaData.Remove(pMetaData);
+				this.m_copy_err(this.m_listMetaData);
+			}
+			if ((pMetaData != null) && (!Environment.HasShutdownStarted) && (pMetaData.ReleaseObject() == 0))
+			{
+				pMetaData.__dtor();
+			}
+			return result;
+		}
+		public void __dtor()
+		{
+			GC.SuppressFinalize(this);
+			this.Finalize();
+		}
+	}
+}

@@ -1,0 +1,227 @@
+using System;
+
+namespace MapLibNET
+{
+	internal class gtRle
+	{
+		protected int Itx;
+		protected int Ity;
+		protected int Stepx;
+		protected int Stepy;
+		protected unsafe byte* IterImage;
+		protected gtBitmap ima;
+		public unsafe gtRle(gtBitmap image)
+		{
+			ima = image;
+			IterImage = ima.GetImage();
+			Ity = 0;
+			Itx = 0;
+			Stepy = 0;
+			Stepx = 0;
+		}
+		public unsafe gtRle()
+		{
+			ima = null;
+			IterImage = null;
+			Ity = 0;
+			Itx = 0;
+			Stepy = 0;
+			Stepx = 0;
+		}
+		public gtBitmap GetBitmap()
+		{
+			return this.ima;
+		}
+		public int ItOK()
+		{
+			if (this.ima != null)
+			{
+				return this.ima.IsInside(this.Itx, this.Ity) ? 1 : 0;
+			}
+			return 0;
+		}
+		public unsafe void Reset()
+		{
+			if (this.ima != null)
+			{
+				this.IterImage = this.ima.GetImage();
+			}
+			else
+			{
+				this.IterImage = null;
+			}
+			this.Ity = 0;
+			this.Itx = 0;
+		}
+		public unsafe void Upset()
+		{
+			this.Itx = 0;
+			this.Ity = this.ima.GetHeight() - 1;
+			this.IterImage = (byte*)(((long)((this.ima.GetHeight() - 1) * this.ima.GetWidthBytes())) + this.ima.GetImage());
+		}
+		public unsafe void SetRow(byte* buf, int n)
+		{
+			if (n < 0)
+			{
+				n = this.ima.GetWidthBytes();
+			}
+			else if (n >= this.ima.GetWidthBytes())
+			{
+				n = this.ima.GetWidthBytes();
+			}
+			if (this.IterImage != null)
+			{
+				Module.gt_memcpy((void*)this.IterImage, (void*)buf, (uint)n);
+			}
+		}
+		public unsafe byte* GetRow(int n)
+		{
+			this.SetY(n);
+			return this.IterImage;
+		}
+		public unsafe byte* GetRow()
+		{
+			return this.IterImage;
+		}
+		public unsafe void GetRow(byte* buf, int n)
+		{
+			if ((buf != null) && (n > 0))
+			{
+				Module.gt_memcpy((void*)buf, (void*)this.IterImage, (uint)n);
+			}
+		}
+		public unsafe byte GetByte()
+		{
+			return *((byte*)(((long)this.Itx) + this.IterImage));
+		}
+		public unsafe void SetByte(byte b)
+		{
+			*((byte*)(((long)this.Itx) + this.IterImage)) = b;
+		}
+		public unsafe int NextRow()
+		{
+			this.Ity++;
+			if (this.Ity >= this.ima.GetHeight())
+			{
+				return 0;
+			}
+			this.IterImage = (byte*)(((long)this.ima.GetWidthBytes()) + this.IterImage);
+			return 1;
+		}
+		public unsafe int PrevRow()
+		{
+			this.Ity--;
+			if (this.Ity < 0)
+			{
+				return 0;
+			}
+			this.IterImage = (byte*)(this.IterImage - this.ima.GetWidthBytes());
+			return 1;
+		}
+		public unsafe int NextByte()
+		{
+			this.Itx++;
+			if (this.Itx < this.ima.GetWidthBytes())
+			{
+				return 1;
+			}
+			this.Ity++;
+			if (this.Ity < this.ima.GetHeight())
+			{
+				this.IterImage = (byte*)(((long)this.ima.GetWidthBytes()) + this.IterImage);
+				this.Itx = 0;
+				return 1;
+			}
+			return 0;
+		}
+		public unsafe int PrevByte()
+		{
+			this.Itx--;
+			if (this.Itx >= 0)
+			{
+				return 1;
+			}
+			this.Ity--;
+			if (this.Ity >= 0)
+			{
+				this.IterImage = (byte*)(this.IterImage - this.ima.GetWidthBytes());
+				this.Itx = 0;
+				return 1;
+			}
+			return 0;
+		}
+		public void SetSteps(int x, int y)
+		{
+			this.Stepx = x;
+			this.Stepy = y;
+		}
+		public void SetSteps(int x)
+		{
+			this.Stepx = x;
+			this.Stepy = 0;
+		}
+		public unsafe void GetSteps(int* x, int* y)
+		{
+			*(x) = this.Stepx;
+			*(y) = this.Stepy;
+		}
+		public unsafe int NextStep()
+		{
+			this.Itx = this.Stepx + this.Itx;
+			if (this.Itx < this.ima.GetWidthBytes())
+			{
+				return 1;
+			}
+			this.Ity = this.Stepy + this.Ity;
+			if (this.Ity < this.ima.GetHeight())
+			{
+				this.IterImage = (byte*)(((long)this.ima.GetWidthBytes()) + this.IterImage);
+				this.Itx = 0;
+				return 1;
+			}
+			return 0;
+		}
+		public unsafe int PrevStep()
+		{
+			this.Itx -= this.Stepx;
+			if (this.Itx >= 0)
+			{
+				return 1;
+			}
+			this.Ity -= this.Stepy;
+			if ((this.Ity >= 0) && (this.Ity < this.ima.GetHeight()))
+			{
+				this.IterImage = (byte*)(this.IterImage - this.ima.GetWidthBytes());
+				this.Itx = 0;
+				return 1;
+			}
+			return 0;
+		}
+		public unsafe void SetY(int y)
+		{
+			if ((y >= 0) && (y < this.ima.GetHeight()))
+			{
+				this.Ity = y;
+				this.IterImage = (byte*)(this.ima.GetWidthBytes() * y + this.ima.GetImage());
+			}
+		}
+		public int GetY()
+		{
+			return this.Ity;
+		}
+		public unsafe int GetBitmapWidth()
+		{
+			return *(int*)(((long)this.ima.GetBitmapInfo()) + 4);
+		}
+		public unsafe short GetBitmapDepth()
+		{
+			return (short)(*(ushort*)(((long)this.ima.GetBitmapInfo()) + 14));
+		}
+
+		public void __dtor()
+		{
+			GC.SuppressFinalize(this);
+			this.Finalize();
+		}
+	}
+}

@@ -1,0 +1,516 @@
+namespace MapLibNET
+{
+using System;
+using System.Collections.Generic;
+using System.Runtime;
+using System.Runtime.CompilerServices;
+using System.Runtime.ConstrainedExecution;
+using System.Runtime.InteropServices;
+using System.Security.Permissions;
+
+/// <summary>
+/// Holds the static state for key checks and the character shift used on key text. Characters are
+/// mapped into one range of 62 values: digits are 0-9, upper case letters are 10-35 and lower case
+/// letters are 36-61.
+/// </summary>
+internal class gtLicense : gtObject
+{
+    private static gtLicense m_unload_stopper;
+    private static bool m_license_key_valid;
+
+    public gtLicense()
+    {
+    }
+
+    /// <summary>
+    /// Moves one key character forward by chiffer within the 62-value range, wrapping at 62.
+    /// m_en_char undoes it. For example, 'Z' (35) with chiffer 1 gives 36, which is 'a'.
+    /// </summary>
+    private sbyte m_de_char(sbyte encoded, sbyte chiffer)
+    {
+        sbyte num = 0;
+        if ((encoded >= '0') && (encoded <= '9'))
+        {
+            num = (sbyte) (encoded - 0x30);
+        }
+        else if ((encoded >= 0x41) && (encoded <= 90))
+        {
+            num = (sbyte) (encoded - 0x37);
+        }
+        else if ((encoded >= 0x61) && (encoded <= 0x7a))
+        {
+            num = (sbyte) (encoded - 0x3d);
+        }
+        else
+        {
+            // Any character outside 0-9, A-Z and a-z is read as value 0, so it comes back out as a
+            // shifted digit, not as itself.
+            num = 0;
+        }
+        num = (sbyte) ((num + chiffer) % 0x3e);
+        sbyte num2 = 0;
+        // The byte casts turn negative results into large values, so each range test also rejects
+        // anything below its lower bound. If no range matches, the method returns 0.
+        if (((byte) (num)) <= 9)
+        {
+            num2 = (sbyte) (num + 0x30);
+        }
+        else if (((byte) (num + 0xf6)) <= 0x19)
+        {
+            num2 = (sbyte) (num + 0x37);
+        }
+        else if (((byte) (num + 220)) <= 0x19)
+        {
+            num2 = (sbyte) (num + 0x3d);
+        }
+        return num2;
+    }
+
+    /// <summary>
+    /// Moves one key character backward by chiffer. This is the inverse of m_de_char. For example,
+    /// 'a' (36) with chiffer 1 gives 35, which is 'Z'.
+    /// </summary>
+    private sbyte m_en_char(sbyte plain, sbyte chiffer)
+    {
+        sbyte num = 0;
+        if ((plain >= '0') && (plain <= '9'))
+        {
+            num = (sbyte) (plain - 0x30);
+        }
+        else if ((plain >= 0x41) && (plain <= 90))
+        {
+            num = (sbyte) (plain - 0x37);
+        }
+        else if ((plain >= 0x61) && (plain <= 0x7a))
+        {
+            num = (sbyte) (plain - 0x3d);
+        }
+        else
+        {
+            num = 0;
+        }
+        // Adding 62 before taking the remainder keeps the result from going negative when chiffer
+        // is larger than the value. For example, '0' with chiffer 1 gives (0-1+62)%62 = 61, which
+        // is 'z'.
+        num = (sbyte) (((num - chiffer) + 0x3e) % 0x3e);
+        sbyte num2 = 0;
+        if (((byte) (num)) <= 9)
+        {
+            num2 = (sbyte) (num + 0x30);
+        }
+        else if (((byte) (num + 0xf6)) <= 0x19)
+        {
+            num2 = (sbyte) (num + 0x37);
+        }
+        else if (((byte) (num + 220)) <= 0x19)
+        {
+            num2 = (sbyte) (num + 0x3d);
+        }
+        return num2;
+    }
+
+    /// <summary>
+    /// Reads 4 or 2 ASCII decimal digits starting at start. For example, "1234" gives 1234 and "07"
+    /// gives 7. Any other len returns 0. Characters that are not digits are not rejected and
+    /// produce meaningless values.
+    /// </summary>
+    private short m_array_to_short(sbyte[] arr, short start, short len)
+    {
+        short num = 0;
+        if ((int) len == 4)
+        {
+            num = (short) (((arr[start + 3] + ((short) (((((arr[start + 1] - 0x30) * 100) + ((arr[start + 0] - 0x30) * 0x3e8)) + ((arr[start + 2] - 0x30) * 10))))) - 0x30));
+        }
+        else if ((int) len == 2)
+        {
+            num = (short) (((arr[start + 0] - 0x30) * 10) + ((arr[start + 1] - 0x30)));
+        }
+        return num;
+    }
+
+    /// <summary>
+    /// Suppresses finalization and then runs Finalize directly, so cleanup happens once and right
+    /// away.
+    /// </summary>
+    public void __dummyfinalizer()
+    {
+        GC.SuppressFinalize(this);
+        Finalize();
+    }
+}
+
+internal partial class gtMapLib : gtObject
+{
+    // Fields
+    public fpOnProgress CallbackProgress;
+    public fpOnProgressBegin CallbackProgressBegin;
+    public fpOnProgressEnd CallbackProgressEnd;
+    public unsafe void* Parent;
+    /// <summary>
+    /// Set by Cancel, possibly from another thread. Long operations are expected to poll this flag.
+    /// Nothing shown here resets it.
+    /// </summary>
+    public bool m_bCancel;
+    private gtLinkedList m_icons;
+    private gtLinkedList m_maps;
+
+    // Methods
+    public unsafe gtMapLib()
+    {
+        // If either list allocation throws, the finally block calls Destroy so that a half-built
+        // object is torn down before the exception propagates.
+        bool flag = false;
+        try
+        {
+            this.m_maps = new gtLinkedList();
+            this.m_icons = new gtLinkedList();
+            this.CallbackProgress = null;
+            this.CallbackProgressBegin = null;
+            this.CallbackProgressEnd = null;
+            this.Parent = (void*) new IntPtr(0);
+            flag = true;
+        }
+        finally
+        {
+            if (!flag)
+            {
+                this.Destroy();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Items are closed before their lists, so each map and icon releases its own resources while
+    /// the lists still reference them.
+    /// </summary>
+    public override void Close()
+    {
+        this.m_maps.CloseItems();
+        this.m_icons.CloseItems();
+        this.m_maps.Close();
+        this.m_icons.Close();
+    }
+
+    public gtMap NewMap(gtString strImagePath, gtString strName)
+    {
+        // The default size is 256 x 256, the same default that zMapLib.NewMapData uses.
+        return this.NewMap(strImagePath, strName, 0x100, 0x100);
+    }
+    
+    public gtMap NewMap(gtString Name)
+    {
+        // Every public entry point first clears any error left over from an earlier call, so
+        // m_err_num only reflects the current operation.
+        if (this.m_err_num != 0)
+        {
+            this.m_clear_err0();
+        }
+        gtMap map = new gtMap(Name);
+        this.AddMap(map);
+        // If AddMap failed, the caller's reference is released and null is returned. No map is
+        // handed out that the library does not track.
+        if (((this.m_err_num != 0) && (map != null)) && !(Environment.HasShutdownStarted))
+        {
+            if (map.ReleaseObject() == 0)
+            {
+                map.Destroy();
+            }
+            map = null;
+        }
+        return map;
+    }
+
+    public void RemoveMap(gtMap map)
+    {
+        if (this.m_err_num != 0)
+        {
+            this.m_clear_err0();
+        }
+        if ((this.m_maps != null) && !(map == null))
+        {
+            // The map is closed before it is unlinked, while the handle it reports is still valid
+            // for Remove.
+            map.Close();
+            this.m_maps.Remove(map.GetHandle());
+        }
+    }
+
+    public void RemoveMap(int handle)
+    {
+        if (this.m_err_num != 0)
+        {
+            this.m_clear_err0();
+        }
+        gtMap map = (this.m_maps != null) ? this.m_maps.GetByHandle(handle) : null;
+        this.RemoveMap(map);
+        // RemoveMap(gtMap) does not release the caller's reference. This overload got its
+        // reference from GetByHandle, so it drops that reference here.
+        if (((map != null) && !(Environment.HasShutdownStarted)) && (map.ReleaseObject() == 0))
+        {
+            map.Destroy();
+        }
+    }
+
+    public void RemoveIcon(gtIcon icon)
+    {
+        if (this.m_err_num != 0)
+        {
+            this.m_clear_err0();
+        }
+        if (!(icon == null))
+        {
+            icon.Close();
+            this.m_icons.Remove(icon.GetHandle());
+        }
+    }
+
+    public void RemoveIcon(int handle)
+    {
+        if (this.m_err_num != 0)
+        {
+            this.m_clear_err0();
+        }
+        // GetByHandle may set an error when the handle is unknown. That error is cleared so a
+        // missing icon is a silent no-op rather than a reported failure.
+        gtIcon icon = this.m_icons.GetByHandle(handle);
+        if (this.m_err_num != 0)
+        {
+            this.m_clear_err0();
+        }
+        if (icon != null)
+        {
+            icon.Close();
+            this.m_icons.Remove(icon.GetHandle());
+            if ((!(Environment.HasShutdownStarted) && (icon != null)) && (icon.ReleaseObject() == 0))
+            {
+                icon.Destroy();
+            }
+        }
+    }
+
+    public gtMap GetMapByHandle(int handle)
+    {
+        if (this.m_err_num != 0)
+        {
+            this.m_clear_err0();
+        }
+        return this.m_maps.GetByHandle(handle);
+    }
+
+    public gtMap GetMapByName(gtString mapName)
+    {
+        if (this.m_err_num != 0)
+        {
+            this.m_clear_err0();
+        }
+        // Lists are indexed from 1 through Count inclusive.
+        int handle = this.m_maps.Count();
+        gtMap byIndex = null;
+        for (int i = 1; i <= handle; i++)
+        {
+            byIndex = this.m_maps.GetByIndex(i);
+            gtString name = byIndex.GetName();
+            // The comparison result is taken before the temporary name is released, because name
+            // must not be used after Destroy.
+            bool flag = name.Compare(mapName);
+            if ((name != null) && !(Environment.HasShutdownStarted))
+            {
+                if (name.ReleaseObject() == 0)
+                {
+                    name.Destroy();
+                }
+            }
+            else
+            {
+                name = null;
+            }
+            // On a match, the loop exits without releasing byIndex, so the caller receives the
+            // reference. Each non-matching item is released, and if nothing matches the method
+            // returns null.
+            if (flag)
+            {
+                break;
+            }
+            if ((byIndex != null) && !(Environment.HasShutdownStarted))
+            {
+                if (byIndex.ReleaseObject() == 0)
+                {
+                    byIndex.Destroy();
+                }
+                byIndex = null;
+            }
+        }
+        return byIndex;
+    }
+
+    public int GetMapCount()
+    {
+        if (this.m_err_num != 0)
+        {
+            this.m_clear_err0();
+        }
+        return this.m_maps.Count();
+    }
+
+    public gtIcon GetIconByHandle(int handle)
+    {
+        if (this.m_err_num != 0)
+        {
+            this.m_clear_err0();
+        }
+        return this.m_icons.GetByHandle(handle);
+    }
+
+    public gtIcon GetIconByName(gtString iconName)
+    {
+        if (this.m_err_num != 0)
+        {
+            this.m_clear_err0();
+        }
+        int handle = this.m_icons.Count();
+        gtIcon byIndex = null;
+        for (int i = 1; i <= handle; i++)
+        {
+            byIndex = this.m_icons.GetByIndex(i);
+            gtString name = byIndex.GetName();
+            bool flag = name.Compare(iconName);
+            if ((name != null) && !(Environment.HasShutdownStarted))
+            {
+                if (name.ReleaseObject() == 0)
+                {
+                    name.Destroy();
+                }
+            }
+            else
+            {
+                name = null;
+            }
+            if (flag)
+            {
+                break;
+            }
+            if ((byIndex != null) && !(Environment.HasShutdownStarted))
+            {
+                if (byIndex.ReleaseObject() == 0)
+                {
+                    byIndex.Destroy();
+                }
+                byIndex = null;
+            }
+        }
+        return byIndex;
+    }
+
+    public int GetIconCount()
+    {
+        if (this.m_err_num != 0)
+        {
+            this.m_clear_err0();
+        }
+        return this.m_icons.Count();
+    }
+
+    public void Open(gtString FilePath, [MarshalAs(UnmanagedType.U1)] bool merge)
+    {
+        this.Open(FilePath, merge, null);
+    }
+
+    public void Open(gtString FilePath)
+    {
+        this.Open(FilePath, false, null);
+    }
+
+    public gtIcon NewIcon(gtString FilePath, gtString Name)
+    {
+        if (this.m_err_num != 0)
+        {
+            this.m_clear_err0();
+        }
+        gtIcon icon = new gtIcon(Name);
+        gtImageLoader loader = new gtImageLoader();
+        gtBitmap bitmap = loader.Load(FilePath);
+        // The loader's error is copied into this object. The icon is added only when loading
+        // succeeded. On failure, the icon is released below and null is returned.
+        if (this.m_copy_err(loader) == 0)
+        {
+            icon.SetBitmap(bitmap);
+            this.AddIcon(icon);
+        }
+        // The bitmap and loader are released whether or not loading succeeded. When the icon keeps
+        // the bitmap, it is expected to hold its own reference to it.
+        if ((bitmap != null) && !(Environment.HasShutdownStarted))
+        {
+            if (bitmap.ReleaseObject() == 0)
+            {
+                bitmap.Destroy();
+            }
+        }
+        else
+        {
+            bitmap = null;
+        }
+        if ((loader != null) && !(Environment.HasShutdownStarted))
+        {
+            if (loader.ReleaseObject() == 0)
+            {
+                loader.Destroy();
+            }
+        }
+        else
+        {
+            loader = null;
+        }
+        if (((this.m_err_num != 0) && (icon != null)) && !(Environment.HasShutdownStarted))
+        {
+            if (icon.ReleaseObject() == 0)
+            {
+                icon.Destroy();
+            }
+            icon = null;
+        }
+        return icon;
+    }
+
+    public void Cancel()
+    {
+        m_bCancel = true;
+    }
+
+    public void Save(gtString FilePath)
+    {
+        this.Save(FilePath, null);
+    }
+
+    public unsafe void WritePICP(gtFile hMapFile, RGBQUAD* pPalette, int numColors)
+    {
+        gtChunk chunk;
+        // The palette takes 4 bytes per RGBQUAD entry. For example, 256 colours take 1024 bytes.
+        int num = numColors << 2;
+        checked
+        {
+            chunk = new gtChunk();
+            // The chunk header records the payload length. The palette bytes must follow it
+            // immediately, and exactly num bytes are written.
+            chunk.WriteHeader(hMapFile, 0x50494350, (int) num);
+            if ((chunk != null) && !(Environment.HasShutdownStarted))
+            {
+                if (chunk.ReleaseObject() == 0)
+                {
+                    chunk.Destroy();
+                }
+            }
+            else
+            {
+                chunk = null;
+            }
+            hMapFile.Write((void*) pPalette, (int) num);
+        }
+    }
+
+    public void __dummyfinalizer()
+    {
+        GC.SuppressFinalize(this);
+        Finalize();
+    }
+}
+}

@@ -1,0 +1,20 @@
+namespace MapLibNET;
+
+using System;
+
+internal partial class gtBmpImageEncoder : gtImageEncoder
+{
+    private static gtCodecInfo ms_codecInfo = null;
+
+	/// <summary>
+	/// Delegates to the static bitmap writer.
+	/// </summary>
+	protected override void _Save(gtFile hFile, gtBitmap image) {
+		gtCodecBmp.SaveBmp(image, hFile);
+	}
+public void DestroyBmpImageEncoder()
+{
+    System.GC.SuppressFinalize(this);
+    Finalize();
+}
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Threading;
+
+namespace MapLibNET
+{
+    partial class gtCriticalSection
+    {
+        public gtCriticalSection()
+        {
+        }
+
+        public void Lock()
+        {
+            // Locks on this instance, so any other code that locks the same object shares this
+            // lock; each Lock must be paired with one Unlock on the same thread.
+            Monitor.Enter(this);
+        }
+
+        public void Unlock()
+        {
+            Monitor.Exit(this);
+        }
+        /// <summary>
+        /// Destroys the object
+        /// </summary>
+        public void ok() { GC.SuppressFinalize(this); Finalize(); }
+    }
+}

@@ -1,0 +1,341 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+
+namespace MapLibNET
+{
+	partial class gtCustomGrid : gtObject
+    {
+        private short m_datum_inx;
+        private gtCustomDatum m_custom_datum;
+        private int m_algorithm;
+        private double m_false_easting;
+        private double m_false_northing;
+        private double m_longitude_of_origin;
+        private double m_latitude_of_origin;
+        private double m_scale_factor;
+        private double m_latitude_sp1;
+        private double m_latitude_sp2;
+
+        public gtCustomGrid() //constructor
+        {
+            bool bInit = false;
+            try
+            {
+                // 28 is the index that means "use the custom datum held here"; SetCustomDatum sets
+                // it back to 28.
+                m_datum_inx = 28;
+                m_custom_datum = new gtCustomDatum();
+                m_algorithm = 3;
+                m_false_easting = 0.0;
+                m_false_northing = 0.0;
+                m_longitude_of_origin = 0.0;
+                m_latitude_of_origin = 0.0;
+                m_scale_factor = 1.0;
+                m_latitude_sp1 = 0.0;
+                m_latitude_sp2 = 0.0;
+                bInit = true;
+            }
+            finally
+            {
+                if (!bInit) { this.om(); }
+            }
+        }
+
+
+        public gtCustomGrid(gtCustomGrid a) //copy constructor
+        { 
+            bool bInit = false;
+            try
+            {
+                m_datum_inx = a.m_datum_inx;
+
+                gtCustomDatum tmpCustomDatum = a.m_custom_datum;
+                // Deep-copies the datum, so the copy and the source never share one datum object.
+                m_custom_datum = tmpCustomDatum != null ? new gtCustomDatum(tmpCustomDatum) : null;
+                
+                m_algorithm = a.m_algorithm;
+                m_false_easting = a.m_false_easting;
+                m_false_northing = a.m_false_northing;
+                m_longitude_of_origin = a.m_longitude_of_origin;
+                m_latitude_of_origin = a.m_latitude_of_origin;
+                m_scale_factor = a.m_scale_factor;
+                m_latitude_sp1 = a.m_latitude_sp1;
+                m_latitude_sp2 = a.m_latitude_sp2;
+                bInit = true;
+            }
+            finally
+            {
+                if (!bInit) { this.om(); }
+            }
+        }
+
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool Compare(gtCustomGrid v)
+        {
+            if (m_err_num != 0) { m_clear_err0(); }
+
+            gtCustomDatum tmpCustomDatum;
+            bool bRtn = false;
+
+            if (v != null
+                && m_algorithm == v.m_algorithm
+                && m_false_easting == v.m_false_easting
+                && m_false_northing == v.m_false_northing
+                && m_longitude_of_origin == v.m_longitude_of_origin
+                && m_latitude_of_origin == v.m_latitude_of_origin
+                && m_scale_factor == v.m_scale_factor
+                && m_latitude_sp1 == v.m_latitude_sp1
+                && m_latitude_sp2 == v.m_latitude_sp2)
+            {
+                short inx = m_datum_inx;
+                // Only in the custom-datum case are the datum parameters compared. With any other
+                // index the indices alone must match. If this grid holds no custom datum, the
+                // result is false.
+                if (inx == 28)
+                {
+                    if (m_custom_datum != null)
+                    {
+                        // GetCustomDatum adds a reference, which is released right after the
+                        // comparison so the other grid's count is left unchanged.
+                        tmpCustomDatum = v.GetCustomDatum();
+                        bRtn = m_custom_datum.Compare(tmpCustomDatum);
+
+                        if (tmpCustomDatum != null && !Environment.HasShutdownStarted
+                            && tmpCustomDatum.ReleaseObject() == 0)
+                        {
+                            tmpCustomDatum.oo();
+                        }
+                    }
+                }
+                else
+                {
+                    bRtn = inx == v.m_datum_inx;
+                }                                          
+            }
+            return bRtn;
+        }
+
+
+        public short GetDatumInx()
+        {
+            if (m_err_num != 0) { m_clear_err0(); }
+            return m_datum_inx;
+        }
+
+
+        /// <summary>
+        /// Creates an empty datum on first use. The caller receives an added reference and must
+        /// release it.
+        /// </summary>
+        public gtCustomDatum GetCustomDatum()
+        {
+            if (m_err_num != 0) { m_clear_err0(); }
+
+            if (m_custom_datum == null) { m_custom_datum = new gtCustomDatum(); }
+            gtCustomDatum tmp = m_custom_datum;
+            if (tmp != null) { tmp.AddReference(); }
+            return m_custom_datum;
+        }
+
+
+        /// <summary>
+        /// Adds the new reference before dropping the old one, so passing the datum already held
+        /// does not free it. Always switches the index to the custom datum, even when v is null.
+        /// </summary>
+        public void SetCustomDatum(gtCustomDatum v)
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+
+            if (v != null) { v.AddReference(); }
+
+            if (m_custom_datum != null && !Environment.HasShutdownStarted)
+            {
+                if (m_custom_datum.ReleaseObject() == 0)
+                {
+                    gtCustomDatum tmp = m_custom_datum;
+                    if (tmp != null) { tmp.oo(); }
+                }
+                m_custom_datum = null;
+            }
+
+            m_custom_datum   = v;
+            m_datum_inx = 28;
+        }
+
+
+        public int GetAlgorithm()
+        {
+            if (m_err_num != 0) {m_clear_err0();}
+            return m_algorithm;
+        }
+
+
+        public void SetAlgorithm(int v)
+        { 
+            if (m_err_num != 0) {m_clear_err0();}
+            m_algorithm = v;
+        }
+
+
+        public double GetFalseEasting()
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+            return m_false_easting;
+        }
+
+
+        public double GetFalseNorthing()
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+            return m_false_northing;
+        }
+
+
+        public void SetFalseEasting(double v)
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+            m_false_easting = v;
+        }
+
+
+        public void SetFalseNorthing(double v)
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+            m_false_northing = v;
+        }
+
+
+        public double GetLongitudeOfOriginRads()
+        {
+            if (m_err_num != 0) { m_clear_err0(); }
+            return m_longitude_of_origin;
+        }
+
+
+        public double GetLatitudeOfOriginRads()
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+            return m_latitude_of_origin;
+        }
+
+
+        public void SetLongitudeOfOriginRads(double v)
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+            m_longitude_of_origin = v;
+        }
+
+
+        public void SetLatitudeOfOriginRads(double v)
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+            m_latitude_of_origin = v;
+        }
+
+
+        public double GetLatitudeSP1Rads()
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+            return m_latitude_sp1;
+        }
+
+
+        public double GetLatitudeSP2Rads()
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+            return m_latitude_sp2;
+        }
+
+
+        public void SetLatitudeSP1Rads(double v)
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+            m_latitude_sp1 = v;
+        }
+
+
+        public void SetLatitudeSP2Rads(double v)
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+            m_latitude_sp2 = v;
+        }
+
+
+        public double GetLongitudeOfOriginDecDeg()
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+            // Radians to degrees; for example pi/2 gives 90.0.
+            return m_longitude_of_origin * 180.0 / Module1.M_PI;
+        }
+
+
+        public double GetLatitudeOfOriginDecDeg()
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+            return m_latitude_of_origin * 180.0 / Module1.M_PI;
+        }
+
+
+        public void SetLongitudeOfOriginDecDeg(double v)
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+            m_longitude_of_origin = v * Module1.M_PI / 180.0;
+        }
+
+
+        public void SetLatitudeOfOriginDecDeg(double v)
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+            m_latitude_of_origin = v * Module1.M_PI / 180.0;
+        }
+
+
+        public double GetLatitudeSP1DecDeg()
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+            return m_latitude_sp1 * 180.0 / Module1.M_PI;
+        }
+
+
+        public double GetLatitudeSP2DecDeg()
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+            return m_latitude_sp2 * 180.0 / Module1.M_PI;
+        }
+
+
+        public void SetLatitudeSP1DecDeg(double v)
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+            m_latitude_sp1 = v * Module1.M_PI / 180.0;
+        }
+
+
+        public void SetLatitudeSP2DecDeg(double v)
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+            m_latitude_sp2 = v * Module1.M_PI / 180.0;
+        }
+
+
+        public double GetScaleFactor()
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+            return m_scale_factor;
+        }
+
+
+        public void SetScaleFactor(double v)
+        {
+            if (m_err_num != 0) { this.m_clear_err0(); }
+            m_scale_factor = v;
+        }
+
+        /// <summary>
+        /// Destroys the object
+        /// </summary>
+        public void op() { GC.SuppressFinalize(this); Finalize(); }
+    }
+}

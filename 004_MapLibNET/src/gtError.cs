@@ -1,0 +1,90 @@
+using System;
+
+namespace MapLibNET
+{
+    partial class gtError
+    {
+        /// <summary>
+        /// One lock shared by every error object, created lazily by the first constructor; the null
+        /// test is not synchronized, so two racing first constructions can each create one.
+        /// </summary>
+        private static gtCriticalSection m_csChangeError = null;
+
+
+    protected int m_err_num;
+        protected unsafe sbyte* m_err_desc;
+
+        public unsafe gtError() 
+        {
+            if (m_csChangeError == null)
+            {
+                m_csChangeError = new gtCriticalSection();
+            }
+            m_err_desc = (null);
+            m_err_num = 0;
+        }
+
+
+        public unsafe gtError(int err_num, sbyte* err_desc)
+        {
+            if (m_csChangeError == null)
+            {
+                m_csChangeError = new gtCriticalSection();
+            }
+            m_err_desc = (null);
+            m_err_num = 0;
+            // The fields are reset to empty before m_set_err runs, so m_set_err never sees a
+            // leftover description.
+            this.m_set_err ( err_num, err_desc);
+        }
+
+
+        public int GetErrNum() 
+        {
+            return m_err_num;
+        }
+
+
+        public unsafe sbyte* GetErrDesc() 
+        {
+            return m_err_desc;
+        }
+
+
+        /// <summary>
+        /// Clears the code first, then frees the description under the shared lock; the description
+        /// is tested again inside the lock so two callers cannot delete the same buffer twice.
+        /// </summary>
+        protected unsafe void m_clear_err0() 
+        {
+            m_err_num = (0);
+
+            if (m_err_desc != null)
+            {
+                m_csChangeError.Lock();
+
+                sbyte* tmp = m_err_desc;
+                if (tmp != null)
+                {
+                    Module1.delete(tmp);
+                    m_err_desc = (null);
+                }
+
+                m_csChangeError.Unlock();
+            }
+        }
+
+
+        private unsafe void m_init()
+        {
+            if (m_csChangeError == null)
+            {
+                m_csChangeError = new gtCriticalSection();
+            }
+            m_err_desc = (null);
+            m_err_num = 0;
+        }
+
+        public void ol() { GC.SuppressFinalize(this); Finalize(); }
+    }
+}

@@ -1,0 +1,299 @@
+using System.Security;
+
+namespace MapLibNET
+{
+    internal partial class gtImageCodecManager : gtObject
+    {
+        /// <summary>
+        /// Registration order is search order, so a codec added earlier wins over a later one that
+        /// also matches.
+        /// </summary>
+        private gtLinkedList m_listDecoders;
+        private gtLinkedList m_listEncoders;
+
+        /// <summary>
+        /// Registers the built-in codecs: the partial GIF decoder, then the BMP decoder and the BMP
+        /// encoder.
+        /// </summary>
+        public gtImageCodecManager()
+        {
+            bool constructed = false;
+            try
+            {
+                m_listDecoders = new gtLinkedList();
+                m_listEncoders = new gtLinkedList();
+                gtPartialGifDecoder gifDecoder = new gtPartialGifDecoder();
+                // AddDecoder and AddEncoder take their own reference, so the constructor drops its
+                // reference straight afterwards and the lists keep the codecs alive.
+                AddDecoder(gifDecoder);
+                if (gifDecoder != null && !System.Environment.HasShutdownStarted && gifDecoder.ReleaseObject() == 0)
+                {
+                    gifDecoder.py();
+                }
+                gtBmpImageDecoder bmpDecoder = new gtBmpImageDecoder();
+                AddDecoder(bmpDecoder);
+                if (bmpDecoder != null && !System.Environment.HasShutdownStarted && bmpDecoder.ReleaseObject() == 0)
+                {
+                    bmpDecoder.pr();
+                }
+                gtBmpImageEncoder bmpEncoder = new gtBmpImageEncoder();
+                AddEncoder(bmpEncoder);
+                if (bmpEncoder != null && !System.Environment.HasShutdownStarted && bmpEncoder.ReleaseObject() == 0)
+                {
+                    bmpEncoder.ps();
+                }
+                constructed = true;
+            }
+            finally
+            {
+                if (!constructed)
+                {
+                    om();
+                }
+            }
+        }
+
+        public int GetNumDecoders()
+        {
+            return m_listDecoders.Count();
+        }
+
+        public int GetNumEncoders()
+        {
+            return m_listEncoders.Count();
+        }
+
+        /// <summary>
+        /// Hands out the live list with an added reference, not a copy, so changes made through it
+        /// alter the registry.
+        /// </summary>
+        public gtLinkedList GetAllDecoders()
+        {
+            gtLinkedList decoders = m_listDecoders;
+            if (decoders != null)
+            {
+                decoders.AddReference();
+            }
+            return m_listDecoders;
+        }
+
+        public gtLinkedList GetAllEncoders()
+        {
+            gtLinkedList encoders = m_listEncoders;
+            if (encoders != null)
+            {
+                encoders.AddReference();
+            }
+            return m_listEncoders;
+        }
+
+        public gtImageDecoder GetDecoderByName(gtString strName)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            // Each lookup builds a temporary predicate and releases it afterwards; the found codec
+            // is returned whether or not one matched.
+            gtMatchName predicate = new gtMatchName(strName);
+            gtImageDecoder decoder = GetDecoder((gtCodecPredicate)predicate);
+            if (predicate != null && !System.Environment.HasShutdownStarted && predicate.ReleaseObject() == 0)
+            {
+                predicate.DestroyMatchName();
+            }
+            return decoder;
+        }
+
+        public gtImageDecoder GetDecoderByExtension(gtString strPathOrExtension)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            gtMatchExtension predicate = new gtMatchExtension(strPathOrExtension);
+            gtImageDecoder decoder = GetDecoder((gtCodecPredicate)predicate);
+            if (predicate != null && !System.Environment.HasShutdownStarted && predicate.ReleaseObject() == 0)
+            {
+                predicate.DestroyMatchExtension();
+            }
+            return decoder;
+        }
+
+        public gtImageDecoder GetDecoderByMimeType(gtString strMimeType)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            gtMatchMimeType predicate = new gtMatchMimeType(strMimeType);
+            gtImageDecoder decoder = GetDecoder((gtCodecPredicate)predicate);
+            if (predicate != null && !System.Environment.HasShutdownStarted && predicate.ReleaseObject() == 0)
+            {
+                predicate.DestroyMatchMimeType();
+            }
+            return decoder;
+        }
+
+        public gtImageEncoder GetEncoderByName(gtString strName)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            gtMatchName predicate = new gtMatchName(strName);
+            gtImageEncoder encoder = GetEncoder((gtCodecPredicate)predicate);
+            if (predicate != null && !System.Environment.HasShutdownStarted && predicate.ReleaseObject() == 0)
+            {
+                predicate.DestroyMatchName();
+            }
+            return encoder;
+        }
+
+        public gtImageEncoder GetEncoderByExtension(gtString strPathOrExtension)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            gtMatchExtension predicate = new gtMatchExtension(strPathOrExtension);
+            gtImageEncoder encoder = GetEncoder((gtCodecPredicate)predicate);
+            if (predicate != null && !System.Environment.HasShutdownStarted && predicate.ReleaseObject() == 0)
+            {
+                predicate.DestroyMatchExtension();
+            }
+            return encoder;
+        }
+
+        public gtImageEncoder GetEncoderByMimeType(gtString strMimeType)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            gtMatchMimeType predicate = new gtMatchMimeType(strMimeType);
+            gtImageEncoder encoder = GetEncoder((gtCodecPredicate)predicate);
+            if (predicate != null && !System.Environment.HasShutdownStarted && predicate.ReleaseObject() == 0)
+            {
+                predicate.DestroyMatchMimeType();
+            }
+            return encoder;
+        }
+
+        /// <summary>
+        /// The file is opened only for probing and is released here; the decoder returned does not
+        /// depend on the file staying open.
+        /// </summary>
+        public unsafe gtImageDecoder FindDecoder(sbyte* szPath)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            gtFile file = new gtFile(szPath);
+            gtImageDecoder decoder = FindDecoder(file);
+            if (file != null && !System.Environment.HasShutdownStarted && file.ReleaseObject() == 0)
+            {
+                file.oz();
+            }
+            return decoder;
+        }
+
+        public gtImageDecoder FindDecoder(gtString strPath)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            gtFile file = new gtFile(strPath);
+            gtImageDecoder decoder = FindDecoder(file);
+            if (file != null && !System.Environment.HasShutdownStarted && file.ReleaseObject() == 0)
+            {
+                file.oz();
+            }
+            return decoder;
+        }
+
+        public gtImageDecoder FindDecoder(gtFile hFile)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            // Match-all leaves the choice to the file contents, so the first decoder that accepts
+            // the file is returned.
+            gtMatchAll predicate = new gtMatchAll();
+            gtImageDecoder decoder = FindDecoder(hFile, (gtCodecPredicate)predicate);
+            if (predicate != null && !System.Environment.HasShutdownStarted && predicate.ReleaseObject() == 0)
+            {
+                predicate.DestroyMatchAll();
+            }
+            return decoder;
+        }
+
+        public gtString GetLoadFilterString()
+        {
+            return GetLoadFilterString(true);
+        }
+
+        /// <summary>
+        /// Produces "desc|ext" pairs joined by '|'. For example, with two encoders the result is
+        /// "A|a|B|b" with no trailing separator.
+        /// </summary>
+        public gtString GetSaveFilterString()
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            gtStringBuffer buffer = new gtStringBuffer();
+            // A counter of Count minus one puts a separator after every pair except the last. With
+            // no encoders the result is empty.
+            int remaining = m_listEncoders.Count() - 1;
+            gtImageEncoder encoder = m_listEncoders.First();
+            while (encoder != null)
+            {
+                gtCodecInfo info = encoder.GetCodecInfo();
+                gtString description = info.Description();
+                gtString extensions = info.Extensions();
+                buffer.Append(description);
+                buffer.Append((sbyte)'|');
+                buffer.Append(extensions);
+                if (remaining-- > 0)
+                {
+                    buffer.Append((sbyte)'|');
+                }
+                if (extensions != null && !System.Environment.HasShutdownStarted && extensions.ReleaseObject() == 0)
+                {
+                    extensions.ow();
+                }
+                if (description != null && !System.Environment.HasShutdownStarted && description.ReleaseObject() == 0)
+                {
+                    description.ow();
+                }
+                if (info != null && !System.Environment.HasShutdownStarted && info.ReleaseObject() == 0)
+                {
+                    info.pt();
+                }
+                // Each encoder comes back from First or Next with a reference taken, so it is
+                // released on every pass.
+                if (!System.Environment.HasShutdownStarted && encoder.ReleaseObject() == 0)
+                {
+                    encoder.pp();
+                }
+                encoder = m_listEncoders.Next();
+            }
+            gtString filterString = buffer.GetString();
+            if (buffer != null && !System.Environment.HasShutdownStarted && buffer.ReleaseObject() == 0)
+            {
+                buffer.oy();
+            }
+            return filterString;
+        }
+
+        public void DestroyCodecManager()
+        {
+            System.GC.SuppressFinalize((object)this);
+            Finalize();
+        }
+    }
+}

@@ -1,0 +1,110 @@
+namespace MapLibNET;
+
+using System;
+
+/// <summary>
+/// Owns a native copy of a bitmap info header and a palette pointer; both are freed through
+/// mapnative.
+/// </summary>
+internal class gtImageInfo : gtObject {
+	private unsafe BITMAPINFOHEADER* m_header;
+	private unsafe RGBQUAD* m_palette;
+
+	public unsafe gtImageInfo () {
+		BITMAPINFOHEADER* t;
+		bool ___rt_b = false;
+try {
+		t = (BITMAPINFOHEADER*) mapnative.nm_new((uint) sizeof (
+						BITMAPINFOHEADER ));
+		m_header = t;
+		m_palette = null;
+___rt_b = true;
+} finally { if (!___rt_b) { om (); } }
+}
+
+	public unsafe int Width () {
+		return m_header->biWidth;
+	}
+	public unsafe int Height () {
+		return m_header->biHeight;
+	}
+	public unsafe int Bpp () {
+		return m_header->biBitCount;
+	}
+	/// <summary>
+	/// Row length in bytes padded to a multiple of 4. Example: width 10 at 24 bpp is 240 bits,
+	/// (240+31)&gt;&gt;3 = 33, masked to 32.
+	/// </summary>
+	public unsafe int GetByteWidth () {
+		BITMAPINFOHEADER *t;
+		int w;
+		
+		t = (BITMAPINFOHEADER*) m_header;
+		w = ((t)->biWidth * ((t)->biBitCount));
+		return (int) ((uint) (w + 31) >> 3) & ~(0x3);
+	}
+	/// <summary>
+	/// Returns the header field as stored, which may be zero for uncompressed images.
+	/// </summary>
+	public unsafe int GetTotalByteSize () {
+        return (int) m_header->biSizeImage;
+	}
+	public unsafe void GetBitmapInfoHeader (
+			BITMAPINFOHEADER* header) {
+		if (header != null) {
+			mapnative.nm_memcpy (header, (void*) m_header, sizeof (
+							BITMAPINFOHEADER));
+		}
+	}
+	/// <summary>
+	/// Replaces the held header with a fresh copy; a null argument leaves it unchanged.
+	/// </summary>
+	public unsafe void SetBitmapInfoHeader (
+			BITMAPINFOHEADER* header) {
+		if (header != null) {
+			void* temp;
+			if (m_header != null) {
+				mapnative.nm_delete (m_header);
+				m_header = null;
+			}
+			temp = mapnative.nm_new ((uint) sizeof (BITMAPINFOHEADER));
+			m_header = (BITMAPINFOHEADER*) temp;
+			mapnative.nm_memcpy ((BITMAPINFOHEADER*) temp, header, 
+							sizeof (BITMAPINFOHEADER));
+		}
+	}
+	/// <summary>
+	/// Example: 8 bpp with biClrUsed 0 gives 256 entries; above 8 bpp with 0 gives none.
+	/// </summary>
+	public unsafe int PaletteSize () {
+		int ret;
+		uint palSize;
+		palSize = ((BITMAPINFOHEADER *) m_header)->biClrUsed;
+			if (palSize == 0 && ((BITMAPINFOHEADER *) m_header)->biBitCount <= (ushort) 8) {
+				ret = 1 << (int) ((BITMAPINFOHEADER *) m_header)->biBitCount;
+			}
+			else {
+				ret = (int) palSize;
+			}
+		return ret;
+	}
+	public unsafe RGBQUAD* GetPalette () {
+		return m_palette;
+	}
+	/// <summary>
+	/// Frees the old palette and takes ownership of the new pointer, which must come from the same
+	/// native allocator.
+	/// </summary>
+	public unsafe void SetPalette (RGBQUAD* palette) {
+		if (m_palette != null) {
+			mapnative.nm_delete (m_palette);
+			m_palette = null;
+		}
+		m_palette=palette;
+	}
+public void DestroyImageInfo()
+{
+    System.GC.SuppressFinalize(this);
+    Finalize();
+}
+}

@@ -1,0 +1,789 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Security.Permissions;
+
+namespace MapLibNET
+{
+	public partial class zIconData
+	{
+		private gtIcon m_gtIcon;
+
+		// Properties 
+		public string Name
+		{
+			get
+			{
+                // m_check_error runs before the result is used, so a failed native call raises an
+                // exception instead of returning stale text.
+                gtString name = m_gtIcon.GetName();
+                m_check_error();
+                return name.TString();
+			}
+		}
+		public zPoint Size
+		{
+			get
+			{
+                gtIcon icon = m_gtIcon;
+                // Width and height are both read before the error check, so a failure in either
+                // call is reported once.
+                gtPoint size = new gtPoint(icon.GetWidth(), icon.GetHeight());
+                m_check_error();
+                return new zPoint(size);
+			}
+		}
+		public string Description
+		{
+			set
+			{
+                gtString description = new gtString(value);
+                m_gtIcon.SetDescription(description);
+                m_check_error();
+			}
+			get
+			{
+                gtString description = m_gtIcon.GetDescription();
+                m_check_error();
+                return description.TString();
+			}
+		}
+		public int OffsetX
+		{
+			set
+			{
+                m_gtIcon.SetOffsetX(value);
+                m_check_error();
+			}
+			get
+			{
+                int offset = m_gtIcon.GetOffsetX();
+                m_check_error();
+                return offset;
+			}
+		}
+		public int OffsetY
+		{
+			set
+			{
+                m_gtIcon.SetOffsetY(value);
+                m_check_error();
+			}
+			get
+			{
+                int offset = m_gtIcon.GetOffsetY();
+                m_check_error();
+                return offset;
+			}
+		}
+
+		// Methods 
+		internal zIconData(gtIcon icon)
+		{
+			this.m_gtIcon = icon;
+		}
+		
+		internal void SetGtIcon(gtIcon icon)
+		{
+			this.m_gtIcon = icon;
+		}
+		
+		internal gtIcon GetGtIcon()
+		{
+			return this.m_gtIcon;
+		}
+	} // zIconData
+
+	/// <summary>
+	/// Wraps a gtPoint. The internal constructor and SetGtPoint share the given point without
+	/// copying it, so changes through X and Y affect the native object.
+	/// </summary>
+	public class zPoint
+	{
+		private gtPoint m_gtPoint;
+
+		// Properties 
+		public int X
+		{
+			get
+			{
+				return m_gtPoint.GetX();
+			}
+			set
+			{
+                m_gtPoint.SetX(value);
+			}
+		}
+		public int Y
+		{
+			get
+			{
+				return m_gtPoint.GetY();
+			}
+			set
+			{
+				m_gtPoint.SetY(value);
+			}
+		}
+		public double DoubleX
+		{
+			get
+			{
+				return m_gtPoint.GetDoubleX();
+			}
+		}
+		public double DoubleY
+		{
+			get
+			{
+				return m_gtPoint.GetDoubleY();
+			}
+		}
+
+		// Methods 
+		public zPoint() : base()
+		{
+            m_gtPoint = new gtPoint();
+		}
+		
+		internal zPoint(gtPoint point)
+		{
+            m_gtPoint = point;
+		}
+		
+		public zPoint(int X, int Y) : base()
+		{
+            m_gtPoint = new gtPoint(X, Y);
+		}
+		
+		internal gtPoint GetGtPoint()
+		{
+			return m_gtPoint;
+		}
+		
+		internal void SetGtPoint(gtPoint point)
+		{
+            m_gtPoint = point;
+		}
+	} // zPoint
+
+	public partial class zPosition
+	{
+		private gtPosition m_gtPosition;
+
+		internal zPosition(gtPosition position)
+		{
+			this.m_gtPosition = position;
+		}
+		
+		// Methods 
+		public zPosition() : base()
+		{
+            // The public constructor always creates its own gtPosition. The internal constructor
+            // wraps an existing one.
+            this.m_gtPosition = new gtPosition(true);
+		}
+		
+		public void SetLongitudeDMS(double Degrees, double Minutes, double Seconds, string Hemisphere)
+		{
+			gtString hemisphere;
+
+            hemisphere = new gtString(Hemisphere);
+            m_gtPosition.SetLongitudeDMS(Degrees, Minutes, Seconds, hemisphere);
+            m_check_error();
+		}
+
+		public void SetLatitudeDMS(double Degrees, double Minutes, double Seconds, string Hemisphere)
+		{
+			gtString hemisphere;
+
+            hemisphere = new gtString(Hemisphere);
+            m_gtPosition.SetLatitudeDMS(Degrees, Minutes, Seconds, hemisphere);
+            m_check_error();
+		}
+
+		// Properties 
+		public double Longitude
+		{
+			set
+			{
+                // The setter takes decimal degrees and converts them to radians. For example, 90
+                // becomes pi/2, about 1.5708.
+                m_gtPosition.SetLongitudeRads(value / 180.0 * Math.PI);
+                m_check_error();
+			}
+		}
+		public double Latitude
+		{
+			set
+			{
+                m_gtPosition.SetLatitudeRads(value / 180.0 * Math.PI);
+                m_check_error();
+			}
+		}
+		public double Easting
+		{
+			set
+			{
+                m_gtPosition.SetEasting(value);
+                m_check_error();
+			}
+		}
+		public double Northing
+		{
+			set
+			{
+                m_gtPosition.SetNorthing(value);
+                m_check_error();
+			}
+		}
+		public string Zone
+		{
+			set
+			{
+                gtString zone = new gtString(value);
+                m_gtPosition.SetZoneStr(zone);
+                m_check_error();
+			}
+		}
+		public short Datum
+		{
+			set
+			{
+                m_gtPosition.SetDatum(value);
+                m_check_error();
+			}
+		}
+		public short Grid
+		{
+			set
+			{
+                m_gtPosition.SetGrid(value);
+                m_check_error();
+			}
+		}
+
+		internal gtPosition GetGtPosition()
+		{
+			return this.m_gtPosition;
+		}
+		
+		internal void SetGtPosition(gtPosition position)
+		{
+			this.m_gtPosition = position;
+		}
+	} // zPosition
+
+	public partial class zMapData
+	{
+		private gtMap m_gtMap;
+
+		// Properties 
+		public string Name
+		{
+			get
+			{
+                gtString name = m_gtMap.GetName();
+                m_check_error();
+                return name.NETGetString();
+			}
+		}
+		public zPoint Size
+		{
+			get
+			{
+                gtPoint size = m_gtMap.GetSize();
+                m_check_error();
+                return new zPoint(size);
+			}
+		}
+
+		// Methods 
+		internal zMapData(gtMap map)
+		{
+            m_gtMap = map;
+		}
+		
+		/// <summary>
+		/// Takes three reference pairs, each a geographic position and its pixel point. A null
+		/// argument is passed on as null, and the native SetScale decides whether the calibration
+		/// is valid.
+		/// </summary>
+		public void SetScale(zPosition objPosition1, zPoint objPoint1, zPosition objPosition2, zPoint objPoint2, zPosition objPosition3, zPoint objPoint3)
+		{
+			gtPosition position1 = null;
+			gtPoint point1 = null;
+			gtPosition position2 = null;
+			gtPoint point2 = null;
+			gtPosition position3 = null;
+			gtPoint point3 = null;
+
+			if (objPoint3 != null)
+			    point3 = objPoint3.GetGtPoint();
+            if (objPosition3 != null)
+    			position3 = objPosition3.GetGtPosition();
+            if (objPoint2 != null)
+                point2 = objPoint2.GetGtPoint();
+            if (objPosition2 != null)
+    			position2 = objPosition2.GetGtPosition();
+            if (objPoint1 != null)
+    			point1 = objPoint1.GetGtPoint();
+            if (objPosition1 != null)
+    			position1 = objPosition1.GetGtPosition();
+            m_gtMap.SetScale(position1, point1, position2, point2, position3, point3);
+            m_check_error();
+		}
+
+		/// <summary>
+		/// Polar calibration uses four reference pairs instead of three. Null arguments are passed
+		/// through unchanged.
+		/// </summary>
+		public void SetScalePolar(zPosition objPosition1, zPoint objPoint1, zPosition objPosition2, zPoint objPoint2, zPosition objPosition3, zPoint objPoint3, zPosition objPosition4, zPoint objPoint4)
+		{
+			gtPosition position1 = null;
+			gtPoint point1 = null;
+			gtPosition position2 = null;
+			gtPoint point2 = null;
+			gtPosition position3 = null;
+			gtPoint point3 = null;
+			gtPosition position4 = null;
+			gtPoint point4 = null;
+
+            if (objPoint4 != null)
+                point4 = objPoint4.GetGtPoint();
+            if (objPosition4 != null)
+                position4 = objPosition4.GetGtPosition();
+            if (objPoint3 != null)
+                point3 = objPoint3.GetGtPoint();
+            if (objPosition3 != null)
+                position3 = objPosition3.GetGtPosition();
+            if (objPoint2 != null)
+                point2 = objPoint2.GetGtPoint();
+            if (objPosition2 != null)
+                position2 = objPosition2.GetGtPosition();
+            if (objPoint1 != null)
+                point1 = objPoint1.GetGtPoint();
+            if (objPosition1 != null)
+                position1 = objPosition1.GetGtPosition();
+            m_gtMap.SetScalePolar(position1, point1, position2, point2, position3, point3, position4, point4);
+            m_check_error();
+		}
+		
+		internal gtMap GetGtMap()
+		{
+		    return m_gtMap;
+		}
+		
+		internal void SetGtMap(gtMap map)
+		{
+		    m_gtMap = map;
+		}
+	} // zMapData
+
+	public partial class zMapLib
+	{
+		// Event declarations 
+		public event OnProgressBeginEventHandler OnProgressBegin;
+		public event OnProgressEventHandler OnProgress;
+		public event OnProgressEndEventHandler OnProgressEnd;
+
+		private gtMapLib m_gtMapLib;
+
+		// Methods 
+		protected void raise_OnProgressBegin(int max, zMapLib mapLib)
+		{
+			if (this.OnProgressBegin != null)
+			    this.OnProgressBegin(max, mapLib);
+		}
+		
+		protected void raise_OnProgress(int value)
+		{
+			if (this.OnProgress != null)
+			    this.OnProgress(value);
+		}
+		
+		protected void raise_OnProgressEnd()
+		{
+			if (this.OnProgressEnd != null)
+			    this.OnProgressEnd();
+		}
+		
+		public unsafe zMapLib()
+		{
+            // The events start empty. Each raise and callback method checks for null before
+            // invoking.
+            OnProgressBegin = null;
+            OnProgress = null;
+            OnProgressEnd = null;
+            m_gtMapLib = new gtMapLib();
+            // Native progress callbacks are routed to this object's events. The delegates are kept
+            // in fields on m_gtMapLib, so they live as long as it does.
+            m_gtMapLib.CallbackProgress = new fpOnProgress(this.CallbackProgress);
+            m_gtMapLib.CallbackProgressBegin = new fpOnProgressBegin(this.CallbackProgressBegin);
+            m_gtMapLib.CallbackProgressEnd = new fpOnProgressEnd(this.CallbackProgressEnd);
+		}
+		
+		public void Open(string FilePath, string EncryptionKey)
+		{
+			gtString FilePath2 = new gtString(FilePath);
+			gtString EncryptionKey2 = new gtString(EncryptionKey);
+            // Open and Merge share one native call. The merge flag decides whether the file
+            // replaces the current content or is added to it.
+            m_gtMapLib.Open(FilePath2, false, EncryptionKey2);
+            if (EncryptionKey2 != null && !(Environment.HasShutdownStarted))
+            {
+                if (EncryptionKey2.ReleaseObject() == 0)
+                {
+                    EncryptionKey2.Destroy();
+                }
+            }
+            else
+            {
+                EncryptionKey2 = null;
+            }
+            if (FilePath2 != null && !(Environment.HasShutdownStarted))
+            {
+                if (FilePath2.ReleaseObject() == 0)
+                {
+                    FilePath2.Destroy();
+                }
+            }
+            else
+            {
+                FilePath2 = null;
+            }
+            // Temporary strings are released before the error check, because m_check_error may
+            // throw and would otherwise skip their release.
+            m_check_error();
+		}
+		
+		public void Open(string FilePath)
+		{
+			gtString FilePath2 = new gtString(FilePath);
+            m_gtMapLib.Open(FilePath2, false, null);
+            if (FilePath2 != null && !(Environment.HasShutdownStarted))
+            {
+                if (FilePath2.ReleaseObject() == 0)
+                {
+                    FilePath2.Destroy();
+                }
+            }
+            else
+            {
+                FilePath2 = null;
+            }
+            m_check_error();
+		}
+		
+		public void Save(string FilePath, string EncryptionKey)
+		{
+			gtString FilePath2 = new gtString(FilePath);
+			gtString EncryptionKey2 = new gtString(EncryptionKey);
+            m_gtMapLib.Save(FilePath2, EncryptionKey2);
+            if (EncryptionKey2 != null && !(Environment.HasShutdownStarted))
+            {
+                if (EncryptionKey2.ReleaseObject() == 0)
+                {
+                    EncryptionKey2.Destroy();
+                }
+            }
+            else
+            {
+                EncryptionKey2 = null;
+            }
+            if (FilePath2 != null && !(Environment.HasShutdownStarted))
+            {
+                if (FilePath2.ReleaseObject() == 0)
+                {
+                    FilePath2.Destroy();
+                }
+            }
+            else
+            {
+                FilePath2 = null;
+            }
+            m_check_error();
+		}
+		
+		public void Save(string FilePath)
+		{
+			gtString FilePath2 = new gtString(FilePath);
+            // A null key means the package is saved without encryption.
+            m_gtMapLib.Save(FilePath2, null);
+            m_check_error();
+		}
+		
+		public void Merge(string FilePath, string EncryptionKey)
+		{
+			gtString FilePath2 = new gtString(FilePath);
+			gtString EncryptionKey2 = new gtString(EncryptionKey);
+            // Merge opens the file with merge set to true, which adds its content to what is
+            // already loaded.
+            m_gtMapLib.Open(FilePath2, true, EncryptionKey2);
+            if (EncryptionKey2 != null && !(Environment.HasShutdownStarted))
+            {
+                if (EncryptionKey2.ReleaseObject() == 0)
+                {
+                    EncryptionKey2.Destroy();
+                }
+            }
+            else
+            {
+                EncryptionKey2 = null;
+            }
+            if (FilePath2 != null && !(Environment.HasShutdownStarted))
+            {
+                if (FilePath2.ReleaseObject() == 0)
+                {
+                    FilePath2.Destroy();
+                }
+            }
+            else
+            {
+                FilePath2 = null;
+            }
+            m_check_error();
+		}
+		
+		public void Merge(string FilePath)
+		{
+			gtString FilePath2= new gtString(FilePath);
+            m_gtMapLib.Open(FilePath2, true, null);
+            if (FilePath2 != null && !(Environment.HasShutdownStarted))
+            {
+                if (FilePath2.ReleaseObject() == 0)
+                {
+                    FilePath2.Destroy();
+                }
+            }
+            else
+            {
+                FilePath2 = null;
+            }
+            m_check_error();
+		}
+		
+		public void Close()
+		{
+            m_gtMapLib.Close();
+            m_check_error();
+		}
+
+		public zMapData NewMapData(string FilePath, string Name, int Width, int Height)
+		{
+			gtMap map;
+			gtString FilePath2;
+			gtString Name2;
+
+			FilePath2 = new gtString(FilePath);
+			Name2 = new gtString(Name);
+			map = m_gtMapLib.NewMap(FilePath2, Name2, Width, Height);
+            m_check_error();
+            zMapData result;
+            // A null native result means creation failed. m_check_error is expected to have thrown
+            // already, so null only reaches the caller if no error was set.
+            if (map != null)
+                result = new zMapData(map);
+            else
+                result = null;
+            return result;
+		}
+		
+		public zMapData NewMapData(string FilePath, string Name)
+		{
+			gtMap map;
+			gtString FilePath2;
+			gtString Name2;
+
+			FilePath2 = new gtString(FilePath);
+			Name2 = new gtString(Name);
+			map = m_gtMapLib.NewMap(FilePath2, Name2, 256, 256);
+            m_check_error();
+            zMapData result;
+            if (map != null)
+                result = new zMapData(map);
+            else
+                result = null;
+            return result;
+		}
+
+		public zIconData NewIconData(string FilePath, string Name)
+		{
+			gtIcon icon;
+			gtString FilePath2;
+			gtString Name2;
+
+			FilePath2 = new gtString(FilePath);
+			Name2 = new gtString(Name);
+			icon = m_gtMapLib.NewIcon(FilePath2, Name2);
+            m_check_error();
+            zIconData result;
+            if (icon != null)
+                result = new zIconData(icon);
+            else
+                result = null;
+            return result;
+		}
+		
+		public void Delete(zIconData objIconData)
+		{
+			gtIcon icon = null;
+
+            if (objIconData != null)
+                icon = objIconData.GetGtIcon();
+            // A null zIconData becomes a null icon, which RemoveIcon ignores.
+            m_gtMapLib.RemoveIcon(icon);
+            m_check_error();
+		}
+		
+		public void Delete(zMapData objMapData)
+		{
+			gtMap map = null;
+
+            if (objMapData != null)
+                map = objMapData.GetGtMap();
+            m_gtMapLib.RemoveMap(map);
+            m_check_error();
+		}
+		
+		public void Cancel()
+		{
+            // This only sets the flag. An operation in progress stops at its next check, not
+            // immediately.
+            m_gtMapLib.m_bCancel = true;
+            m_check_error();
+		}
+
+		public zMapData GetMapDataByIndex(int Index)
+		{
+			gtMap map;
+
+			map = m_gtMapLib.GetMapByIndex(Index);
+            m_check_error();
+            zMapData result;
+            if (map != null)
+                result = new zMapData(map);
+            else
+                result = null;
+            return result;
+		}
+
+		public zMapData GetMapDataByName(string Name)
+		{
+			gtMap map;
+			gtString name;
+
+			name = new gtString(Name);
+			map = m_gtMapLib.GetMapByName(name);
+            m_check_error();
+            zMapData result;
+            if (map != null)
+                result = new zMapData(map);
+            else
+                result = null;
+            return result;
+		}
+
+		public zIconData GetIconDataByIndex(int Index)
+		{
+			gtIcon icon;
+
+			icon = m_gtMapLib.GetIconByIndex(Index);
+            m_check_error();
+            zIconData result;
+            if (icon != null)
+                result = new zIconData(icon);
+            else
+                result = null;
+            return result;
+        }
+
+		public zIconData GetIconDataByName(string Name)
+		{
+			gtIcon icon;
+			gtString name;
+
+			name = new gtString(Name);
+			icon = m_gtMapLib.GetIconByName(name);
+            m_check_error();
+            zIconData result;
+            if (icon != null)
+                result = new zIconData(icon);
+            else
+                result = null;
+            return result;
+		}
+
+		public int MapDataCount
+		{
+			get
+			{
+                int count = m_gtMapLib.GetMapCount();
+                m_check_error();
+                return count;
+			}
+		}
+		public int IconDataCount
+		{
+			get
+			{
+                int count = m_gtMapLib.GetIconCount();
+                m_check_error();
+                return count;
+			}
+		}
+
+		internal gtMapLib GetGtMapLib()
+		{
+			return this.m_gtMapLib;
+		}
+
+		internal void SetGtMapLib(gtMapLib mapLib)
+		{
+			this.m_gtMapLib = mapLib;
+		}
+
+		internal unsafe void CallbackProgress(void* dummy, int Value)
+		{
+			if (this.OnProgress != null)
+			    OnProgress(Value);
+		}
+		
+		internal unsafe void CallbackProgressBegin(void* dummy, int Value)
+		{
+			// The begin callback forwards the total, Max, together with this wrapper, so handlers
+			// can tell which library is reporting progress.
+			if (this.OnProgressBegin != null)
+			    OnProgressBegin(Value, this);
+		}
+		
+		internal unsafe void CallbackProgressEnd(void* dummy)
+		{
+			if (this.OnProgressEnd != null)
+			    OnProgressEnd();
+		}
+
+		public void __dummyfinalizer()
+		{
+			GC.SuppressFinalize(this);
+			Finalize();
+		}
+	} // zMapLib
+
+	public delegate void OnProgressBeginEventHandler(int Max, zMapLib MapLib);
+	public delegate void OnProgressEndEventHandler();
+	public delegate void OnProgressEventHandler(int Value);
+	internal enum CustomDatumGrid {None, CustomDatum = 1, CustomGrid = 2}
+	/// <summary>
+	/// The void* argument is not used by the handlers shown here.
+	/// </summary>
+	internal unsafe delegate void fpOnProgress(void* dummy, int value);
+	internal unsafe delegate void fpOnProgressBegin(void* dummy, int value);
+	internal unsafe delegate void fpOnProgressEnd(void* dummy);
+	/// <summary>
+	/// Returns an ordering result for two objects, in the manner of IComparer.Compare.
+	/// </summary>
+	internal interface gtICompare
+	{
+		int Compare(gtObject obj1, gtObject obj2);
+	} // gtICompare
+} // MapLibNET
