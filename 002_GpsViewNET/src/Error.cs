@@ -46,7 +46,7 @@ namespace GpsViewNET
 
                 Error_ErrDesc(m_error_handle, ref bstr_ptr);
 
-                String err_desc = GpsToolsNET.Tools.BstrToString(bstr_ptr);
+                String err_desc = GpsViewNET.Tools.BstrToString(bstr_ptr);
 
                 throw new Exception("[" + err_num.ToString() + "] " + err_desc);
             }

@@ -1322,7 +1322,7 @@ namespace GpsViewNET
             // area.
             if (m_disposed)
             {
-                e.Graphics.Clear(Color.White);
+                e.Graphics.Clear(System.Drawing.Color.White);
                 return;
             }
 
