@@ -614,7 +614,7 @@ namespace GpsViewNET
 		{
 			// Managed-only text. It is separate from the native control name set through base.Text
 			// in the constructor.
-			get { return m_text; }
+			get { return m_text ?? ""; }
 			set { m_text = value; }
 		}
 

@@ -2,7 +2,7 @@ namespace MapLibNET
 {
     using System;
 
-    internal class gtChunk : gtObject
+    internal partial class gtChunk : gtObject
     {
         private int m_last_chunk;
 
@@ -30,7 +30,6 @@ namespace MapLibNET
         public void __dtor()
         {
             GC.SuppressFinalize(this);
-            base.Finalize();
         }
     }
 }

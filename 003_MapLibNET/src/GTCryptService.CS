@@ -17,7 +17,6 @@ namespace MapLibNET
         public void __dtor()
         {
             GC.SuppressFinalize(this);
-            base.Finalize();
         }
     }
 }

@@ -2,11 +2,9 @@ namespace MapLibNET
 {
     using System;
 
-    internal abstract class gtImageEncoder : gtObject
+    internal abstract partial class gtImageEncoder : gtObject
     {
         public abstract gtCodecInfo GetCodecInfo();
-
-        protected abstract void _Save(gtFile hFile, gtBitmap image);
 
         public gtImageEncoder()
         {
@@ -15,7 +13,6 @@ namespace MapLibNET
         public void __dtor()
         {
             GC.SuppressFinalize(this);
-            base.Finalize();
         }
     }
 }

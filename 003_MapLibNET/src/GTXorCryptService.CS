@@ -50,10 +50,28 @@ namespace MapLibNET
             this.m_XorBuffer(destinationOffset, data, len);
         }
 
+        /// <summary>
+        /// Xors each byte with the key byte at its file offset (offset modulo the key length), so
+        /// the same call encrypts and decrypts; no key leaves the data as it is.
+        /// </summary>
+        private unsafe void m_XorBuffer(uint destinationOffset, void* data, int len)
+        {
+            if ((m_strKey == null) || (m_strKey.Len() == 0))
+            {
+                return;
+            }
+            sbyte* keyChars = m_strKey.CharString();
+            uint keyLen = (uint)m_strKey.Len();
+            byte* bytes = (byte*)data;
+            for (int index = 0; index < len; index++)
+            {
+                bytes[index] ^= (byte)keyChars[(destinationOffset + (uint)index) % keyLen];
+            }
+        }
+
         public void __dtor()
         {
             GC.SuppressFinalize(this);
-            base.Finalize();
         }
     }
 }

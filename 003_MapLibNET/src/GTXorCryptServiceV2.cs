@@ -53,7 +53,6 @@ namespace MapLibNET
         public void __dtor()
         {
             GC.SuppressFinalize(this);
-            base.Finalize();
         }
     }
 }

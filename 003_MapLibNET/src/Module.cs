@@ -7,7 +7,7 @@ using MapLibNET;
 /// Shared static helpers for the library: Win32 file and serial-port imports with thin wrappers,
 /// native allocation and zlib entry points, math forwarders, and raw bitmap manipulation.
 /// </summary>
-internal class Module
+internal partial class Module
 {
     /// <summary>
     /// Handles travel as 32-bit ints through every import and wrapper here, so changing the width
@@ -71,33 +71,13 @@ internal class Module
     [DllImport("kernel32", EntryPoint = "CloseHandle", SetLastError = true)]
     public static extern bool CloseHandleXP(int fFile);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void delete(void* pointer);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* @new(uint size);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int deflateEnd(z_stream_s* stream);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int deflate(z_stream_s* stream, int flush);
-
     /// <summary>
     /// deflateInit_ and inflateInit_ take the zlib version string and the stream struct size so the
     /// library can reject a mismatched z_stream layout.
     /// </summary>
+    [DllImport("libz.so.1")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public static extern unsafe int deflateInit_(z_stream_s* stream, int level, sbyte* version, int streamSize);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int inflateInit_(z_stream_s* stream, sbyte* version, int streamSize);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int inflate(z_stream_s* stream, int flush);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int inflateEnd(z_stream_s* stream);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public static extern unsafe int jo(void* p0, uint p1, void* p2);
@@ -191,102 +171,6 @@ internal class Module
         }
     }
 
-
-    /// <summary>
-    /// Copies a width-by-height region at (x0, y0) into a new bitmap of the same bit depth. The
-    /// region must lie inside the source; no bounds are checked.
-    /// </summary>
-    public unsafe static gtBitmap CropImage(gtBitmap srcImage, int x0, int y0, int width, int height)
-    {
-        int i;
-        int col;
-        gtBitmap image;
-        rgb_color* palette;
-        byte* pDst;
-        byte* pDstPixel;
-        byte* pixels;
-        byte* rowStart;
-        // Offset 14 of BITMAPINFOHEADER is biBitCount and offset 32 is biClrUsed.
-        int numBitsPerPixel = *(ushort*)((byte*)srcImage.GetBitmapInfo() + 14);
-        // Whole bytes per pixel: 24-bit gives 3, so x0 = 10 starts 30 bytes into the row. Below 8
-        // bits this is 0 and x0 has no effect.
-        int bytesPerPixel = numBitsPerPixel / 8;
-        image = new gtBitmap();
-        image.Create(width, height, numBitsPerPixel);
-        int numColors = *(int*)((byte*)srcImage.GetBitmapInfo() + 32);
-        // Three bytes per colour; the buffer is released right after SetPalette returns.
-        palette = (rgb_color*)@new((uint)(numColors * 3));
-        i = 0;
-        if (0 < numColors)
-        {
-            pDst = (byte*)palette;
-            do
-            {
-                // Palette entries follow the 40-byte header as 4-byte B,G,R,reserved quads; the
-                // copy reorders each into an R,G,B triplet.
-                byte* pSrc = (byte*)srcImage.GetBitmapInfo() + 40 + i * 4;
-                *pDst = *(pSrc + 2);
-                *(pDst + 1) = *(pSrc + 1);
-                *(pDst + 2) = *pSrc;
-                i = i + 1;
-                pDst = pDst + 3;
-            }
-            while (i < numColors);
-        }
-        image.SetPalette(palette, numColors);
-        if (palette != null)
-        {
-            delete(palette);
-        }
-        pixels = srcImage.GetImage();
-        pDstPixel = image.GetImage();
-        i = 0;
-        if (0 < height)
-        {
-            int xOffset = bytesPerPixel * x0;
-            do
-            {
-                int srcOffset = srcImage.GetWidthBytes() * (i + y0) + xOffset;
-                col = 0;
-                // Copies the destination stride, padding included, so that many bytes are read
-                // from each source row.
-                if (0 < image.GetWidthBytes())
-                {
-                    rowStart = pixels + srcOffset;
-                    do
-                    {
-                        *pDstPixel = *(rowStart + col);
-                        pDstPixel = pDstPixel + 1;
-                        col = col + 1;
-                    }
-                    while (col < image.GetWidthBytes());
-                }
-                i = i + 1;
-            }
-            while (i < height);
-        }
-        return image;
-    }
-
-	/// <summary>
-	/// Copies every BITMAPINFOHEADER field by fixed offset: 0 size, 4 width, 8 height, 12 planes,
-	/// 14 bit count, 16 compression, 20 image size, 24 and 28 resolution, 32 colours used, 36
-	/// colours important. The fields are distinct, so the order does not matter.
-	/// </summary>
-	public unsafe static void CopyBitmapInfoHeader(BITMAPINFOHEADER* lhs, BITMAPINFOHEADER* rhs)
-	{
-	    *(ushort*)((int)lhs + 14) = *(ushort*)((int)rhs + 14);
-	    *(int*)((int)lhs + 36) = *(int*)((int)rhs + 36);
-	    *(int*)((int)lhs + 32) = *(int*)((int)rhs + 32);
-	    *(int*)((int)lhs + 16) = *(int*)((int)rhs + 16);
-	    *(int*)((int)lhs + 8) = *(int*)((int)rhs + 8);
-	    *(ushort*)((int)lhs + 12) = *(ushort*)((int)rhs + 12);
-	    *(int*)(lhs) = *(int*)(rhs);
-	    *(int*)((int)lhs + 20) = *(int*)((int)rhs + 20);
-	    *(int*)((int)lhs + 4) = *(int*)((int)rhs + 4);
-	    *(int*)((int)lhs + 24) = *(int*)((int)rhs + 24);
-	    *(int*)((int)lhs + 28) = *(int*)((int)rhs + 28);
-	}
 
 
 	/// <summary>
@@ -411,19 +295,6 @@ internal class Module
 	}
 
 
-	public static bool m_compact()
-	{
-	    return false;
-	}
-
-
-    /// <summary>
-    /// Meaningful only right after a failed imported call, before any other platform call.
-    /// </summary>
-    public static int GetLastError()
-    {
-        return Marshal.GetLastWin32Error();
-    }
 
     /// <summary>
     /// The wrappers below forward their arguments unchanged and keep the Win32 return convention,
@@ -444,54 +315,9 @@ internal class Module
         return WriteFileXP(handle, bytes, numBytesToWrite, numBytesWritten, overlapped);
     }
 
-	public static unsafe bool GetCommState(int handle, DCB* dcb)
-	{
-	    return GetCommStateXP(handle, dcb);
-	}
-
-	public static unsafe bool SetCommState(int handle, DCB* dcb)
-	{
-	    return SetCommStateXP(handle, dcb);
-	}
-
-	public static unsafe bool GetCommTimeouts(int handle, COMMTIMEOUTS* timeouts)
-	{
-	    return GetCommTimeoutsXP(handle, timeouts);
-	}
-
-	public static unsafe bool SetCommTimeouts(int handle, COMMTIMEOUTS* timeouts)
-	{
-	    return SetCommTimeoutsXP(handle, timeouts);
-	}
-
-	public static bool EscapeCommFunction(int handle, int i)
-	{
-	    return EscapeCommFunctionXP(handle, i);
-	}
-
-	public static bool PurgeComm(int handle, int i)
-	{
-	    return PurgeCommXP(handle, i);
-	}
-
 	public static unsafe int CreateFile(string lpFileName, uint dwDesiredAccess, uint dwShareMode, void* securityAttrs, uint dwCreationDisposition, uint dwFlagsAndAttributes, int hTemplateFile)
 	{
 	    return CreateFileXP(lpFileName, dwDesiredAccess, dwShareMode, securityAttrs, dwCreationDisposition, dwFlagsAndAttributes, hTemplateFile);
-	}
-
-	public static bool SetupComm(int hFile, uint dwInQueue, uint dwOutQueue)
-	{
-	    return SetupCommXP(hFile, dwInQueue, dwOutQueue);
-	}
-
-	public static bool SetCommMask(int hFile, uint dwEvtMask)
-	{
-	    return SetCommMaskXP(hFile, dwEvtMask);
-	}
-
-	public static unsafe bool GetCommModemStatus(int hFile, uint* lpModemStat)
-	{
-	    return GetCommModemStatusXP(hFile, lpModemStat);
 	}
 
 	/// <summary>
@@ -503,8 +329,39 @@ internal class Module
 	    return WaitCommEventXP(hFile, lpEvtMask, lpOverlapped);
 	}
 
-	public static unsafe bool GetOverlappedResult(int hFile, OVERLAPPED* lpOverlapped, uint* lpNumberOfBytesTransferred, uint bWait)
-	{
-	    return GetOverlappedResultXP(hFile, lpOverlapped, lpNumberOfBytesTransferred, bWait);
-	}
+
+    /// <summary>
+    /// The one process-wide handle counter: gtHandle.CreateNewHandle and the gtObject
+    /// constructors both draw from it.
+    /// </summary>
+    public static int im;
+
+    // Error texts passed to m_set_err; each stays allocated for the life of the process.
+    public static readonly unsafe sbyte* ERRMSG_FILE_ERROR = (sbyte*)Marshal.StringToHGlobalAnsi("File error");
+    public static readonly unsafe sbyte* ERRMSG_INVALID_ARGUMENT = (sbyte*)Marshal.StringToHGlobalAnsi("Invalid argument");
+    public static readonly unsafe sbyte* ERRMSG_INVALID_IMAGE_FORMAT = (sbyte*)Marshal.StringToHGlobalAnsi("Invalid image format");
+    public static readonly unsafe sbyte* ERRMSG_MAPLIB_NOT_OPENED = (sbyte*)Marshal.StringToHGlobalAnsi("Map library not opened");
+    public static readonly unsafe sbyte* ERRMSG_OUT_OF_MEMORY = (sbyte*)Marshal.StringToHGlobalAnsi("Out of memory");
+    public static readonly unsafe sbyte* ERRMSG_PARAMETER_NO_VALID_OBJECT = (sbyte*)Marshal.StringToHGlobalAnsi("Parameter is no valid object");
+    public static readonly unsafe sbyte* ERRMSG_UNKNOWN_DATUM = (sbyte*)Marshal.StringToHGlobalAnsi("Unknown datum");
+    public static readonly unsafe sbyte* ERRMSG_DEGREES_BETWEEN_0_AND_90 = (sbyte*)Marshal.StringToHGlobalAnsi("Degrees must be between 0 and 90");
+    public static readonly unsafe sbyte* ERRMSG_INVALID_LATITUDE = (sbyte*)Marshal.StringToHGlobalAnsi("Invalid latitude");
+    public static readonly unsafe sbyte* ERRMSG_INVALID_ZONE = (sbyte*)Marshal.StringToHGlobalAnsi("Invalid zone");
+    // Added with the datum and grid engine (gtDatumCalc) and the key check (gtLicense).
+    public static readonly unsafe sbyte* ERRMSG_UNKNOWN_GRID = (sbyte*)Marshal.StringToHGlobalAnsi("Unknown grid");
+    public static readonly unsafe sbyte* ERRMSG_NO_VALID_LICENSE = (sbyte*)Marshal.StringToHGlobalAnsi("No valid license key");
+
+    // Angle constants.
+    public const double M_PI = System.Math.PI;
+    public const double M_PI2 = System.Math.PI / 2.0;
+    public const double M_PI4 = System.Math.PI / 4.0;
+    public const double M_180_PI = 180.0 / System.Math.PI;
+    public const double PI = System.Math.PI;
+    public const double PI_2 = System.Math.PI / 2.0;
+    public const double TWO_PI = System.Math.PI * 2.0;
+    public const double INV_TWO_PI = 1.0 / (System.Math.PI * 2.0);
+    public const double DEGS_TO_RADS = System.Math.PI / 180.0;
+    public const double RADS_TO_DEGS = 180.0 / System.Math.PI;
+    public const double MINS_TO_RADS = System.Math.PI / (180.0 * 60.0);
+    public const double SECS_TO_RADS = System.Math.PI / (180.0 * 3600.0);
 }

@@ -11,7 +11,7 @@ using System.Runtime.InteropServices;
 \brief Main Header File for Manages a gtBrush.
 
 This class manages a brush. */ 
-unsafe internal class gtBrush : gtObject
+unsafe internal partial class gtBrush : gtObject
 {
 /// <summary>
 /// The documented range 0 to 255 is not enforced; values are stored as given.
@@ -183,7 +183,6 @@ public int GetStyle()
 public void __dtor()
 {
     System.GC.SuppressFinalize(this);
-    Finalize();
 }//end DESTRUCTOR
 
 };//end gtBrush

@@ -107,7 +107,6 @@ namespace MapLibNET
 		public void __dtor()
 		{
 			GC.SuppressFinalize(this);
-			this.Finalize();
 		}
 	}
 }

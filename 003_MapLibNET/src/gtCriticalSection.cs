@@ -6,15 +6,10 @@ namespace MapLibNET
     /// Uses Monitor on this instance: Lock and Unlock must pair on the same thread, and nested Lock
     /// calls by one thread are allowed.
     /// </summary>
-    internal class gtCriticalSection
+    internal partial class gtCriticalSection
     {
         public gtCriticalSection()
         {
-        }
-
-        public void Lock()
-        {
-            Monitor.Enter(this);
         }
 
         public void Unlock()

@@ -4,7 +4,7 @@ namespace MapLibNET
     /// Datum parameters: semi-major axis a, eccentricity squared e², three translations, three
     /// rotations stored in radians, and a scale factor.
     /// </summary>
-    internal class gtCustomDatum : gtObject
+    internal partial class gtCustomDatum : gtObject
     {
         private double m_semi_major_axis;
         private double m_e2;
@@ -19,28 +19,6 @@ namespace MapLibNET
         private double m_dInverseFlattening;
         private bool m_bInvFlatValid;
         private bool m_bTransformable;
-
-        /// <summary>
-        /// Exact double equality on every parameter; the name and stored inverse flattening are
-        /// ignored, and null gives false.
-        /// </summary>
-        public bool Compare(gtCustomDatum v)
-        {
-            // Each accessor clears any pending error first, so an earlier error does not survive
-            // the next call.
-            if (m_err_num != 0)
-            {
-                m_clear_err0();
-            }
-            if (v != null && m_semi_major_axis == v.m_semi_major_axis && m_e2 == v.m_e2 && m_delta_x == v.m_delta_x && m_delta_y == v.m_delta_y && m_delta_z == v.m_delta_z && m_rot_x == v.m_rot_x && m_rot_y == v.m_rot_y && m_rot_z == v.m_rot_z && m_scale == v.m_scale && m_bTransformable == v.GetTransformable())
-            {
-                return true;
-            }
-            else
-            {
-                return false;
-            }
-        }
 
         public double GetSemiMajorAxis()
         {
@@ -67,27 +45,6 @@ namespace MapLibNET
                 m_clear_err0();
             }
             return m_e2;
-        }
-
-        /// <summary>
-        /// The sign is dropped: -0.006 is stored as 0.006.
-        /// </summary>
-        public void SetE2(double v)
-        {
-            if (m_err_num != 0)
-            {
-                m_clear_err0();
-            }
-            double new_v;
-            if (v < 0.0)
-            {
-                new_v = -v;
-            }
-            else
-            {
-                new_v = v;
-            }
-            m_e2 = new_v;
         }
 
         public double GetDeltaX()

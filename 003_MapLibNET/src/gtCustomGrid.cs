@@ -28,42 +28,6 @@ internal partial class gtCustomGrid : gtObject
 
 	private double m_latitude_sp2;
 
-	[return: MarshalAs(UnmanagedType.U1)]
-	public bool Compare(gtCustomGrid v)
-	{
-		if (m_err_num != 0)
-		{
-			m_clear_err0();
-		}
-		gtCustomDatum other_datum = null;
-		bool result = false;
-		// Floating-point fields are compared exactly, so a value that went through a degree/radian
-		// round trip may no longer match.
-		if (v != null && m_algorithm == v.m_algorithm && m_false_easting == v.m_false_easting && m_false_northing == v.m_false_northing && m_longitude_of_origin == v.m_longitude_of_origin && m_latitude_of_origin == v.m_latitude_of_origin && m_scale_factor == v.m_scale_factor && m_latitude_sp1 == v.m_latitude_sp1 && m_latitude_sp2 == v.m_latitude_sp2)
-		{
-			// Only index 28 consults the custom datum; for any other index the custom datum
-			// objects are ignored.
-			if (m_datum_inx != 28)
-			{
-				result = m_datum_inx == v.m_datum_inx;
-			}
-			else if (m_custom_datum != null)
-			{
-				// GetCustomDatum adds a reference (and creates a datum on the other grid if it had
-				// none), so the release below must follow every call.
-				other_datum = v.GetCustomDatum();
-				result = m_custom_datum.Compare(other_datum);
-				// During shutdown the release is skipped, since the referenced object may already
-				// be finalized.
-				if (other_datum != null && !Environment.HasShutdownStarted && other_datum.ReleaseObject() == 0)
-				{
-					other_datum.__dtor();
-				}
-			}
-		}
-		return result;
-	}
-
 	public short GetDatumInx()
 	{
 		if (m_err_num != 0)
@@ -260,46 +224,10 @@ internal partial class gtCustomGrid : gtObject
 		m_latitude_sp2 = v;
 	}
 
-	public double GetLongitudeOfOriginDecDeg()
-	{
-		// 57.2957795... is 180/pi; for example 0.5 rad returns about 28.6479 degrees.
-		return GetLongitudeOfOriginRads() * 57.29577951308232;
-	}
-
-	public double GetLatitudeOfOriginDecDeg()
-	{
-		return GetLatitudeOfOriginRads() * 57.29577951308232;
-	}
-
 	public void SetLongitudeOfOriginDecDeg(double v)
 	{
 		// 0.0174532925... is pi/180; for example 15 degrees is stored as about 0.261799 rad.
 		SetLongitudeOfOriginRads(v * 0.017453292519943295);
-	}
-
-	public void SetLatitudeOfOriginDecDeg(double v)
-	{
-		SetLatitudeOfOriginRads(v * 0.017453292519943295);
-	}
-
-	public double GetLatitudeSP1DecDeg()
-	{
-		return GetLatitudeSP1Rads() * 57.29577951308232;
-	}
-
-	public double GetLatitudeSP2DecDeg()
-	{
-		return GetLatitudeSP2Rads() * 57.29577951308232;
-	}
-
-	public void SetLatitudeSP1DecDeg(double v)
-	{
-		SetLatitudeSP1Rads(v * 0.017453292519943295);
-	}
-
-	public void SetLatitudeSP2DecDeg(double v)
-	{
-		SetLatitudeSP2Rads(v * 0.017453292519943295);
 	}
 
 	public double GetScaleFactor()
@@ -323,7 +251,5 @@ internal partial class gtCustomGrid : gtObject
 	public void __dtor()
 	{
 		GC.SuppressFinalize(this);
-		// Runs the finalizer logic now and suppresses it later, so cleanup happens once.
-		Finalize();
 	}
 }

@@ -8,7 +8,7 @@ namespace MapLibNET
     /// offset, or from m_left/m_top for custom objects. The cached segment window m_seg_win is
     /// dropped whenever any of those inputs change, so it is rebuilt on next use.
     /// </summary>
-    internal class gtDrawObject : gtObject
+    internal partial class gtDrawObject : gtObject
     {
         protected gtMap m_map;
         protected gtPen m_pen;
@@ -206,21 +206,6 @@ namespace MapLibNET
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        public virtual Boolean Overlaps (gtDrawObject draw_object)
-        {
-            if (m_err_num != 0) { m_clear_err0(); }
-            // Inclusive edge tests, so rectangles that merely touch count as overlapping.
-            return (GetLeft() <= draw_object.GetRight() && draw_object.GetLeft() <= GetRight() && GetTop() <= draw_object.GetBottom() && draw_object.GetTop() <= GetBottom() ? true : false);
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public virtual Boolean IsInside (gtPoint point)
-        {
-            if (m_err_num != 0) { m_clear_err0(); }
-            return (GetLeft() <= point.GetX() && point.GetX() <= GetRight() && GetTop() <= point.GetY() && point.GetY() <= GetBottom() ? true : false);
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
         public virtual Boolean OverlapsSegWin (gtWindow seg_win)
         {
             if (m_err_num != 0)
@@ -243,21 +228,6 @@ namespace MapLibNET
             return res;
         }
 
-        public void SetMap(gtMap map)
-		{
-            if (m_err_num != 0) { m_clear_err0(); }
-            SetDirty(true);
-
-            // Reference first, release second, so passing the current map again keeps it alive.
-            if (map != null) { map.AddReference(); }
-            if (m_map != null && !Environment.HasShutdownStarted)
-            {
-                if (m_map.ReleaseObject() == 0) { m_map.__dtor(); }
-                m_map = null;
-            }
-            m_map = map;
-        }
-
         public gtMap GetMap ()
 		{
             if (m_err_num != 0)
@@ -266,12 +236,6 @@ namespace MapLibNET
             }
             if (m_map != null) { m_map.AddReference(); }
             return m_map;
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public Boolean HasPosition ()
-        {
-            return (m_position == null ? false : true);
         }
 
         public void SetCustomObject([MarshalAs(UnmanagedType.U1)] Boolean v)
@@ -538,54 +502,6 @@ namespace MapLibNET
             }
         }
 
-        /// <summary>
-        /// Guarded so a draw on another thread can poll the flag while it is being changed.
-        /// </summary>
-        public virtual void SetAbortDraw([MarshalAs(UnmanagedType.U1)] Boolean v)
-        {
-            if (m_abortLock != null) m_abortLock.Lock();
-            m_bAbortDraw = v;
-            if (m_abortLock != null) m_abortLock.Unlock();
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public virtual Boolean GetAbortDraw()
-        {
-            if (m_abortLock != null) { m_abortLock.Lock(); }
-            Boolean Temp = m_bAbortDraw;
-            if (m_abortLock != null) { m_abortLock.Unlock(); }
-            return Temp;
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public virtual Boolean GetDirty ()
-        {
-            if (!m_dirty)
-            {
-                // Pen and brush are shared objects, so their changes are detected through modified
-                // counts rather than callbacks.
-                if (m_pen.GetModifiedCount() != m_last_pen_mod_cnt) m_dirty = true;
-                if (m_brush.GetModifiedCount() != m_last_brush_mod_cnt) m_dirty = true;
-
-                m_check_position_mod();
-            }
-
-            return m_dirty;
-        }
-
-        public void SetDirty([MarshalAs(UnmanagedType.U1)] Boolean v)
-        {
-            // Clearing the flag snapshots the counts, so only later pen or brush changes make the
-            // object dirty again.
-            if (!v)
-			{
-                m_last_pen_mod_cnt = m_pen.GetModifiedCount ();
-                m_last_brush_mod_cnt = m_brush.GetModifiedCount ();
-			}
-
-            m_dirty = v;
-        }
-
         public Int32 GetLeft ()
 		{
             if (m_err_num != 0)
@@ -715,13 +631,6 @@ namespace MapLibNET
             return GetTop() + m_height;
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
-        public Boolean IsZoomedRotated ()
-        {
-            // A zoom of exactly 1 and a rotation of exactly 0 means the plain bitmap can be drawn.
-            return (m_zoom == 1.0f && m_rotation_rads == 0 ? false : true);
-        }
-
         public void SetRotationDeg (Double v)
 		{
             if (m_err_num != 0)
@@ -782,27 +691,6 @@ namespace MapLibNET
             return m_zoom;
         }
 
-        /// <summary>
-        /// Returns an extra reference that the caller must release. The window is built from the
-        /// current bounds only when a map is set.
-        /// </summary>
-        public gtWindow GetSegWin ()
-		{
-            if (m_err_num != 0)
-			{
-                m_clear_err0();
-			}
-
-            EnterLock();
-            if (m_map != null && m_seg_win == null)
-            {
-                m_seg_win = m_map.MakeSegWin(GetLeft(), GetTop(), GetWidth(), GetHeight());
-            }
-            ExitLock();
-            if (m_seg_win != null) { m_seg_win.AddReference(); }
-            return m_seg_win;
-        }
-
         private void m_init (Int32 type)
 		{
             m_type = type;
@@ -840,32 +728,5 @@ namespace MapLibNET
             m_positionLock = new gtCriticalSection();
         }
 
-  		/// <summary>
-  		/// The called flag stops re-entry, because ThreadSetPosition leads back here through
-  		/// GetLeft and GetTop calls made during reprojection.
-  		/// </summary>
-  		protected virtual void m_check_position_mod ()
-	    {
-            if (!m_check_position_mod_called)
-		    {
-                m_check_position_mod_called = true;
-                if (m_position != null)
-                {
-                    Int32 position_mod_count = m_position.GetModifiedCount();
-                    if (position_mod_count != m_last_position_mod_count)
-                    {
-                        ThreadSetPosition(m_position);
-                        m_last_position_mod_count = position_mod_count;
-                    }
-                }
-                m_check_position_mod_called = false;
-		    }
-	    }
-
-        public void __dtor()
-        {
-            GC.SuppressFinalize(this);
-            Finalize();
-        }
     }
-}
+	    }

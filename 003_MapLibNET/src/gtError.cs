@@ -8,22 +8,10 @@ namespace MapLibNET
         /// </summary>
         protected int m_err_num;
         protected unsafe sbyte* m_err_desc;
-        private static gtCriticalSection m_csChangeError;
 
         static gtError()
         {
             m_csChangeError = null;
-        }
-
-        public gtError()
-        {
-            m_init();
-        }
-
-        public unsafe gtError(int err_num, sbyte* err_desc)
-        {
-            m_init();
-            m_set_err(err_num, err_desc);
         }
 
         public int GetErrNum()
@@ -37,21 +25,60 @@ namespace MapLibNET
         }
 
         /// <summary>
-        /// The unlocked test skips the lock in the common case; the recheck under the lock stops
-        /// two threads from freeing the same description.
+        /// Replaces the error with err_num and a natively allocated copy of err_desc (null keeps no
+        /// text); m_clear_err0 frees the copy.
         /// </summary>
-        protected unsafe void m_clear_err0()
+        public unsafe void m_set_err(int err_num, sbyte* err_desc)
         {
-            m_err_num = 0;
-            if (m_err_desc != null)
+            m_clear_err0();
+            m_csChangeError.Lock();
+            m_err_num = err_num;
+            if (err_desc != null)
             {
-                m_csChangeError.Lock();
-                if (m_err_desc != null)
+                int len = 0;
+                while (err_desc[len] != 0)
                 {
-                    Module.delete(m_err_desc);
-                    m_err_desc = null;
+                    len++;
                 }
-                m_csChangeError.Unlock();
+                sbyte* desc = (sbyte*)Module.@new((uint)(len + 1));
+                Module.gt_memcpy(desc, err_desc, len + 1);
+                m_err_desc = desc;
+            }
+            m_csChangeError.Unlock();
+        }
+
+        public void m_clear_err()
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+        }
+
+        /// <summary>
+        /// Takes over the error of another object (none when it is null) and returns its number, so
+        /// callers test the result against 0.
+        /// </summary>
+        public unsafe int m_copy_err(gtError err)
+        {
+            if (err == null || err.GetErrNum() == 0)
+            {
+                m_clear_err();
+                return 0;
+            }
+            m_set_err(err.GetErrNum(), err.GetErrDesc());
+            return m_err_num;
+        }
+
+        /// <summary>
+        /// Throws the error held here as "[number] text", the way the wrappers report a failed call.
+        /// </summary>
+        public unsafe void m_check_err()
+        {
+            if (m_err_num != 0)
+            {
+                string err_desc = (m_err_desc != null) ? new string(m_err_desc) : "";
+                throw new System.Exception("[" + m_err_num.ToString() + "] " + err_desc);
             }
         }
 

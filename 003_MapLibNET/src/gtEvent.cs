@@ -4,7 +4,7 @@ using System.Threading;
 
 namespace MapLibNET
 {
-	internal class gtEvent : gtObject
+	internal partial class gtEvent : gtObject
 	{
 		private bool m_state;
 		private ManualResetEvent m_event;
@@ -21,11 +21,6 @@ namespace MapLibNET
 		public void Wait()
 		{
 			this.m_event.WaitOne();
-		}
-		[return: MarshalAs(UnmanagedType.U1)]
-		public bool WaitTimeout(int timeout)
-		{
-			return this.m_event.WaitOne(timeout, false);
 		}
 		public void SetSourceHandle(int handle)
 		{
@@ -59,10 +54,5 @@ namespace MapLibNET
 			this.m_event = new ManualResetEvent(false);
 		}
 
-		public void __dtor()
-		{
-			GC.SuppressFinalize(this);
-			this.Finalize();
-		}
 	}
 }

@@ -8,7 +8,7 @@ namespace MapLibNET
     /// An icon whose bitmap is read lazily from a map library file at m_file_pos. A rotated or
     /// zoomed copy is kept in m_alt_bitmap.
     /// </summary>
-    internal class gtIcon : gtDrawObject
+    internal partial class gtIcon : gtDrawObject
     {
         private gtFile m_file;
         private Int32 m_file_pos;
@@ -65,17 +65,6 @@ namespace MapLibNET
             }
             if (m_bitmap != null) { m_bitmap.AddReference(); }
             return m_bitmap;
-        }
-
-        public void SetMetaData (gtMetaData metadata)
-		{
-            if (metadata != null) { metadata.AddReference(); }
-            if (m_metadata != null && !Environment.HasShutdownStarted)
-            {
-                if (m_metadata.ReleaseObject() == 0) { m_metadata.__dtor(); }
-                m_metadata = null;
-            }
-            m_metadata = metadata;
         }
 
         public void SetDescription (gtString v)
@@ -240,128 +229,9 @@ namespace MapLibNET
             return m_metadata.GetMetaData(index);
         }
 
-        public void SetBitmap (gtBitmap bitmap)
-		{
-            if (m_err_num != 0)
-			{
-                m_clear_err0();
-			}
-            if (bitmap != null) { bitmap.AddReference(); }
-            if (m_bitmap != null && !Environment.HasShutdownStarted)
-            {
-                if (m_bitmap.ReleaseObject() == 0) { m_bitmap.__dtor(); }
-                m_bitmap = null;
-            }
-            m_bitmap = bitmap;
-
-            // Width and height follow the bitmap. A null bitmap is not accepted here.
-            SetWidth(m_bitmap.GetWidth());
-            SetHeight(m_bitmap.GetHeight());
-        }
-
-        private void m_close()
-		{
-            if (m_file != null && !Environment.HasShutdownStarted)
-            {
-                if (m_file.ReleaseObject() == 0) { m_file.__dtor(); }
-                m_file = null;
-            }
-            m_file_pos = 0;
-        }
-
-        private void m_do_zoom_rotate ()
-		{
-            // Recomputes only when the object is dirty. Otherwise the cached m_alt_bitmap stays in
-            // use. An icon that is no longer zoomed or rotated goes back to the source size.
-            if (IsZoomedRotated() && m_bitmap != null)
-			{
-                if (GetDirty())
-				{
-                    Double sin_rot = System.Math.Sin(GetRotationRads());
-                    Double cos_rot = System.Math.Cos(GetRotationRads());
-                    Double hsin = m_bitmap.GetHeight()*sin_rot;
-                    Double hcos = m_bitmap.GetHeight()*cos_rot;
-                    Double wsin = m_bitmap.GetWidth()*sin_rot;
-                    Double wcos = m_bitmap.GetWidth()*cos_rot;
-                    // Bounding box of the rotated rectangle. Example: a 10x20 bitmap turned 90
-                    // degrees at zoom 1 gives a width of 10 and a height of 20.
-                    Double temp_width = GetZoom()*((System.Math.Abs(hcos) + System.Math.Abs(wsin)));
-                    Double temp_height = GetZoom()*((System.Math.Abs(hsin) + System.Math.Abs(wcos)));
-
-                    Double cx, cy;
-                    // The branch picks the quadrant of the angle, and cx/cy give the offset of the
-                    // rotated origin for that quadrant.
-                    if (sin_rot >= 0 && cos_rot >= 0)
-					{
-                        cx = wsin*sin_rot;
-                        cy = -(wsin*cos_rot);
-					}
-                    else if (sin_rot >= 0 && cos_rot <= 0)
-					{
-                        Double angle = (GetRotationRads ()) - (90.0*0.01745329251994329500);
-                        Double cos_angle = System.Math.Cos(angle);
-                        cx = m_bitmap.GetWidth() - cos_angle*hcos;
-                        cy = -(System.Math.Sin(angle)*hcos);
-					}
-                    else if (sin_rot <= 0 && cos_rot <= 0)
-					{
-                        Double angle = (GetRotationRads ()) - (180.0*0.01745329251994329500);
-                        Double sin_angle = System.Math.Sin(angle);
-                        cx = m_bitmap.GetWidth() + sin_angle*wsin;
-                        Double cos_angle = System.Math.Cos(angle);
-                        cy = m_bitmap.GetHeight() - cos_angle*wsin;
-					}
-                    else
-					{
-                        Double angle = (GetRotationRads()) - (270.0*0.01745329251994329500);
-                        cx = -(System.Math.Cos(angle)*hcos);
-                        Double sin_angle = System.Math.Sin(angle);
-                        cy = m_bitmap.GetHeight() - sin_angle*hcos;
-					}
-
-                    if (m_alt_bitmap != null && !Environment.HasShutdownStarted)
-                    {
-                        if (m_alt_bitmap.ReleaseObject() == 0) { m_alt_bitmap.__dtor(); }
-                        m_alt_bitmap = null;
-                    }
-
-                    m_alt_bitmap = m_bitmap.ZoomRotate((Int32)cx, (Int32)cy, (Int32)temp_width, (Int32)temp_height, (Single)GetZoom(), GetRotationRads(), 24);
-                    // On failure the partial result is discarded and the size is left unchanged.
-                    if (m_copy_err(m_bitmap) != 0)
-                    {
-                        if (m_alt_bitmap != null && !Environment.HasShutdownStarted)
-                        {
-                            if (m_alt_bitmap.ReleaseObject() == 0) { m_alt_bitmap.__dtor(); }
-                            m_alt_bitmap = null;
-                        }
-                    }
-                    else
-                    {
-                        SetWidth(m_alt_bitmap.GetWidth());
-                        SetHeight(m_alt_bitmap.GetHeight());
-                    }
-				}
-			}
-            else
-			{
-                if (m_alt_bitmap != null && !Environment.HasShutdownStarted)
-                {
-                    if (m_alt_bitmap.ReleaseObject() == 0) { m_alt_bitmap.__dtor(); }
-                    m_alt_bitmap = null;
-                }
-
-                if (m_bitmap != null)
-                {
-                    SetWidth(m_bitmap.GetWidth());
-                    SetHeight(m_bitmap.GetHeight());
-                }
-			}
-        }
-
         public void __dtor()
         {
             GC.SuppressFinalize(this);
-            Finalize();
         }
     }
 }

@@ -34,7 +34,7 @@
                                 node.@object.Dispose();
                             node.@object = null;
                         }
-                        node.Dispose();
+                        node.ou();
                         node = node_old;
                     }
                     while (node_old != null);
@@ -66,7 +66,7 @@
                         }
                         node_old = node;
                         node = node.next;
-                        node_old.Dispose();
+                        node_old.ou();
                     }
                     while (node != null);
                 }
@@ -653,7 +653,7 @@
                 }
                 else if(v==false && m_csList!=null)
                 {
-                    if(m_csList!=null) m_csList.Dispose();
+                    if(m_csList!=null) m_csList.__dtor();
                     m_csList=null;
                 }
             }
@@ -723,7 +723,7 @@
                         node.@object = null;
                     }
     
-                    node.Dispose();
+                    node.ou();
                     m_count--;
                     // After a removal the cursor is always reset to the head, so a walk that
                     // removes items must restart or re-seek.

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace MapLibNET
 {
-	internal class gtMetaData : gtObject
+	internal partial class gtMetaData : gtObject
 	{
 		private gtLinkedList m_listMetaData;
 		public int GetTotalMetaDataSize()
@@ -50,36 +50,6 @@ namespace MapLibNET
 			gtObject object_ = this.m_listMetaData.GetByIndex(index);
 			this.m_copy_err(this.m_listMetaData);
 			return (gtKeyValue)object_;
-		}
-		public gtKeyValue GetMetaData(gtString strName)
-		{
-			if (this.m_err_num != 0)
-			{
-				this.m_clear_err0();
-			}
-			gtKeyValue metaData = (gtKeyValue)this.m_listMetaData.First();
-			while (metaData != null)
-			{
-				gtString listMetaDataKey = metaData.GetKey();
-				if (listMetaDataKey != null)
-				{
-					bool found = listMetaDataKey.Compare(strName);
-					if ((!Environment.HasShutdownStarted) && (listMetaDataKey.ReleaseObject() == 0))
-					{
-						listMetaDataKey.__dtor();
-					}
-					if (found)
-					{
-						break;
-					}
-				}
-				if ((!Environment.HasShutdownStarted) && (metaData.ReleaseObject() == 0))
-				{
-					metaData.__dtor();
-				}
-				metaData = (gtKeyValue)this.m_listMetaData.Next();
-			}
-			return metaData;
 		}
 		public int GetCount()
 		{
@@ -130,31 +100,9 @@ namespace MapLibNET
 				pMetaData.__dtor();
 			}
 		}
-		[return: MarshalAs(UnmanagedType.U1)]
-		public bool Remove(gtString strName)
-		{
-			if (this.m_err_num != 0)
-			{
-				this.m_clear_err0();
-			}
-			gtKeyValue pMetaData;
-			bool result = false;
-			pMetaData = this.GetMetaData(strName);
-			if (this.m_copy_err(pMetaData) == 0)
-			{
-				result = this.m_listMetaData.Remove(pMetaData);
-				this.m_copy_err(this.m_listMetaData);
-			}
-			if ((pMetaData != null) && (!Environment.HasShutdownStarted) && (pMetaData.ReleaseObject() == 0))
-			{
-				pMetaData.__dtor();
-			}
-			return result;
-		}
 		public void __dtor()
 		{
 			GC.SuppressFinalize(this);
-			this.Finalize();
 		}
 	}
 }

@@ -443,6 +443,186 @@ namespace MapLibNET
             seconds = num3;
         }
 
+        /// <summary>
+        /// Takes a whole sentence such as "$GPRMC,123519,A,4807.038,N,...*6A": the prefix is its
+        /// first character, the command runs up to the first comma, and the fields are split off
+        /// only when first asked for.
+        /// </summary>
+        public unsafe void SetSentence(gtString sentence)
+        {
+            Close();
+            if (sentence == null)
+            {
+                return;
+            }
+            string text = sentence.NETGetString().TrimEnd('\r', '\n');
+            m_sentence = new gtString(text);
+            m_sentence_crlf = new gtString(text + "\r\n");
+            int comma = text.IndexOf(',');
+            string command = (comma < 0) ? text : text.Substring(0, comma);
+            int star = command.IndexOf('*');
+            if (star >= 0)
+            {
+                command = command.Substring(0, star);
+            }
+            if (command.Length > 0)
+            {
+                m_charPrefix = (sbyte)command[0];
+                m_strCommandIncludingPrefix = new gtString(command);
+                m_strFullCmd = new gtString(command.Substring(1));
+                // The sentence type is the last three letters, after the talker id: GPRMC gives RMC.
+                m_strCmd = new gtString(command.Length > 4 ? command.Substring(command.Length - 3) : command.Substring(1));
+            }
+            m_iFieldsCount = 0;
+            string body = m_sentence_body(text);
+            for (int i = 0; i < body.Length; i++)
+            {
+                if (body[i] == ',')
+                {
+                    m_iFieldsCount++;
+                }
+            }
+            m_bListPopulated = false;
+            m_bSentenceDirty = false;
+        }
+
+        /// <summary>
+        /// The sentence without and (crlf true) with its closing CR LF; a sentence whose fields were
+        /// changed is rebuilt first, with a fresh checksum. The caller gets an extra reference.
+        /// </summary>
+        public gtString GetSentence(bool crlf)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            if (m_bSentenceDirty)
+            {
+                m_build_sentence();
+            }
+            gtString r = crlf ? m_sentence_crlf : m_sentence;
+            if (r != null)
+            {
+                r.AddReference();
+            }
+            return r;
+        }
+
+        /// <summary>
+        /// Sets the command with its talker, e.g. "GPGGA"; the prefix stays as it is.
+        /// </summary>
+        public void SetCmdStr(gtString cmd)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            m_populate_fields();
+            if (m_strFullCmd != null && !Environment.HasShutdownStarted && m_strFullCmd.ReleaseObject() == 0) m_strFullCmd.__dtor();
+            if (m_strCmd != null && !Environment.HasShutdownStarted && m_strCmd.ReleaseObject() == 0) m_strCmd.__dtor();
+            if (m_strCommandIncludingPrefix != null && !Environment.HasShutdownStarted && m_strCommandIncludingPrefix.ReleaseObject() == 0) m_strCommandIncludingPrefix.__dtor();
+            m_strFullCmd = null;
+            m_strCmd = null;
+            m_strCommandIncludingPrefix = null;
+            if (cmd != null)
+            {
+                string command = cmd.NETGetString();
+                m_strFullCmd = new gtString(command);
+                m_strCmd = new gtString(command.Length > 3 ? command.Substring(command.Length - 3) : command);
+                m_strCommandIncludingPrefix = new gtString(((char)m_charPrefix).ToString() + command);
+            }
+            m_bSentenceDirty = true;
+        }
+
+        /// <summary>
+        /// The sentence type: 1 RMC, 2 GLL, 3 GGA, 0 any other.
+        /// </summary>
+        public int GetCmd()
+        {
+            string cmd = (m_strCmd != null) ? m_strCmd.NETGetString() : "";
+            switch (cmd)
+            {
+                case "RMC": return 1;
+                case "GLL": return 2;
+                case "GGA": return 3;
+                default: return 0;
+            }
+        }
+
+        /// <summary>
+        /// Field inx, counted from 1 after the command; null when it is not there. The caller gets
+        /// an extra reference.
+        /// </summary>
+        public gtString GetField(int inx)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            m_populate_fields();
+            return (gtString)m_listFields.GetByHandle(inx);
+        }
+
+        /// <summary>
+        /// Splits the sentence into the field list once, each field keyed by its index.
+        /// </summary>
+        private void m_populate_fields()
+        {
+            if (m_bListPopulated)
+            {
+                return;
+            }
+            m_bListPopulated = true;
+            if (m_sentence == null)
+            {
+                return;
+            }
+            string[] fields = m_sentence_body(m_sentence.NETGetString()).Split(',');
+            for (int i = 1; i < fields.Length; i++)
+            {
+                gtString field = new gtString(fields[i]);
+                field.SetHandle(i);
+                m_listFields.Insert(field);
+            }
+        }
+
+        private static string m_sentence_body(string text)
+        {
+            int star = text.LastIndexOf('*');
+            return (star >= 0) ? text.Substring(0, star) : text;
+        }
+
+        /// <summary>
+        /// Writes prefix, command and fields back into one sentence with its checksum: the XOR of
+        /// every character between the prefix and '*', as two hex digits.
+        /// </summary>
+        private void m_build_sentence()
+        {
+            System.Text.StringBuilder text = new System.Text.StringBuilder();
+            text.Append(m_strFullCmd != null ? m_strFullCmd.NETGetString() : "");
+            for (int i = 1; i <= m_iFieldsCount; i++)
+            {
+                text.Append(',');
+                gtString field = (gtString)m_listFields.GetByHandle(i);
+                if (field != null)
+                {
+                    text.Append(field.NETGetString());
+                    if (!Environment.HasShutdownStarted && field.ReleaseObject() == 0) field.__dtor();
+                }
+            }
+            int sum = 0;
+            for (int i = 0; i < text.Length; i++)
+            {
+                sum ^= (byte)text[i];
+            }
+            string sentence = ((char)m_charPrefix).ToString() + text.ToString() + "*" + sum.ToString("X2");
+            if (m_sentence != null && !Environment.HasShutdownStarted && m_sentence.ReleaseObject() == 0) m_sentence.__dtor();
+            if (m_sentence_crlf != null && !Environment.HasShutdownStarted && m_sentence_crlf.ReleaseObject() == 0) m_sentence_crlf.__dtor();
+            m_sentence = new gtString(sentence);
+            m_sentence_crlf = new gtString(sentence + "\r\n");
+            m_bSentenceDirty = false;
+        }
+
         private void m_init()
         {
             m_sentence = null;
@@ -464,7 +644,6 @@ namespace MapLibNET
         public void __dtor()
         {
             GC.SuppressFinalize(this);
-            Finalize();
         }
     }
 }

@@ -3,11 +3,10 @@ namespace MapLibNET
     /// <summary>
     /// Reference-counted base; the count starts at 1 in m_init, and Close runs when it drops to 0.
     /// </summary>
-    internal class gtObject : gtError
+    internal partial class gtObject : gtError
     {
         private int m_refcnt;
         private int m_handle;
-        private static gtCriticalSection m_cs;
 
         static gtObject()
         {
@@ -52,11 +51,6 @@ namespace MapLibNET
             {
                 m_cs = new gtCriticalSection();
             }
-        }
-
-        public void EnterLock()
-        {
-            m_cs.Lock();
         }
 
         public void ExitLock()
@@ -111,6 +105,11 @@ namespace MapLibNET
         public new void __dtor()
         {
             System.GC.SuppressFinalize(this);
+        }
+
+        public void Dispose()
+        {
+            __dtor();
         }
     }
 }

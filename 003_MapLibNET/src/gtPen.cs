@@ -9,7 +9,7 @@ using System;
 \brief Main Header File for Manages a gtPen.
 
 This class manages the pen. */ 
-unsafe internal class gtPen : gtObject
+unsafe internal partial class gtPen : gtObject
 {
 /// <summary>
 /// Color parts are stored as given; no range limit is applied.
@@ -185,7 +185,6 @@ public int GetModifiedCount()
 public void __dtor()
 {
     System.GC.SuppressFinalize(this);
-    Finalize();
 }//end DESTRUCTOR
 
 };//end gtPen

@@ -11,7 +11,7 @@ using System.Runtime.InteropServices;
 \brief Main Header File for Manages a gtPoint.
 
 This class is used by \a gtPointDraw for positioning. It should not be used. */ 
-unsafe internal class gtPoint : gtObject
+unsafe internal partial class gtPoint : gtObject
 {
 private double m_dblX;
 private double m_dblY;
@@ -143,7 +143,6 @@ int tmp;
 public void __dtor()
 {
     System.GC.SuppressFinalize(this);
-    Finalize();
 }//end DESTRUCTOR
 
 };//end gtPoint

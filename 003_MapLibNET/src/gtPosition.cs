@@ -3,6 +3,7 @@ namespace MapLibNET
 
 using System;
 using System.Runtime.InteropServices;
+using static Module;
 
 /// <summary>
 /// This class manages a position. A position consists of Latitude, Longitude, Altitude,  Easting, Northing, Datum, Zone, and Grid.
@@ -475,17 +476,6 @@ public short GetDatum()
     \brief This function gets the Easting.
     \return Returns the <em>Easting</em>.
 */ 
-public double GetEasting()
-{
-double r;
-    EnterLock();
-    if (m_err_num != 0) m_clear_err0();
-    m_recalc_grid();
-    m_fresh = false;
-    r = m_pDatumCalc.easting;
-    ExitLock();
-    return r;
-}//end GetEasting
 
 /// <summary>
 /// This function gets the Northing.
@@ -495,17 +485,6 @@ double r;
     \brief This function gets the Northing.
     \return Returns the <em>Northing</em>.
 */ 
-public double GetNorthing()
-{
-double r;
-    EnterLock();
-    if (m_err_num != 0) m_clear_err0();
-    m_recalc_grid();
-    m_fresh = false;
-    r = m_pDatumCalc.northing;
-    ExitLock();
-    return r;
-}//end GetNorthing
 
 /// <summary>
 /// This function sets the Easting.
@@ -894,6 +873,90 @@ public void MakeSameDatum( gtPosition pos )
 }//end MakeSameDatum
 
 /// <summary>
+/// This function sets the datum (see <see cref="Datums"/>). Latitude and longitude are converted
+/// into the new datum, unless the position is still fresh (nothing set or read yet). A datum with
+/// no parameters sets an error and changes nothing.
+/// </summary>
+/// <param name="v">The datum index.</param>
+public void SetDatum( short v )
+{
+    EnterLock();
+    m_set_datum( v, null );
+    ExitLock();
+}//end SetDatum
+
+/// <summary>
+/// This function sets a custom datum; latitude and longitude are converted as by SetDatum.
+/// </summary>
+/// <param name="v">The custom datum; the position keeps a reference to it.</param>
+public void SetCustomDatum( gtCustomDatum v )
+{
+    EnterLock();
+    m_set_datum( 28, v );
+    ExitLock();
+}//end SetCustomDatum
+
+/// <summary>
+/// This function sets the grid (see <see cref="Grids"/>): none (0), UTM (1) or custom (52). The zone
+/// is found anew from the position. A grid with no parameters sets an error and changes nothing.
+/// </summary>
+/// <param name="v">The grid index.</param>
+public void SetGrid( short v )
+{
+    EnterLock();
+    m_set_grid( v, null );
+    ExitLock();
+}//end SetGrid
+
+/// <summary>
+/// This function sets a custom grid.
+/// </summary>
+/// <param name="v">The custom grid; the position keeps a reference to it.</param>
+public void SetCustomGrid( gtCustomGrid v )
+{
+    EnterLock();
+    m_set_grid( 52, v );
+    ExitLock();
+}//end SetCustomGrid
+
+private void m_set_datum( short v, gtCustomDatum custom )
+{
+    if (m_err_num != 0) m_clear_err0();
+    // Easting and northing set last are turned into latitude and longitude on the old datum first.
+    m_recalc_lonlat();
+    if (m_err_num == 0)
+    {
+      m_pDatumCalc.ChangeDatum( v, custom, !m_fresh );
+      if (m_copy_err( m_pDatumCalc ) == 0)
+      {
+        m_set_lat_dms();
+        m_set_long_dms();
+        m_grid_dirty = true;
+        m_modified_count++;
+      }//end if
+    }//end if
+    m_fresh = false;
+}//end m_set_datum
+
+private void m_set_grid( short v, gtCustomGrid custom )
+{
+    if (m_err_num != 0) m_clear_err0();
+    m_fresh = false;
+    // Easting and northing set last belong to the old grid: latitude and longitude come first.
+    m_recalc_lonlat();
+    if (m_err_num == 0)
+    {
+      if (v == 52 && custom != null) m_pDatumCalc.SetCustomGrid( custom );
+      else m_pDatumCalc.SetGrid( v );
+      if (m_copy_err( m_pDatumCalc ) == 0)
+      {
+        m_grid_dirty = true;
+        m_modified_count++;
+      }//end if
+    }//end if
+}//end m_set_grid
+
+/// <summary>
 /// This function gets the custom grid.
 /// </summary>
 /// <returns>Retursn the pointer to a <em>new gtCustomGrid</em> class.</returns>
@@ -959,55 +1022,6 @@ private void m_recalc_lonlat()
     }//end if
 }//end m_recalc_lonlat
 
-private void m_recalc_grid()
-{
-    if (m_grid_dirty)
-    {
-      m_pDatumCalc.CalcGrid();
-      if (m_copy_err( m_pDatumCalc ) == 0) m_grid_dirty = false;
-    }//end if
-}//end m_recalc_grid
-
-private void m_set_long_dms()
-{
-double secs;
-double absv;
-double degs;
-double mins;
-    // Longitude is wrapped into the range plus or minus pi before being split, so the stored
-    // radian value also changes.
-    m_pDatumCalc.longitude = m_mod_pi( m_pDatumCalc.longitude );
-    absv = m_pDatumCalc.longitude * RADS_TO_DEGS;
-    if (absv < 0.0)
-     degs = -absv;
-    else
-     degs = absv;
-    m_long_degrees = (short)degs;
-    mins = (degs - m_long_degrees);
-    m_long_minutes = (short)( mins * 60.0 );
-    // Seconds come from the full value minus whole degrees and minutes, which avoids a second
-    // truncation error.
-    secs = (degs * 3600.0) - (m_long_degrees * 3600.0) - (m_long_minutes * 60.0);
-    // Round to the nearest thousandth of a second: 59.9996 becomes 60.000, which then carries into
-    // minutes.
-    secs += 0.0005;
-    secs = (int)(secs * 1000.0);
-    secs = secs * 0.001;
-    // Rounding can reach 60 seconds; carry to minutes, and below carry 60 minutes to degrees, e.g.
-    // 10 degrees 59 minutes 59.9996 seconds becomes 11 degrees 0 minutes 0 seconds.
-    if (secs >= 60.0)
-    {
-      secs -= 60.0;
-      m_long_minutes += 1;
-    }//end if
-    m_long_seconds = secs;
-    if (m_long_minutes >= 60)
-    {
-      m_long_minutes -= 60;
-      m_long_degrees += 1;
-    }//end if
-}//end m_set_long_dms
-
 private void m_set_lat_dms()
 {
 double secs;
@@ -1039,21 +1053,6 @@ double mins;
     }//end if
 }//end m_set_lat_dms
 
-[return: MarshalAs(UnmanagedType.U1)]
-private bool m_check_license()
-{
-    if (!m_license_valid)
-    {
-      gtLicense license = new gtLicense();
-      // A valid result is cached, so the license is checked only until it first succeeds; a
-      // failure is checked again on the next call.
-      m_license_valid = license.LicenseKey(null);
-      if (!m_license_valid) m_copy_err(license);
-      if (license != null && !Environment.HasShutdownStarted && license.ReleaseObject() == 0) license.__dtor();
-    }//end if
-    return m_license_valid;
-}//end m_check_license
-
 /// <summary>
 /// Converts a math angle (radians counterclockwise from east) to a bearing in degrees clockwise
 /// from north, in the range 0 to 360: 0 radians gives 90, pi gives 270.
@@ -1073,26 +1072,6 @@ private double m_bearing_to_trig( double v )
 {
     return (PI_2 - (v * DEGS_TO_RADS));
 }//end m_bearing_to_trig
-
-private double m_mod_pi( double v )
-{
-    // Whole turns are removed first and a single turn of correction follows: 7 radians gives
-    // 0.717, and 4 gives 4 - 2 pi = -2.283.
-    if (v > PI || v < -(PI))
-     v -= (int)((v * INV_TWO_PI)) * TWO_PI;
-    if (v > PI) v -= TWO_PI;
-    else if (v < -(PI)) v += TWO_PI;
-    return v;
-}//end m_mod_pi
-
-/// <summary>
-/// Explicit teardown; finalization is suppressed so Finalize runs only this once.
-/// </summary>
-public void __dtor()
-{
-    System.GC.SuppressFinalize(this);
-    Finalize();
-}//end DESTRUCTOR
 
 };//end gtPosition
 

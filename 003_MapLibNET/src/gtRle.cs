@@ -2,9 +2,8 @@ using System;
 
 namespace MapLibNET
 {
-	internal class gtRle
+	internal partial class gtRle
 	{
-		protected int Itx;
 		protected int Ity;
 		protected int Stepx;
 		protected int Stepy;
@@ -32,14 +31,6 @@ namespace MapLibNET
 		{
 			return this.ima;
 		}
-		public int ItOK()
-		{
-			if (this.ima != null)
-			{
-				return this.ima.IsInside(this.Itx, this.Ity) ? 1 : 0;
-			}
-			return 0;
-		}
 		public unsafe void Reset()
 		{
 			if (this.ima != null)
@@ -52,47 +43,6 @@ namespace MapLibNET
 			}
 			this.Ity = 0;
 			this.Itx = 0;
-		}
-		public unsafe void Upset()
-		{
-			this.Itx = 0;
-			this.Ity = this.ima.GetHeight() - 1;
-			this.IterImage = (byte*)(((long)((this.ima.GetHeight() - 1) * this.ima.GetWidthBytes())) + this.ima.GetImage());
-		}
-		public unsafe void SetRow(byte* buf, int n)
-		{
-			if (n < 0)
-			{
-				n = this.ima.GetWidthBytes();
-			}
-			else if (n >= this.ima.GetWidthBytes())
-			{
-				n = this.ima.GetWidthBytes();
-			}
-			if (this.IterImage != null)
-			{
-				Module.gt_memcpy((void*)this.IterImage, (void*)buf, (uint)n);
-			}
-		}
-		public unsafe byte* GetRow(int n)
-		{
-			this.SetY(n);
-			return this.IterImage;
-		}
-		public unsafe byte* GetRow()
-		{
-			return this.IterImage;
-		}
-		public unsafe void GetRow(byte* buf, int n)
-		{
-			if ((buf != null) && (n > 0))
-			{
-				Module.gt_memcpy((void*)buf, (void*)this.IterImage, (uint)n);
-			}
-		}
-		public unsafe byte GetByte()
-		{
-			return *((byte*)(((long)this.Itx) + this.IterImage));
 		}
 		public unsafe void SetByte(byte b)
 		{
@@ -221,7 +171,6 @@ namespace MapLibNET
 		public void __dtor()
 		{
 			GC.SuppressFinalize(this);
-			this.Finalize();
 		}
 	}
 }

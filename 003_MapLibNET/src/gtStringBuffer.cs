@@ -38,6 +38,24 @@ namespace MapLibNET
 		{
 			this.Append(number, 10, -1);
 		}
+		/// <summary>
+		/// Writes number in the given base (2, 8, 10 or 16, upper-case digits); a width above the
+		/// digit count pads with leading zeros, -1 writes the digits only.
+		/// </summary>
+		public virtual void Append(int number, int @base, int width)
+		{
+			string digits = Convert.ToString(number, @base).ToUpperInvariant();
+			if (width > digits.Length)
+			{
+				digits = digits.PadLeft(width, '0');
+			}
+			gtString pString = new gtString(digits);
+			this.Append(pString);
+			if ((pString != null) && (!Environment.HasShutdownStarted) && (pString.ReleaseObject() == 0))
+			{
+				pString.__dtor();
+			}
+		}
 		public virtual void Append(gtObject obj)
 		{
 			if (this.m_err_num != 0)
@@ -216,7 +234,6 @@ namespace MapLibNET
 		public void __dtor()
 		{
 			GC.SuppressFinalize(this);
-			this.Finalize();
 		}
 	}
 }

@@ -11,7 +11,7 @@ using System.Runtime.InteropServices;
 \brief Main Header File for Manages a gtWindow.
 
 This class manages a window size. It is used internally and should not be used externally. */ 
-unsafe internal class gtWindow : gtObject
+unsafe internal partial class gtWindow : gtObject
 {
 private int m_left;
 private int m_top;
@@ -263,7 +263,6 @@ public void SetInside( gtWindow frame )
 public void __dtor()
 {
     System.GC.SuppressFinalize(this);
-    Finalize();
 }//end DESTRUCTOR
 
 };//end gtWindow

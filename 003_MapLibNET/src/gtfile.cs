@@ -19,6 +19,35 @@ namespace MapLibNET
 
         private bool m_bValidDataInBuffer;
 
+        public gtFile()
+        {
+            m_init();
+        }
+
+        public gtFile(gtString FilePath)
+        {
+            m_init();
+            Open(FilePath, 1);
+        }
+
+        public unsafe gtFile(sbyte* FilePath)
+        {
+            m_init();
+            Open(FilePath, 1);
+        }
+
+        public gtFile(gtString FilePath, short mode)
+        {
+            m_init();
+            Open(FilePath, mode);
+        }
+
+        public unsafe gtFile(sbyte* FilePath, short mode)
+        {
+            m_init();
+            Open(FilePath, mode);
+        }
+
         public unsafe void SetBuffer(int size)
         {
             if (m_err_num != 0)
@@ -44,6 +73,55 @@ namespace MapLibNET
                     }
                 }
                 m_bValidDataInBuffer = false;
+            }
+        }
+
+        /// <summary>
+        /// Mode 1 opens an existing file for reading, mode 2 creates or empties one for writing
+        /// (InputOutput.omRead / omWrite). Reads go through a buffer of 4096 bytes.
+        /// </summary>
+        public virtual unsafe void Open(gtString FilePath, short mode)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            Close();
+            uint access;
+            uint disposition;
+            switch (mode)
+            {
+                case 1:
+                    access = 0x80000000;    // GENERIC_READ
+                    disposition = 3;        // OPEN_EXISTING
+                    break;
+
+                case 2:
+                    access = 0x40000000;    // GENERIC_WRITE
+                    disposition = 2;        // CREATE_ALWAYS
+                    break;
+
+                default:
+                    m_set_err(0x271a, Module.ERRMSG_FILE_ERROR);
+                    return;
+            }
+            int hFile = (FilePath != null) ? Module.CreateFile(FilePath.NETGetString(), access, 1, null, disposition, 0x80, 0) : -1;
+            if (hFile == -1)
+            {
+                m_set_err(0x271a, Module.ERRMSG_FILE_ERROR);
+                return;
+            }
+            m_hFile = hFile;
+            SetBuffer(0x1000);
+        }
+
+        public void Open(gtString path, gtString file, short mode)
+        {
+            gtString filePath = m_join(path, file);
+            Open(filePath, mode);
+            if ((filePath != null) && !Environment.HasShutdownStarted && (filePath.ReleaseObject() == 0))
+            {
+                filePath.__dtor();
             }
         }
 
@@ -117,6 +195,100 @@ namespace MapLibNET
 
         public gtString ReadLine() => 
             ReadLine(false);
+
+        /// <summary>
+        /// Reads up to and including the next line feed; the line ends are dropped unless
+        /// bKeepNewLine. Returns null at the end of the file.
+        /// </summary>
+        public unsafe gtString ReadLine([MarshalAs(UnmanagedType.U1)] bool bKeepNewLine)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            if (Eof())
+            {
+                return null;
+            }
+            System.Text.StringBuilder line = new System.Text.StringBuilder();
+            sbyte* part = stackalloc sbyte[256];
+            int count;
+            do
+            {
+                count = ReadLine(part, 256);
+                line.Append(new string(part, 0, count));
+            }
+            while ((count == 256) && (part[255] != 10));
+            string text = line.ToString();
+            return new gtString(bKeepNewLine ? text : text.TrimEnd('\r', '\n'));
+        }
+
+        public virtual unsafe int Read(void* data, int size)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            uint readCount = 0;
+            if (m_buffer == null)
+            {
+                if (Module.ReadFile(m_hFile, data, (uint)size, &readCount, null) == 0)
+                {
+                    m_set_err(0x271a, Module.ERRMSG_FILE_ERROR);
+                }
+                return (int)readCount;
+            }
+            int copied = 0;
+            while (copied < size)
+            {
+                if (!m_bValidDataInBuffer || (m_iBufferInx >= m_iBufferFillCount))
+                {
+                    // A fill shorter than the buffer reached the end of the file.
+                    if (m_bValidDataInBuffer && (m_iBufferFillCount != m_iBufferSize))
+                    {
+                        break;
+                    }
+                    int startPos = m_bValidDataInBuffer ? (m_iBufferStartinFile + m_iBufferFillCount) : Module.SetFilePointer(m_hFile, 0, (int*)null, 1);
+                    if (Module.ReadFile(m_hFile, m_buffer, (uint)m_iBufferSize, &readCount, null) == 0)
+                    {
+                        m_file_direct();
+                        m_set_err(0x271a, Module.ERRMSG_FILE_ERROR);
+                        break;
+                    }
+                    m_iBufferStartinFile = startPos;
+                    m_iBufferFillCount = (int)readCount;
+                    m_iBufferInx = 0;
+                    m_bValidDataInBuffer = true;
+                    if (readCount == 0)
+                    {
+                        break;
+                    }
+                }
+                int count = Math.Min(size - copied, m_iBufferFillCount - m_iBufferInx);
+                Module.gt_memcpy((sbyte*)data + copied, m_buffer + m_iBufferInx, count);
+                m_iBufferInx += count;
+                copied += count;
+            }
+            return copied;
+        }
+
+        public virtual unsafe int Write(void* data, int size)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            m_file_direct();
+            uint writeCount = 0;
+            if ((Module.WriteFile(m_hFile, data, (uint)size, &writeCount, null) == 0) || (writeCount != (uint)size))
+            {
+                m_set_err(0x271a, Module.ERRMSG_FILE_ERROR);
+            }
+            return (int)writeCount;
+        }
+
+        public unsafe int Write(sbyte* data, short size) => 
+            Write((void*)data, (int)size);
 
         public unsafe int Write(gtString strData) => 
             ((strData != null) ? Write(strData.CharString(), strData.Len()) : 0);
@@ -258,6 +430,28 @@ namespace MapLibNET
         {
         }
 
+        public unsafe void Delete(gtString file_path)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            if ((file_path == null) || !Module.DeleteFile(file_path.NETGetString()))
+            {
+                m_set_err(0x271a, Module.ERRMSG_FILE_ERROR);
+            }
+        }
+
+        public void Delete(gtString path, gtString file)
+        {
+            gtString filePath = m_join(path, file);
+            Delete(filePath);
+            if ((filePath != null) && !Environment.HasShutdownStarted && (filePath.ReleaseObject() == 0))
+            {
+                filePath.__dtor();
+            }
+        }
+
         public static gtString GetFileFolder(gtString strFilePath)
         {
             gtString str = new gtString(System.IO.Path.GetDirectoryName(strFilePath.NETGetString()));
@@ -287,6 +481,12 @@ namespace MapLibNET
         public static gtString GetFileExtension(gtString strFilePath)
         {
             return GetFileExtension(strFilePath, false);
+        }
+
+        public static gtString GetFileExtension(gtString strFilePath, [MarshalAs(UnmanagedType.U1)] bool bWithDot)
+        {
+            string extension = System.IO.Path.GetExtension(strFilePath.NETGetString());
+            return new gtString((bWithDot || (extension.Length == 0)) ? extension : extension.Substring(1));
         }
 
         public static gtString GetTempFileName()
@@ -319,6 +519,15 @@ namespace MapLibNET
             }
         }
 
+        private static gtString m_join(gtString path, gtString file)
+        {
+            if (file == null)
+            {
+                return null;
+            }
+            return new gtString((path != null) ? System.IO.Path.Combine(path.NETGetString(), file.NETGetString()) : file.NETGetString());
+        }
+
         private unsafe void m_init()
         {
             m_hFile = 0;
@@ -333,7 +542,17 @@ namespace MapLibNET
         public void __dtor()
         {
             GC.SuppressFinalize(this);
-            this.Finalize();
+            Close();
+            SetBuffer(0);
         }
+    }
+
+    /// <summary>
+    /// The modes of gtFile.Open.
+    /// </summary>
+    internal static class InputOutput
+    {
+        public const short omRead = 1;
+        public const short omWrite = 2;
     }
 }

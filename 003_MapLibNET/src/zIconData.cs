@@ -5,6 +5,14 @@ namespace MapLibNET
         private gtIcon m_gtIcon;
 
         /// <summary>
+        /// Throws the icon's error from the last call as "[number] text".
+        /// </summary>
+        internal void m_check_error()
+        {
+            m_gtIcon.m_check_err();
+        }
+
+        /// <summary>
         /// Any error left by the icon call is raised by m_check_error before the result is used.
         /// </summary>
         public string Name
@@ -82,11 +90,6 @@ namespace MapLibNET
 
                 return val;
             }
-        }
-
-        internal zIconData(gtIcon icon)
-        {
-            m_gtIcon = icon;
         }
 
         internal void SetGtIcon(gtIcon icon)

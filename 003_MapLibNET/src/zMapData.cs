@@ -50,6 +50,13 @@ namespace MapLibNET
 		}
 		private gtMap	m_gtMap;
 		/// <summary>
+		/// Throws the map's error from the last call as "[number] text".
+		/// </summary>
+		internal void m_check_error()
+		{
+			m_gtMap.m_check_err();
+		}
+		/// <summary>
 		/// 長方形投影法でのスケールを設定します。
 		/// </summary>
 		/// <param name="objPosition1">長方形座標１をワールド座標系(経緯度座標)で指定します。</param>

@@ -4,7 +4,7 @@ namespace MapLibNET
     /// Public wrapper over an internal gtPoint. Setting X or Y writes through to the wrapped point,
     /// which may be shared with the object it came from.
     /// </summary>
-    public class zPoint
+    public partial class zPoint
     {
         private gtPoint m_gtPoint = null;
 
@@ -16,27 +16,9 @@ namespace MapLibNET
             m_gtPoint = pt;
         }
 
-        public zPoint()
-        {
-            m_gtPoint = new gtPoint();
-        }
-
         public zPoint(int X, int Y)
         {
             m_gtPoint = new gtPoint(X, Y);
-        }
-
-        public int X
-        {
-            get
-            {
-                return m_gtPoint.GetX();
-            }
-
-            set
-            {
-                m_gtPoint.SetX(value);
-            }
         }
 
         public int Y

@@ -7,65 +7,8 @@ using System.Runtime.InteropServices;
 using System.Security;
 using MapLibNET;
 
-internal class Module1
+internal partial class Module
 {
-	/// <summary>
-	/// Handles are passed as 32-bit ints throughout this module. When the move fails, GetLastError
-	/// tells a real error apart from a valid low position.
-	/// </summary>
-	[DllImport("kernel32", EntryPoint = "SetFilePointer", SetLastError = true)]
-	public unsafe static extern int SetFilePointer(int hFile, int lDistanceToMove, int* lpDistanceToMoveHigh, int dwMoveMethod);
-
-	[DllImport("kernel32", EntryPoint = "FlushFileBuffers", SetLastError = true)]
-	public unsafe static extern int FlushFileBuffers(int handle);
-
-	[DllImport("kernel32", EntryPoint = "DeleteFile", CharSet = CharSet.Auto, SetLastError = true)]
-	public static extern bool DeleteFile(string FileName);
-
-	[DllImport("kernel32", EntryPoint = "GetOverlappedResult", SetLastError = true)]
-	public unsafe static extern bool GetOverlappedResultXP(int hFile, OVERLAPPED* lpOverlapped, uint* lpNumberOfBytesTransferred, uint bWait);
-
-	[DllImport("kernel32", EntryPoint = "WaitCommEvent", SetLastError = true)]
-	public unsafe static extern bool WaitCommEventXP(int hFile, uint* lpEvtMask, OVERLAPPED* lpOverlapped);
-
-	[DllImport("kernel32", EntryPoint = "GetCommModemStatus", SetLastError = true)]
-	public unsafe static extern bool GetCommModemStatusXP(int hFile, uint* lpModemStat);
-
-	[DllImport("kernel32", EntryPoint = "SetCommMask", SetLastError = true)]
-	public static extern bool SetCommMaskXP(int hFile, uint dwEvtMask);
-
-	[DllImport("kernel32", EntryPoint = "SetupComm", SetLastError = true)]
-	public static extern bool SetupCommXP(int __unnamed000, uint dwInQueue, uint dwOutQueue);
-
-	[DllImport("kernel32", EntryPoint = "CreateFile", CharSet = CharSet.Auto, SetLastError = true)]
-	public unsafe static extern int CreateFileXP(string lpFileName, uint dwDesiredAccess, uint dwShareMode, void* securityAttrs, uint dwCreationDisposition, uint dwFlagsAndAttributes, int hTemplateFile);
-
-	[DllImport("kernel32", EntryPoint = "PurgeComm", SetLastError = true)]
-	public static extern bool PurgeCommXP(int p0, int p1);
-
-	[DllImport("kernel32", EntryPoint = "EscapeCommFunction", SetLastError = true)]
-	public static extern bool EscapeCommFunctionXP(int p0, int p1);
-
-	[DllImport("kernel32", EntryPoint = "SetCommTimeouts", SetLastError = true)]
-	public unsafe static extern bool SetCommTimeoutsXP(int p0, COMMTIMEOUTS* p1);
-
-	[DllImport("kernel32", EntryPoint = "GetCommTimeouts", SetLastError = true)]
-	public unsafe static extern bool GetCommTimeoutsXP(int p0, COMMTIMEOUTS* p1);
-
-	[DllImport("kernel32", EntryPoint = "SetCommState", SetLastError = true)]
-	public unsafe static extern bool SetCommStateXP(int p0, DCB* p1);
-
-	[DllImport("kernel32", EntryPoint = "GetCommState", SetLastError = true)]
-	public unsafe static extern bool GetCommStateXP(int p0, DCB* p1);
-
-	[DllImport("kernel32", EntryPoint = "WriteFile", SetLastError = true)]
-	public unsafe static extern int WriteFileXP(int handle, void* bytes, uint numBytesToWrite, uint* numBytesWritten, OVERLAPPED* overlapped);
-
-	[DllImport("kernel32", EntryPoint = "ReadFile", SetLastError = true)]
-	public unsafe static extern int ReadFileXP(int handle, void* bytes, uint numBytesToRead, uint* numBytesRead, OVERLAPPED* overlapped);
-
-	[DllImport("kernel32", EntryPoint = "CloseHandle", SetLastError = true)]
-	public static extern bool CloseHandleXP(int p0);
 
 	/// <summary>
 	/// Sleep and the msvcrt allocator are declared without the security check on every call. That
@@ -86,57 +29,32 @@ internal class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void* @new(uint p0);
 
+	[DllImport("libz.so.1")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int deflateEnd(z_stream_s* p0);
 
+	[DllImport("libz.so.1")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int deflate(z_stream_s* p0, int p1);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int deflateInit_(z_stream_s* p0, int p1, sbyte* p2, int p3);
-
+	[DllImport("libz.so.1")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int inflateEnd(z_stream_s* p0);
 
+	[DllImport("libz.so.1")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int inflate(z_stream_s* p0, int p1);
 
+	[DllImport("libz.so.1")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int inflateInit_(z_stream_s* p0, sbyte* p1, int p2);
 
 	internal static void gt_trace_print()
-	{
-	}
-
-	/// <summary>
-	/// This copies forward one byte at a time. With overlapping buffers it is only correct when
-	/// dest is at or before src. A length of 0 copies nothing.
-	/// </summary>
-	internal unsafe static void gt_memcpy(void* dest, void* src, int length)
-	{
-		sbyte* ptr = (sbyte*)dest;
-		if (length != 0)
-		{
-			// Keeping the source as a fixed offset from dest means only one pointer has to be
-			// advanced.
-			long offset = (sbyte*)src - (sbyte*)dest;
-			do
-			{
-				length--;
-				*ptr = *(ptr + offset);
-				ptr++;
-			}
-			while (length != 0);
-		}
-	}
-
-	internal unsafe static void gt_memset(void* dest, sbyte value, int length)
 	{
 	}
 
@@ -154,22 +72,6 @@ internal class Module1
 	internal static int GetLastError()
 	{
 		return Marshal.GetLastWin32Error();
-	}
-
-	[return: MarshalAs(UnmanagedType.U1)]
-	internal static bool CloseHandle(int handle)
-	{
-		return CloseHandleXP(handle);
-	}
-
-	internal unsafe static int ReadFile(int handle, void* bytes, uint numBytesToRead, uint* numBytesRead, OVERLAPPED* overlapped)
-	{
-		return ReadFileXP(handle, bytes, numBytesToRead, numBytesRead, overlapped);
-	}
-
-	internal unsafe static int WriteFile(int handle, void* bytes, uint numBytesToWrite, uint* numBytesWritten, OVERLAPPED* overlapped)
-	{
-		return WriteFileXP(handle, bytes, numBytesToWrite, numBytesWritten, overlapped);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -208,11 +110,6 @@ internal class Module1
 		return PurgeCommXP(handle, i);
 	}
 
-	internal unsafe static int CreateFile(string lpFileName, uint dwDesiredAccess, uint dwShareMode, void* securityAttrs, uint dwCreationDisposition, uint dwFlagsAndAttributes, int hTemplateFile)
-	{
-		return CreateFileXP(lpFileName, dwDesiredAccess, dwShareMode, securityAttrs, dwCreationDisposition, dwFlagsAndAttributes, hTemplateFile);
-	}
-
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool SetupComm(int hFile, uint dwInQueue, uint dwOutQueue)
 	{
@@ -232,96 +129,9 @@ internal class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool WaitCommEvent(int hFile, uint* lpEvtMask, OVERLAPPED* lpOverlapped)
-	{
-		return WaitCommEventXP(hFile, lpEvtMask, lpOverlapped);
-	}
-
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool GetOverlappedResult(int hFile, OVERLAPPED* lpOverlapped, uint* lpNumberOfBytesTransferred, uint bWait)
 	{
 		return GetOverlappedResultXP(hFile, lpOverlapped, lpNumberOfBytesTransferred, bWait);
-	}
-
-	internal static double gt_cos(double a)
-	{
-		return Math.Cos(a);
-	}
-
-	internal static double gt_sin(double a)
-	{
-		return Math.Sin(a);
-	}
-
-	internal static double gt_pow(double a, double b)
-	{
-		return Math.Pow(a, b);
-	}
-
-	internal static double gt_log(double a)
-	{
-		return Math.Log(a);
-	}
-
-	internal static double gt_sqrt(double a)
-	{
-		return Math.Sqrt(a);
-	}
-
-	internal static double gt_atan2(double a, double b)
-	{
-		return Math.Atan2(a, b);
-	}
-
-	internal static double gt_exp(double a)
-	{
-		return Math.Exp(a);
-	}
-
-	internal static double gt_atan(double a)
-	{
-		return Math.Atan(a);
-	}
-
-	internal static double gt_tan(double a)
-	{
-		return Math.Tan(a);
-	}
-
-	internal static double gt_asin(double a)
-	{
-		return Math.Asin(a);
-	}
-
-	internal unsafe static void FlipVertical(gtBitmap pImage)
-	{
-		int row = 0;
-		// Rows are swapped pairwise from the outside in. With height 5, rows 0 and 4 and rows 1
-		// and 3 swap, and the middle row 2 stays in place.
-		if (0 < pImage.GetHeight() / 2)
-		{
-			do
-			{
-				int col = 0;
-				// Whole stride bytes are swapped, padding included, so this works for any bit
-				// depth.
-				if (0 < pImage.GetWidthBytes())
-				{
-					do
-					{
-						byte* top = pImage.GetImage() + (col + pImage.GetWidthBytes() * row);
-						byte* bottom = pImage.GetImage() + (col + (pImage.GetHeight() - row - 1) * pImage.GetWidthBytes());
-						byte temp = *top;
-						*top = *bottom;
-						*bottom = temp;
-						col++;
-					}
-					while (col < pImage.GetWidthBytes());
-				}
-				row++;
-			}
-			while (row < pImage.GetHeight() / 2);
-		}
 	}
 
 	internal unsafe static gtBitmap CropImage(gtBitmap srcImage, int x0, int y0, int width, int height)
@@ -426,7 +236,7 @@ internal class Module1
 				// has not begun and its release count reaches zero.
 				if (result != null && !Environment.HasShutdownStarted && result.ReleaseObject() == 0)
 				{
-					result.pg();
+					result.__dtor();
 				}
 				return null;
 			}
@@ -466,28 +276,4 @@ internal class Module1
 		return null;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
-	internal static bool IsPowerOfTwo(int value)
-	{
-		// Zero and negative values are rejected first. For 8, 7 & 8 is 0, so the result is true.
-		// For 6, 5 & 6 is 4, so the result is false.
-		return value > 0 && ((value - 1) & value) == 0;
-	}
-
-	internal static double gt_acos(double a)
-	{
-		return Math.Acos(a);
-	}
-
-	internal static byte RotateLeft(byte c)
-	{
-		// The top bit wraps into bit 0. For example, 0x81 becomes 0x03.
-		return (byte)((c << 1) | (c >> 7));
-	}
-
-	internal static byte RotateRight(byte c)
-	{
-		// Bit 0 wraps into the top bit. For example, 0x03 becomes 0x81.
-		return (byte)(((c << 7) & 0x80) | (c >> 1));
-	}
 }

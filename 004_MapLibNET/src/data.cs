@@ -23,6 +23,19 @@ internal class gtLicense : gtObject
     }
 
     /// <summary>
+    /// Checks a license key. No key record to check against ships with the library, so no key is
+    /// accepted: the answer is false with the error set, and m_license_key_valid stays false.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    public unsafe bool LicenseKey(gtString key)
+    {
+        m_clear_err();
+        m_license_key_valid = false;
+        m_set_err(10003, Module.ERRMSG_NO_VALID_LICENSE);
+        return false;
+    }
+
+    /// <summary>
     /// Moves one key character forward by chiffer within the 62-value range, wrapping at 62.
     /// m_en_char undoes it. For example, 'Z' (35) with chiffer 1 gives 36, which is 'a'.
     /// </summary>
@@ -129,13 +142,12 @@ internal class gtLicense : gtObject
     }
 
     /// <summary>
-    /// Suppresses finalization and then runs Finalize directly, so cleanup happens once and right
-    /// away.
+    /// Suppresses finalization; the cleanup itself is Close, run when the last reference is
+    /// released.
     /// </summary>
     public void __dummyfinalizer()
     {
         GC.SuppressFinalize(this);
-        Finalize();
     }
 }
 
@@ -157,7 +169,7 @@ internal partial class gtMapLib : gtObject
     // Methods
     public unsafe gtMapLib()
     {
-        // If either list allocation throws, the finally block calls Destroy so that a half-built
+        // If either list allocation throws, the finally block calls __dummyfinalizer so that a half-built
         // object is torn down before the exception propagates.
         bool flag = false;
         try
@@ -174,7 +186,7 @@ internal partial class gtMapLib : gtObject
         {
             if (!flag)
             {
-                this.Destroy();
+                this.__dummyfinalizer();
             }
         }
     }
@@ -213,7 +225,7 @@ internal partial class gtMapLib : gtObject
         {
             if (map.ReleaseObject() == 0)
             {
-                map.Destroy();
+                map.__dtor();
             }
             map = null;
         }
@@ -241,13 +253,13 @@ internal partial class gtMapLib : gtObject
         {
             this.m_clear_err0();
         }
-        gtMap map = (this.m_maps != null) ? this.m_maps.GetByHandle(handle) : null;
+        gtMap map = (this.m_maps != null) ? (gtMap)this.m_maps.GetByHandle(handle) : null;
         this.RemoveMap(map);
         // RemoveMap(gtMap) does not release the caller's reference. This overload got its
         // reference from GetByHandle, so it drops that reference here.
         if (((map != null) && !(Environment.HasShutdownStarted)) && (map.ReleaseObject() == 0))
         {
-            map.Destroy();
+            map.__dtor();
         }
     }
 
@@ -272,7 +284,7 @@ internal partial class gtMapLib : gtObject
         }
         // GetByHandle may set an error when the handle is unknown. That error is cleared so a
         // missing icon is a silent no-op rather than a reported failure.
-        gtIcon icon = this.m_icons.GetByHandle(handle);
+        gtIcon icon = (gtIcon)this.m_icons.GetByHandle(handle);
         if (this.m_err_num != 0)
         {
             this.m_clear_err0();
@@ -283,7 +295,7 @@ internal partial class gtMapLib : gtObject
             this.m_icons.Remove(icon.GetHandle());
             if ((!(Environment.HasShutdownStarted) && (icon != null)) && (icon.ReleaseObject() == 0))
             {
-                icon.Destroy();
+                icon.__dtor();
             }
         }
     }
@@ -294,7 +306,7 @@ internal partial class gtMapLib : gtObject
         {
             this.m_clear_err0();
         }
-        return this.m_maps.GetByHandle(handle);
+        return (gtMap)this.m_maps.GetByHandle(handle);
     }
 
     public gtMap GetMapByName(gtString mapName)
@@ -308,16 +320,16 @@ internal partial class gtMapLib : gtObject
         gtMap byIndex = null;
         for (int i = 1; i <= handle; i++)
         {
-            byIndex = this.m_maps.GetByIndex(i);
+            byIndex = (gtMap)this.m_maps.GetByIndex(i);
             gtString name = byIndex.GetName();
             // The comparison result is taken before the temporary name is released, because name
-            // must not be used after Destroy.
+            // must not be used after __dtor.
             bool flag = name.Compare(mapName);
             if ((name != null) && !(Environment.HasShutdownStarted))
             {
                 if (name.ReleaseObject() == 0)
                 {
-                    name.Destroy();
+                    name.__dtor();
                 }
             }
             else
@@ -335,7 +347,7 @@ internal partial class gtMapLib : gtObject
             {
                 if (byIndex.ReleaseObject() == 0)
                 {
-                    byIndex.Destroy();
+                    byIndex.__dtor();
                 }
                 byIndex = null;
             }
@@ -358,7 +370,7 @@ internal partial class gtMapLib : gtObject
         {
             this.m_clear_err0();
         }
-        return this.m_icons.GetByHandle(handle);
+        return (gtIcon)this.m_icons.GetByHandle(handle);
     }
 
     public gtIcon GetIconByName(gtString iconName)
@@ -371,14 +383,14 @@ internal partial class gtMapLib : gtObject
         gtIcon byIndex = null;
         for (int i = 1; i <= handle; i++)
         {
-            byIndex = this.m_icons.GetByIndex(i);
+            byIndex = (gtIcon)this.m_icons.GetByIndex(i);
             gtString name = byIndex.GetName();
             bool flag = name.Compare(iconName);
             if ((name != null) && !(Environment.HasShutdownStarted))
             {
                 if (name.ReleaseObject() == 0)
                 {
-                    name.Destroy();
+                    name.__dtor();
                 }
             }
             else
@@ -393,7 +405,7 @@ internal partial class gtMapLib : gtObject
             {
                 if (byIndex.ReleaseObject() == 0)
                 {
-                    byIndex.Destroy();
+                    byIndex.__dtor();
                 }
                 byIndex = null;
             }
@@ -442,7 +454,7 @@ internal partial class gtMapLib : gtObject
         {
             if (bitmap.ReleaseObject() == 0)
             {
-                bitmap.Destroy();
+                bitmap.__dtor();
             }
         }
         else
@@ -453,7 +465,7 @@ internal partial class gtMapLib : gtObject
         {
             if (loader.ReleaseObject() == 0)
             {
-                loader.Destroy();
+                loader.DestroyImageLoader();
             }
         }
         else
@@ -464,7 +476,7 @@ internal partial class gtMapLib : gtObject
         {
             if (icon.ReleaseObject() == 0)
             {
-                icon.Destroy();
+                icon.__dtor();
             }
             icon = null;
         }
@@ -496,7 +508,7 @@ internal partial class gtMapLib : gtObject
             {
                 if (chunk.ReleaseObject() == 0)
                 {
-                    chunk.Destroy();
+                    chunk.__dtor();
                 }
             }
             else
@@ -507,10 +519,284 @@ internal partial class gtMapLib : gtObject
         }
     }
 
+    /// <summary>
+    /// Loads the image as NewIcon does. width and height are the segment size of the map.
+    /// </summary>
+    public gtMap NewMap(gtString strImagePath, gtString strName, int width, int height)
+    {
+        if (this.m_err_num != 0)
+        {
+            this.m_clear_err0();
+        }
+        gtMap map = new gtMap(strName);
+        gtImageLoader loader = new gtImageLoader();
+        gtBitmap bitmap = loader.Load(strImagePath);
+        if (this.m_copy_err(loader) == 0)
+        {
+            map.SetBitmap(bitmap, width, height);
+            this.AddMap(map);
+        }
+        if ((bitmap != null) && !(Environment.HasShutdownStarted) && (bitmap.ReleaseObject() == 0))
+        {
+            bitmap.__dtor();
+        }
+        if ((loader != null) && !(Environment.HasShutdownStarted) && (loader.ReleaseObject() == 0))
+        {
+            loader.DestroyImageLoader();
+        }
+        if (((this.m_err_num != 0) && (map != null)) && !(Environment.HasShutdownStarted))
+        {
+            if (map.ReleaseObject() == 0)
+            {
+                map.__dtor();
+            }
+            map = null;
+        }
+        return map;
+    }
+
+    public void AddMap(gtMap map)
+    {
+        this.m_maps.Insert(map);
+        this.m_copy_err(this.m_maps);
+    }
+
+    public void AddIcon(gtIcon icon)
+    {
+        this.m_icons.Insert(icon);
+        this.m_copy_err(this.m_icons);
+    }
+
+    /// <summary>
+    /// index counts from 0; the list counts from 1. The caller owns one reference.
+    /// </summary>
+    public gtMap GetMapByIndex(int index)
+    {
+        if (this.m_err_num != 0)
+        {
+            this.m_clear_err0();
+        }
+        return (gtMap)this.m_maps.GetByIndex(index + 1);
+    }
+
+    public gtIcon GetIconByIndex(int index)
+    {
+        if (this.m_err_num != 0)
+        {
+            this.m_clear_err0();
+        }
+        return (gtIcon)this.m_icons.GetByIndex(index + 1);
+    }
+
+    /// <summary>
+    /// The package file: encrypted through gtAutoCryptFile when a key is given.
+    /// </summary>
+    private gtFile m_open_file(gtString FilePath, gtString key, short mode)
+    {
+        gtFile file;
+        if ((key != null) && (key.Len() > 0))
+        {
+            gtAutoCryptFile crypt_file = new gtAutoCryptFile();
+            crypt_file.SetKey(key);
+            file = crypt_file;
+        }
+        else
+        {
+            file = new gtFile();
+        }
+        file.Open(FilePath, mode);
+        this.m_copy_err(file);
+        return file;
+    }
+
+    private unsafe void m_progress_begin(int max)
+    {
+        if (this.CallbackProgressBegin != null)
+        {
+            this.CallbackProgressBegin(this.Parent, max);
+        }
+    }
+
+    private unsafe void m_progress(int value)
+    {
+        if (this.CallbackProgress != null)
+        {
+            this.CallbackProgress(this.Parent, value);
+        }
+    }
+
+    private unsafe void m_progress_end()
+    {
+        if (this.CallbackProgressEnd != null)
+        {
+            this.CallbackProgressEnd(this.Parent);
+        }
+    }
+
+    /// <summary>
+    /// Writes the package: a header chunk with the counts, each map (compressed), each icon and
+    /// an end chunk, reporting one progress step per map or icon. Cancel stops it and removes
+    /// the unfinished file.
+    /// </summary>
+    public unsafe void Save(gtString FilePath, gtString key)
+    {
+        if (this.m_err_num != 0)
+        {
+            this.m_clear_err0();
+        }
+        gtFile file = this.m_open_file(FilePath, key, 2);
+        if (this.m_err_num == 0)
+        {
+            int map_count = this.m_maps.Count();
+            int icon_count = this.m_icons.Count();
+            int step = 0;
+            gtChunk chunk = new gtChunk();
+            this.m_progress_begin(map_count + icon_count);
+            chunk.WriteHeader(file, gtChunk.ID_MAPLIB, 8);
+            file.Write((void*)(&map_count), 4);
+            file.Write((void*)(&icon_count), 4);
+            this.m_copy_err(file);
+            for (int i = 1; (i <= map_count) && (this.m_err_num == 0) && !this.m_bCancel; i++)
+            {
+                gtMap map = (gtMap)this.m_maps.GetByIndex(i);
+                map.Save(file, true);
+                this.m_copy_err(map);
+                if (!(Environment.HasShutdownStarted) && (map.ReleaseObject() == 0))
+                {
+                    map.__dtor();
+                }
+                this.m_progress(++step);
+            }
+            for (int i = 1; (i <= icon_count) && (this.m_err_num == 0) && !this.m_bCancel; i++)
+            {
+                gtIcon icon = (gtIcon)this.m_icons.GetByIndex(i);
+                icon.Save(file);
+                this.m_copy_err(icon);
+                if (!(Environment.HasShutdownStarted) && (icon.ReleaseObject() == 0))
+                {
+                    icon.__dtor();
+                }
+                this.m_progress(++step);
+            }
+            if (this.m_err_num == 0)
+            {
+                chunk.WriteHeader(file, gtChunk.ID_END, 0);
+                this.m_copy_err(chunk);
+            }
+            if (!(Environment.HasShutdownStarted) && (chunk.ReleaseObject() == 0))
+            {
+                chunk.__dtor();
+            }
+            this.m_progress_end();
+        }
+        file.Close();
+        if (this.m_bCancel && (this.m_err_num == 0))
+        {
+            file.Delete(FilePath.CharString());
+        }
+        if (!(Environment.HasShutdownStarted) && (file.ReleaseObject() == 0))
+        {
+            file.__dtor();
+        }
+        this.m_bCancel = false;
+    }
+
+    /// <summary>
+    /// Reads a package Save wrote. Without merge the loaded maps and icons are dropped first;
+    /// with merge the package's maps and icons are added to them. The maps and icons keep the
+    /// file open and read their bitmaps from it when needed.
+    /// </summary>
+    public unsafe void Open(gtString FilePath, [MarshalAs(UnmanagedType.U1)] bool merge, gtString key)
+    {
+        uint id = 0;
+        int size = 0;
+        int map_count = 0;
+        int icon_count = 0;
+
+        if (this.m_err_num != 0)
+        {
+            this.m_clear_err0();
+        }
+        if (!merge)
+        {
+            this.Close();
+        }
+        gtFile file = this.m_open_file(FilePath, key, 1);
+        gtChunk chunk = new gtChunk();
+        if (this.m_err_num == 0)
+        {
+            chunk.ReadHeader(file, &id, &size);
+            if ((this.m_copy_err(chunk) == 0) && ((id != gtChunk.ID_MAPLIB) || (size != 8)))
+            {
+                m_set_err(10011, gtChunk.ERRMSG_INVALID_MAPLIB);
+            }
+        }
+        if (this.m_err_num == 0)
+        {
+            file.Read((void*)(&map_count), 4);
+            file.Read((void*)(&icon_count), 4);
+            this.m_copy_err(file);
+        }
+        if (this.m_err_num == 0)
+        {
+            int step = 0;
+            this.m_progress_begin(map_count + icon_count);
+            while ((this.m_err_num == 0) && !this.m_bCancel)
+            {
+                chunk.ReadHeaderStay(file, &id, &size);
+                if ((this.m_copy_err(chunk) != 0) || (id == gtChunk.ID_END))
+                {
+                    break;
+                }
+                if (id == gtChunk.ID_MAP)
+                {
+                    gtMap map = new gtMap();
+                    map.LoadFromMapLib(file);
+                    if (this.m_copy_err(map) == 0)
+                    {
+                        this.AddMap(map);
+                    }
+                    if (!(Environment.HasShutdownStarted) && (map.ReleaseObject() == 0))
+                    {
+                        map.__dtor();
+                    }
+                }
+                else if (id == gtChunk.ID_ICON)
+                {
+                    gtIcon icon = new gtIcon();
+                    icon.LoadFromMapLib(file);
+                    if (this.m_copy_err(icon) == 0)
+                    {
+                        this.AddIcon(icon);
+                    }
+                    if (!(Environment.HasShutdownStarted) && (icon.ReleaseObject() == 0))
+                    {
+                        icon.__dtor();
+                    }
+                }
+                else
+                {
+                    m_set_err(10011, gtChunk.ERRMSG_INVALID_MAPLIB);
+                    break;
+                }
+                this.m_progress(++step);
+            }
+            this.m_progress_end();
+        }
+        if (!(Environment.HasShutdownStarted) && (chunk.ReleaseObject() == 0))
+        {
+            chunk.__dtor();
+        }
+        if (!(Environment.HasShutdownStarted) && (file.ReleaseObject() == 0))
+        {
+            file.__dtor();
+        }
+        this.m_bCancel = false;
+    }
+
     public void __dummyfinalizer()
     {
         GC.SuppressFinalize(this);
-        Finalize();
     }
 }
 }

@@ -5,10 +5,52 @@ namespace MapLibNET
 {
     internal partial class gtBitmap : gtObject
     {
-        private int m_width_bytes;
-        private gt_trans_color m_trans_color;
-        private unsafe sbyte* m_pDIB;
-        private gtBrush m_background;
+        public unsafe gtBitmap()
+        {
+            this.m_pDIB = (sbyte*)(0);
+            this.m_width_bytes = 0;
+            this.m_background = new gtBrush(255, 255, 255);
+            this.m_trans_color.transparent = false;
+        }
+        public gtBitmap(int width, int height, int depth) : this()
+        {
+            this.Create(width, height, depth);
+        }
+        /// <summary>
+        /// Makes a new DIB of width x height pixels at depth bits: the 40-byte BITMAPINFOHEADER, a
+        /// palette of 1 &lt;&lt; depth entries up to 8 bits, then the rows, bottom row first, each
+        /// padded to 4 bytes. Everything starts zeroed.
+        /// </summary>
+        public unsafe void Create(int width, int height, int depth)
+        {
+            sbyte* dib;
+            byte* p;
+            int colors;
+            int widthBytes;
+            int size;
+
+            this.Close();
+            widthBytes = (width * depth + 31) >> 3 & ~3;
+            colors = depth <= 8 ? 1 << depth : 0;
+            size = 40 + (colors << 2) + widthBytes * height;
+            dib = (sbyte*)(Module.@new((uint)(size)));
+            if (dib == null)
+            {
+                this.m_set_err(0x271c, Module.ERRMSG_OUT_OF_MEMORY);
+                return;
+            }
+            for (p = (byte*)(dib); p < (byte*)(dib) + size; p++)
+                *p = 0;
+            *(int*)(dib) = 40;
+            *(int*)((byte*)(dib) + 4) = width;
+            *(int*)((byte*)(dib) + 8) = height;
+            *(ushort*)((byte*)(dib) + 12) = 1;
+            *(ushort*)((byte*)(dib) + 14) = (ushort)(depth);
+            *(int*)((byte*)(dib) + 20) = widthBytes * height;
+            *(int*)((byte*)(dib) + 32) = colors;
+            this.m_width_bytes = widthBytes;
+            this.m_pDIB = dib;
+        }
         public override unsafe void Close()
         {
             sbyte* dib;
@@ -20,13 +62,9 @@ namespace MapLibNET
             dib = this.m_pDIB;
             if (dib != null)
             {
-                Module1.delete(dib);
+                Module.delete(dib);
                 this.m_pDIB = (sbyte*)(0);
             }
-        }
-        public gtBitmap ZoomRotate(int src_left, int src_top, int dest_width, int dest_height, float zoom, float rotation, int dest_depth)
-        {
-            return this.ZoomRotate((float)(src_left), (float)(src_top), dest_width, dest_height, zoom, rotation, dest_depth);
         }
         public unsafe void Clear()
         {
@@ -123,10 +161,6 @@ namespace MapLibNET
             else
                 return 0;
         }
-        public int GetWidthBytes()
-        {
-            return this.m_width_bytes;
-        }
         public void SetBackground(gtBrush v)
         {
             if (v != null)
@@ -139,29 +173,12 @@ namespace MapLibNET
                     {
                         oldBackground = this.m_background;
                         if (oldBackground != null)
-                            oldBackground.pm();
+                            oldBackground.__dtor();
                     }
                     this.m_background = null;
                 }
                 this.m_background = v;
             }
-        }
-        public gtBrush GetBackground()
-        {
-            gtBrush background;
-
-            background = this.m_background;
-            if (background != null)
-                background.AddReference();
-            return this.m_background;
-        }
-        public unsafe void* GetDIB()
-        {
-            return (void*)(this.m_pDIB);
-        }
-        public unsafe BITMAPINFO* GetBitmapInfo()
-        {
-            return (BITMAPINFO*)(this.m_pDIB);
         }
         public unsafe byte* GetImage()
         {
@@ -178,35 +195,6 @@ namespace MapLibNET
             }
             else
                 return (byte*)(0);
-        }
-        public unsafe int GetPaletteSize()
-        {
-            sbyte* dib;
-
-            dib = this.m_pDIB;
-            if (dib == null)
-                return 0;
-            return *(int*)((byte*)(dib) + 32) << 2;
-        }
-        public unsafe int GetImageSize()
-        {
-            sbyte* dib;
-
-            dib = this.m_pDIB;
-            if (dib == null)
-                return 0;
-            return (int)(*(int*)((byte*)(dib) + 20));
-        }
-        [return: MarshalAs(UnmanagedType.U1)]
-        public unsafe bool IsInside(int x, int y)
-        {
-            BITMAPINFOHEADER* header;
-            sbyte* dib = this.m_pDIB;
-
-            if (dib == null)
-                return false;
-            header = (BITMAPINFOHEADER*)(dib);
-            return 0 <= y && y < *(int*)((byte*)(header) + 8) && 0 <= x && x < *(int*)((byte*)(header) + 4);
         }
         public unsafe void SavePICP(gtFile file)
         {
@@ -226,7 +214,7 @@ namespace MapLibNET
             chunk.WriteHeader(file, 1346978640u, size);
             if (chunk != null && !(System.Environment.HasShutdownStarted) && chunk.ReleaseObject() == 0)
             {
-                chunk.Destroy();
+                chunk.__dtor();
             }
             dib = this.m_pDIB;
             if (dib == null)
@@ -277,48 +265,184 @@ namespace MapLibNET
                 m_copy_err(compressor);
                 if (compressor != null && !(System.Environment.HasShutdownStarted) && compressor.ReleaseObject() == 0)
                 {
-                    compressor.pn();
+                    compressor.__dtor();
                 }
             }
             chunk.WriteSize(file, size);
             if (chunk != null && !(System.Environment.HasShutdownStarted) && chunk.ReleaseObject() == 0)
             {
-                chunk.Destroy();
+                chunk.__dtor();
             }
         }
-        public unsafe void SetPalette(rgb_color* rgb, int nColors)
+        /// <summary>
+        /// Writes the PICH chunk: the BITMAPINFOHEADER and the compression SavePICD uses, so
+        /// LoadFromMapLib can rebuild the bitmap before its PICP and PICD chunks.
+        /// </summary>
+        public unsafe void SavePICH(gtFile file, int compression)
         {
-            if (rgb != null)
+            if (m_err_num != 0)
             {
-                sbyte* dib = this.m_pDIB;
-                if (dib != null)
-                {
-                    int paletteCount = *(int*)((byte*)(dib) + 32);
-                    byte* entry = (byte*)(dib) + 40;
-                    byte* source = (byte*)(rgb);
-                    int count;
+                this.m_clear_err0();
+            }
+            gtChunk chunk = new gtChunk();
+            chunk.WriteHeader(file, gtChunk.ID_PICH, 44);
+            file.Write((void*)(this.m_pDIB), 40);
+            file.Write((void*)(&compression), 4);
+            m_copy_err(file);
+            if (!(System.Environment.HasShutdownStarted) && chunk.ReleaseObject() == 0)
+            {
+                chunk.__dtor();
+            }
+        }
+        /// <summary>
+        /// Reads the PICH, PICP and PICD chunks SavePICH, SavePICP and SavePICD wrote at the
+        /// file's position, inflating the bits when they were saved compressed.
+        /// </summary>
+        public unsafe void LoadFromMapLib(gtFile file)
+        {
+            BITMAPINFOHEADER header;
+            uint id = 0;
+            int size = 0;
+            int compression = 0;
 
-                    if (nColors < paletteCount)
-                        count = nColors;
-                    else
-                        count = paletteCount;
-                    while (count > 0)
+            if (m_err_num != 0)
+            {
+                this.m_clear_err0();
+            }
+            gtChunk chunk = new gtChunk();
+            chunk.ReadHeader(file, &id, &size);
+            if (m_copy_err(chunk) == 0 && id != gtChunk.ID_PICH)
+                m_set_err(10011, gtChunk.ERRMSG_INVALID_MAPLIB);
+            if (m_err_num == 0)
+            {
+                file.Read((void*)(&header), 40);
+                file.Read((void*)(&compression), 4);
+                if (m_copy_err(file) == 0)
+                {
+                    this.Create(header.biWidth, header.biHeight, header.biBitCount);
+                    *(int*)((byte*)(this.m_pDIB) + 32) = (int)header.biClrUsed;
+                    chunk.ReadHeader(file, &id, &size);
+                    if (m_copy_err(chunk) == 0 && id != gtChunk.ID_PICP)
+                        m_set_err(10011, gtChunk.ERRMSG_INVALID_MAPLIB);
+                }
+            }
+            if (m_err_num == 0)
+            {
+                file.Read((void*)((byte*)(this.m_pDIB) + 40), size);
+                chunk.ReadHeader(file, &id, &size);
+                if (m_copy_err(chunk) == 0 && id != gtChunk.ID_PICD)
+                    m_set_err(10011, gtChunk.ERRMSG_INVALID_MAPLIB);
+            }
+            if (m_err_num == 0)
+            {
+                if (compression == 0)
+                {
+                    file.Read((void*)(this.GetImage()), size);
+                    m_copy_err(file);
+                }
+                else
+                {
+                    gtDecompress decompressor = new gtDecompress(file);
+                    decompressor.Decompress((void*)(this.GetImage()), this.GetImageSize());
+                    m_copy_err(decompressor);
+                    if (!(System.Environment.HasShutdownStarted) && decompressor.ReleaseObject() == 0)
                     {
-                        entry[2] = source[0];
-                        entry[1] = source[1];
-                        entry[0] = source[2];
-                        entry[3] = 0;
-                        source += 3;
-                        entry += 4;
-                        count--;
+                        decompressor.__dtor();
                     }
                 }
             }
+            if (!(System.Environment.HasShutdownStarted) && chunk.ReleaseObject() == 0)
+            {
+                chunk.__dtor();
+            }
         }
-        public void Destroy()
+        /// <summary>
+        /// A new dest_width x dest_height bitmap of dest_depth bits (the callers ask for 24) showing
+        /// this one zoomed and turned by rotation radians: destination pixel (x, y), counted from
+        /// the top left, shows source point (src_left, src_top) + (x cos - y sin, x sin + y cos) /
+        /// zoom. Pixels that fall outside the source keep the background colour.
+        /// </summary>
+        public unsafe gtBitmap ZoomRotate(float src_left, float src_top, int dest_width, int dest_height, float zoom, float rotation, int dest_depth)
         {
-            System.GC.SuppressFinalize(this);
-            this.Finalize();
+            gtBitmap dest;
+            byte* palette;
+            byte* row;
+            byte* pixel;
+            double cos_zoom;
+            double sin_zoom;
+            int x, y, sx, sy, index;
+            int width = this.GetWidth();
+            int height = this.GetHeight();
+            int depth = *(ushort*)((byte*)(this.m_pDIB) + 14);
+
+            if (this.m_err_num != 0)
+            {
+                this.m_clear_err0();
+            }
+            dest = new gtBitmap(dest_width, dest_height, dest_depth);
+            if (this.m_copy_err(dest) != 0)
+            {
+                return dest;
+            }
+            dest.SetBackground(this.m_background);
+            dest.Clear();
+            palette = (byte*)(this.m_pDIB) + 40;
+            cos_zoom = Math.Cos(rotation) / zoom;
+            sin_zoom = Math.Sin(rotation) / zoom;
+            for (y = 0; y < dest_height; y++)
+            {
+                // Both bitmaps keep their bottom row first.
+                pixel = dest.GetImage() + (dest_height - 1 - y) * dest.GetWidthBytes();
+                for (x = 0; x < dest_width; x++, pixel += 3)
+                {
+                    sx = (int)(Math.Floor(src_left + x * cos_zoom - y * sin_zoom));
+                    sy = (int)(Math.Floor(src_top + x * sin_zoom + y * cos_zoom));
+                    if (sx < 0 || sx >= width || sy < 0 || sy >= height)
+                        continue;
+                    row = this.GetImage() + (height - 1 - sy) * this.m_width_bytes;
+                    if (depth == 24)
+                    {
+                        pixel[0] = row[sx * 3];
+                        pixel[1] = row[sx * 3 + 1];
+                        pixel[2] = row[sx * 3 + 2];
+                    }
+                    else
+                    {
+                        index = (row[(sx * depth) >> 3] >> (8 - depth - ((sx * depth) & 7))) & ((1 << depth) - 1);
+                        pixel[0] = palette[index * 4];
+                        pixel[1] = palette[index * 4 + 1];
+                        pixel[2] = palette[index * 4 + 2];
+                    }
+                }
+            }
+            return dest;
+        }
+        /// <summary>
+        /// A new brush of the transparent colour, for the caller to release; null when none is set.
+        /// </summary>
+        public gtBrush GetTransparent()
+        {
+            if (!this.m_trans_color.transparent)
+                return null;
+            return new gtBrush(this.m_trans_color.red, this.m_trans_color.green, this.m_trans_color.blue);
+        }
+        /// <summary>
+        /// Takes the colour of v as the transparent colour; null sets none.
+        /// </summary>
+        public void SetTransparent(gtBrush v)
+        {
+            if (v != null)
+            {
+                this.m_trans_color.red = (byte)(v.GetRed());
+                this.m_trans_color.green = (byte)(v.GetGreen());
+                this.m_trans_color.blue = (byte)(v.GetBlue());
+            }
+            this.m_trans_color.transparent = v != null;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool IsTransparent()
+        {
+            return this.m_trans_color.transparent;
         }
     }
 }

@@ -13,7 +13,7 @@ internal partial class gtBmpImageDecoder : gtImageDecoder
 try {
 		m_decoder = new gtCodecBmp();
 ___rt_b = true;
-} finally { if (!___rt_b) { DestroyImageDecoder(); } }
+} finally { if (!___rt_b) { __dtor(); } }
 }
 
 	/// <summary>
@@ -45,9 +45,32 @@ ___rt_b = true;
 
 		return temp;
 	}
+	public override gtCodecInfo GetCodecInfo () {
+		return gtCodecInfo.Shared (ref ms_codecInfo, "BMP", "Windows Bitmap", "*.bmp", "image/bmp", true, false, true);
+	}
+	/// <summary>
+	/// Reads the headers and the palette; the file is left where it was.
+	/// </summary>
+	protected override unsafe gtImageInfo _GetImageInfo (gtFile hFile) {
+		BITMAPINFOHEADER header;
+		gtImageInfo info = null;
+		RGBQUAD* palette = null;
+		int start = hFile.Tell ();
+
+		if (m_decoder.ReadHeader (hFile, &header) >= 0) {
+			info = new gtImageInfo ();
+			info.SetBitmapInfoHeader (&header);
+			if (info.PaletteSize () > 0) {
+				palette = (RGBQUAD*) mapnative.nm_new ((uint) (info.PaletteSize () * sizeof (RGBQUAD)));
+				hFile.Read ((void*) palette, info.PaletteSize () * sizeof (RGBQUAD));
+			}
+			info.SetPalette (palette);
+		}
+		hFile.Seek (start, 0);
+		return info;
+	}
 public void DestroyBmpImageDecoder()
 {
     System.GC.SuppressFinalize(this);
-    Finalize();
 }
 }

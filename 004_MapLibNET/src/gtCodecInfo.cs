@@ -22,6 +22,25 @@ internal class gtCodecInfo : gtObject
 	/// <summary>
 	/// Adds a reference for the caller, who must release the returned string.
 	/// </summary>
+	/// <summary>
+	/// The codec info a built-in codec keeps in its static field: made on the first call with the
+	/// given texts and flags, then handed out with a reference for the caller to release.
+	/// </summary>
+	public static gtCodecInfo Shared (ref gtCodecInfo info, string name, string description,
+			string extensions, string mimeTypes, bool canLoad, bool canSave, bool canLoadPartial) {
+		if (info == null) {
+			info = new gtCodecInfo ();
+			info.m_strName = new gtString (name);
+			info.m_strDescription = new gtString (description);
+			info.m_strExtensions = new gtString (extensions);
+			info.m_strMimeTypes = new gtString (mimeTypes);
+			info.m_bCanLoad = canLoad;
+			info.m_bCanSave = canSave;
+			info.m_bCanLoadPartial = canLoadPartial;
+		}
+		info.AddReference ();
+		return info;
+	}
 	public gtString Name () {
 		gtString r = m_strName;
 		if (r != null) { r.AddReference (); }
@@ -70,7 +89,7 @@ internal class gtCodecInfo : gtObject
 		if (m_strName != null && !Environment.HasShutdownStarted) {
 		    if (m_strName.ReleaseObject () == 0) {
 		        if (m_strName != null) {
-		            m_strName.ow ();
+		            m_strName.__dtor();
 		        }
 			}
 			m_strName = null; 
@@ -89,7 +108,7 @@ internal class gtCodecInfo : gtObject
 		if (m_strName != null && !Environment.HasShutdownStarted) {
 		    if (m_strName.ReleaseObject () == 0) {
 		        if (m_strName != null) {
-		            m_strName.ow ();
+		            m_strName.__dtor();
 		        }
 			}
 			m_strName = null; 
@@ -100,7 +119,7 @@ internal class gtCodecInfo : gtObject
 		if (m_strDescription != null && !Environment.HasShutdownStarted) {
 		    if (m_strDescription.ReleaseObject () == 0) {
 		        if (m_strDescription != null) {
-		            m_strDescription.ow ();
+		            m_strDescription.__dtor();
 		        }
 			}
 			m_strDescription = null; 
@@ -115,7 +134,7 @@ internal class gtCodecInfo : gtObject
 		if (m_strDescription != null && !Environment.HasShutdownStarted) {
 		    if (m_strDescription.ReleaseObject () == 0) {
 		        if (m_strDescription != null) {
-		            m_strDescription.ow ();
+		            m_strDescription.__dtor();
 		        }
 			}
 			m_strDescription = null; 
@@ -133,7 +152,7 @@ internal class gtCodecInfo : gtObject
 		if (m_strCopyright != null && !Environment.HasShutdownStarted) {
 		    if (m_strCopyright.ReleaseObject () == 0) {
 		        if (m_strCopyright != null) {
-		            m_strCopyright.ow ();
+		            m_strCopyright.__dtor();
 		        }
 			}
 			m_strCopyright = null; 
@@ -144,7 +163,7 @@ internal class gtCodecInfo : gtObject
 		if (m_strCopyright != null && !Environment.HasShutdownStarted) {
 		    if (m_strCopyright.ReleaseObject () == 0) {
 		        if (m_strCopyright != null) {
-		            m_strCopyright.ow ();
+		            m_strCopyright.__dtor();
 		        }
 			}
 			m_strCopyright = null; 
@@ -158,7 +177,7 @@ internal class gtCodecInfo : gtObject
 		if (m_strVersion != null && !Environment.HasShutdownStarted) {
 		    if (m_strVersion.ReleaseObject () == 0) {
 		        if (m_strVersion != null) {
-		            m_strVersion.ow ();
+		            m_strVersion.__dtor();
 		        }
 			}
 			m_strVersion = null; 
@@ -169,7 +188,7 @@ internal class gtCodecInfo : gtObject
 		if (m_strVersion != null && !Environment.HasShutdownStarted) {
 		    if (m_strVersion.ReleaseObject () == 0) {
 		        if (m_strVersion != null) {
-		            m_strVersion.ow ();
+		            m_strVersion.__dtor();
 		        }
 			}
 			m_strVersion = null; 
@@ -180,7 +199,7 @@ internal class gtCodecInfo : gtObject
 		if (m_strExtensions != null && !Environment.HasShutdownStarted) {
 		    if (m_strExtensions.ReleaseObject () == 0) {
 		        if (m_strExtensions != null) {
-		            m_strExtensions.ow ();
+		            m_strExtensions.__dtor();
 		        }
 			}
 			m_strExtensions = null; 
@@ -196,7 +215,7 @@ internal class gtCodecInfo : gtObject
 		if (m_strExtensions != null && !Environment.HasShutdownStarted) {
 		    if (m_strExtensions.ReleaseObject () == 0) {
 		        if (m_strExtensions != null) {
-		            m_strExtensions.ow ();
+		            m_strExtensions.__dtor();
 		        }
 			}
 			m_strExtensions = null; 
@@ -210,7 +229,7 @@ internal class gtCodecInfo : gtObject
 		if (m_strMimeTypes != null && !Environment.HasShutdownStarted) {
 		    if (m_strMimeTypes.ReleaseObject () == 0) {
 		        if (m_strMimeTypes != null) {
-		            m_strMimeTypes.ow ();
+		            m_strMimeTypes.__dtor();
 		        }
 			}
 			m_strMimeTypes = null; 
@@ -221,7 +240,7 @@ internal class gtCodecInfo : gtObject
 		if (m_strMimeTypes != null && !Environment.HasShutdownStarted) {
 		    if (m_strMimeTypes.ReleaseObject () == 0) {
 		        if (m_strMimeTypes != null) {
-		            m_strMimeTypes.ow ();
+		            m_strMimeTypes.__dtor();
 		        }
 			}
 			m_strMimeTypes = null; 
@@ -229,7 +248,7 @@ internal class gtCodecInfo : gtObject
 		m_strMimeTypes = new gtString(mimeTypes);
 	}
 	/// <summary>
-	/// Same order as SetCopyright; the old magic object is destroyed with om() rather than ow().
+	/// Same order as SetCopyright; the old magic object is torn down as a gtObject, not as a gtString.
 	/// </summary>
 	public void SetMagic (gtObject magic) {
 		if (magic != null) {
@@ -239,7 +258,7 @@ internal class gtCodecInfo : gtObject
 		if (m_objMagic != null && !Environment.HasShutdownStarted) {
 		    if (m_objMagic.ReleaseObject () == 0) {
 		        if (m_objMagic != null) {
-		            m_objMagic.om ();
+		            m_objMagic.__dtor();
 		        }
 			}
 			m_objMagic = null; 
@@ -258,6 +277,5 @@ internal class gtCodecInfo : gtObject
 public void DestroyCodecInfo()
 {
     System.GC.SuppressFinalize(this);
-    Finalize();
 }
 }

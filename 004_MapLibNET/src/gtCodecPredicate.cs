@@ -19,10 +19,15 @@ namespace MapLibNET
         {
         }
 
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool Apply(gtCodecInfo info)
+        {
+            return _Apply(info);
+        }
+
         public void DestroyPredicate()
         {
             System.GC.SuppressFinalize((object)this);
-            ((gtObject)this).Finalize();
         }
     }
 }

@@ -5,9 +5,6 @@ namespace MapLibNET
 {
     partial class gtCriticalSection
     {
-        public gtCriticalSection()
-        {
-        }
 
         public void Lock()
         {
@@ -16,13 +13,5 @@ namespace MapLibNET
             Monitor.Enter(this);
         }
 
-        public void Unlock()
-        {
-            Monitor.Exit(this);
-        }
-        /// <summary>
-        /// Destroys the object
-        /// </summary>
-        public void ok() { GC.SuppressFinalize(this); Finalize(); }
     }
 }

@@ -6,16 +6,6 @@ namespace MapLibNET
 {
 	partial class gtCustomGrid : gtObject
     {
-        private short m_datum_inx;
-        private gtCustomDatum m_custom_datum;
-        private int m_algorithm;
-        private double m_false_easting;
-        private double m_false_northing;
-        private double m_longitude_of_origin;
-        private double m_latitude_of_origin;
-        private double m_scale_factor;
-        private double m_latitude_sp1;
-        private double m_latitude_sp2;
 
         public gtCustomGrid() //constructor
         {
@@ -38,7 +28,7 @@ namespace MapLibNET
             }
             finally
             {
-                if (!bInit) { this.om(); }
+                if (!bInit) { this.__dtor(); }
             }
         }
 
@@ -66,7 +56,7 @@ namespace MapLibNET
             }
             finally
             {
-                if (!bInit) { this.om(); }
+                if (!bInit) { this.__dtor(); }
             }
         }
 
@@ -105,7 +95,7 @@ namespace MapLibNET
                         if (tmpCustomDatum != null && !Environment.HasShutdownStarted
                             && tmpCustomDatum.ReleaseObject() == 0)
                         {
-                            tmpCustomDatum.oo();
+                            tmpCustomDatum.__dtor();
                         }
                     }
                 }
@@ -118,224 +108,54 @@ namespace MapLibNET
         }
 
 
-        public short GetDatumInx()
-        {
-            if (m_err_num != 0) { m_clear_err0(); }
-            return m_datum_inx;
-        }
-
-
-        /// <summary>
-        /// Creates an empty datum on first use. The caller receives an added reference and must
-        /// release it.
-        /// </summary>
-        public gtCustomDatum GetCustomDatum()
-        {
-            if (m_err_num != 0) { m_clear_err0(); }
-
-            if (m_custom_datum == null) { m_custom_datum = new gtCustomDatum(); }
-            gtCustomDatum tmp = m_custom_datum;
-            if (tmp != null) { tmp.AddReference(); }
-            return m_custom_datum;
-        }
-
-
-        /// <summary>
-        /// Adds the new reference before dropping the old one, so passing the datum already held
-        /// does not free it. Always switches the index to the custom datum, even when v is null.
-        /// </summary>
-        public void SetCustomDatum(gtCustomDatum v)
-        {
-            if (m_err_num != 0) { this.m_clear_err0(); }
-
-            if (v != null) { v.AddReference(); }
-
-            if (m_custom_datum != null && !Environment.HasShutdownStarted)
-            {
-                if (m_custom_datum.ReleaseObject() == 0)
-                {
-                    gtCustomDatum tmp = m_custom_datum;
-                    if (tmp != null) { tmp.oo(); }
-                }
-                m_custom_datum = null;
-            }
-
-            m_custom_datum   = v;
-            m_datum_inx = 28;
-        }
-
-
-        public int GetAlgorithm()
-        {
-            if (m_err_num != 0) {m_clear_err0();}
-            return m_algorithm;
-        }
-
-
-        public void SetAlgorithm(int v)
-        { 
-            if (m_err_num != 0) {m_clear_err0();}
-            m_algorithm = v;
-        }
-
-
-        public double GetFalseEasting()
-        {
-            if (m_err_num != 0) { this.m_clear_err0(); }
-            return m_false_easting;
-        }
-
-
-        public double GetFalseNorthing()
-        {
-            if (m_err_num != 0) { this.m_clear_err0(); }
-            return m_false_northing;
-        }
-
-
-        public void SetFalseEasting(double v)
-        {
-            if (m_err_num != 0) { this.m_clear_err0(); }
-            m_false_easting = v;
-        }
-
-
-        public void SetFalseNorthing(double v)
-        {
-            if (m_err_num != 0) { this.m_clear_err0(); }
-            m_false_northing = v;
-        }
-
-
-        public double GetLongitudeOfOriginRads()
-        {
-            if (m_err_num != 0) { m_clear_err0(); }
-            return m_longitude_of_origin;
-        }
-
-
-        public double GetLatitudeOfOriginRads()
-        {
-            if (m_err_num != 0) { this.m_clear_err0(); }
-            return m_latitude_of_origin;
-        }
-
-
-        public void SetLongitudeOfOriginRads(double v)
-        {
-            if (m_err_num != 0) { this.m_clear_err0(); }
-            m_longitude_of_origin = v;
-        }
-
-
-        public void SetLatitudeOfOriginRads(double v)
-        {
-            if (m_err_num != 0) { this.m_clear_err0(); }
-            m_latitude_of_origin = v;
-        }
-
-
-        public double GetLatitudeSP1Rads()
-        {
-            if (m_err_num != 0) { this.m_clear_err0(); }
-            return m_latitude_sp1;
-        }
-
-
-        public double GetLatitudeSP2Rads()
-        {
-            if (m_err_num != 0) { this.m_clear_err0(); }
-            return m_latitude_sp2;
-        }
-
-
-        public void SetLatitudeSP1Rads(double v)
-        {
-            if (m_err_num != 0) { this.m_clear_err0(); }
-            m_latitude_sp1 = v;
-        }
-
-
-        public void SetLatitudeSP2Rads(double v)
-        {
-            if (m_err_num != 0) { this.m_clear_err0(); }
-            m_latitude_sp2 = v;
-        }
-
-
         public double GetLongitudeOfOriginDecDeg()
         {
             if (m_err_num != 0) { this.m_clear_err0(); }
             // Radians to degrees; for example pi/2 gives 90.0.
-            return m_longitude_of_origin * 180.0 / Module1.M_PI;
+            return m_longitude_of_origin * 180.0 / Module.M_PI;
         }
 
 
         public double GetLatitudeOfOriginDecDeg()
         {
             if (m_err_num != 0) { this.m_clear_err0(); }
-            return m_latitude_of_origin * 180.0 / Module1.M_PI;
-        }
-
-
-        public void SetLongitudeOfOriginDecDeg(double v)
-        {
-            if (m_err_num != 0) { this.m_clear_err0(); }
-            m_longitude_of_origin = v * Module1.M_PI / 180.0;
+            return m_latitude_of_origin * 180.0 / Module.M_PI;
         }
 
 
         public void SetLatitudeOfOriginDecDeg(double v)
         {
             if (m_err_num != 0) { this.m_clear_err0(); }
-            m_latitude_of_origin = v * Module1.M_PI / 180.0;
+            m_latitude_of_origin = v * Module.M_PI / 180.0;
         }
 
 
         public double GetLatitudeSP1DecDeg()
         {
             if (m_err_num != 0) { this.m_clear_err0(); }
-            return m_latitude_sp1 * 180.0 / Module1.M_PI;
+            return m_latitude_sp1 * 180.0 / Module.M_PI;
         }
 
 
         public double GetLatitudeSP2DecDeg()
         {
             if (m_err_num != 0) { this.m_clear_err0(); }
-            return m_latitude_sp2 * 180.0 / Module1.M_PI;
+            return m_latitude_sp2 * 180.0 / Module.M_PI;
         }
 
 
         public void SetLatitudeSP1DecDeg(double v)
         {
             if (m_err_num != 0) { this.m_clear_err0(); }
-            m_latitude_sp1 = v * Module1.M_PI / 180.0;
+            m_latitude_sp1 = v * Module.M_PI / 180.0;
         }
 
 
         public void SetLatitudeSP2DecDeg(double v)
         {
             if (m_err_num != 0) { this.m_clear_err0(); }
-            m_latitude_sp2 = v * Module1.M_PI / 180.0;
+            m_latitude_sp2 = v * Module.M_PI / 180.0;
         }
 
-
-        public double GetScaleFactor()
-        {
-            if (m_err_num != 0) { this.m_clear_err0(); }
-            return m_scale_factor;
-        }
-
-
-        public void SetScaleFactor(double v)
-        {
-            if (m_err_num != 0) { this.m_clear_err0(); }
-            m_scale_factor = v;
-        }
-
-        /// <summary>
-        /// Destroys the object
-        /// </summary>
-        public void op() { GC.SuppressFinalize(this); Finalize(); }
     }
 }

@@ -2,12 +2,8 @@ using System;
 
 namespace MapLibNET
 {
-    internal class gtDecompress : gtObject
+    internal partial class gtDecompress : gtObject
     {
-        private gtFile m_file;
-        private z_stream_s m_stream;
-        private unsafe byte* m_input_buf;
-        private int m_input_size;
         public unsafe gtDecompress(gtFile input)
         {
             bool fin_called = false;
@@ -21,13 +17,8 @@ namespace MapLibNET
             finally
             {
                 if (!fin_called)
-                    om();
+                    __dtor();
             }
-        }
-        public void Destroy()
-        {
-            System.GC.SuppressFinalize(this);
-            this.Finalize();
         }
     }
 }

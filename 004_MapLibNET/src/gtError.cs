@@ -10,10 +10,6 @@ namespace MapLibNET
         /// </summary>
         private static gtCriticalSection m_csChangeError = null;
 
-
-    protected int m_err_num;
-        protected unsafe sbyte* m_err_desc;
-
         public unsafe gtError() 
         {
             if (m_csChangeError == null)
@@ -23,7 +19,6 @@ namespace MapLibNET
             m_err_desc = (null);
             m_err_num = 0;
         }
-
 
         public unsafe gtError(int err_num, sbyte* err_desc)
         {
@@ -37,19 +32,6 @@ namespace MapLibNET
             // leftover description.
             this.m_set_err ( err_num, err_desc);
         }
-
-
-        public int GetErrNum() 
-        {
-            return m_err_num;
-        }
-
-
-        public unsafe sbyte* GetErrDesc() 
-        {
-            return m_err_desc;
-        }
-
 
         /// <summary>
         /// Clears the code first, then frees the description under the shared lock; the description
@@ -66,7 +48,7 @@ namespace MapLibNET
                 sbyte* tmp = m_err_desc;
                 if (tmp != null)
                 {
-                    Module1.delete(tmp);
+                    Module.delete(tmp);
                     m_err_desc = (null);
                 }
 
@@ -74,17 +56,5 @@ namespace MapLibNET
             }
         }
 
-
-        private unsafe void m_init()
-        {
-            if (m_csChangeError == null)
-            {
-                m_csChangeError = new gtCriticalSection();
-            }
-            m_err_desc = (null);
-            m_err_num = 0;
-        }
-
-        public void ol() { GC.SuppressFinalize(this); Finalize(); }
     }
 }

@@ -5,16 +5,6 @@ namespace MapLibNET
 {
     partial class gtIcon : gtDrawObject
     {
-        gtFile m_file;
-        int m_file_pos;
-        gt_icon_header m_header;
-        gtBitmap m_bitmap;
-        gtString m_name;
-        gtString m_guid;
-        gtString m_description;
-        gtBitmap m_alt_bitmap;
-        gtMetaData m_metadata;
-
         /// <summary>
         /// Passes type 1 to the base class. Setup runs in try so the base object is released if it
         /// throws.
@@ -48,11 +38,6 @@ namespace MapLibNET
                     base.Dispose();
             }
         }
-        public override void Close()
-        {
-            m_clear_err();
-            m_close();
-        }
         public void SetMetaData(gtMetaData metadata)
         {
             if (metadata != null)
@@ -60,126 +45,10 @@ namespace MapLibNET
             if (m_metadata != null && System.Environment.HasShutdownStarted == false)
             {
                 if (m_metadata.ReleaseObject() == 0)
-                    m_metadata.Dispose();
+                    m_metadata.__dtor();
                 m_metadata = null;
             }
             m_metadata = metadata;
-        }
-        public void SetDescription(gtString string_v)
-        {
-            m_clear_err();
-            if (string_v != null)
-                string_v.AddReference();
-            if (m_description != null && System.Environment.HasShutdownStarted == false)
-            {
-                if (m_description.ReleaseObject() == 0)
-                    m_description.Dispose();
-                m_description = null;
-            }
-            m_description = string_v;
-        }
-        public gtPoint GetSize()
-        {
-            return (new gtPoint(GetWidth(), GetHeight()));
-        }
-        /// <summary>
-        /// Hides the base method rather than overriding it, so calls made through a gtDrawObject
-        /// reference skip the bitmap rebuild.
-        /// </summary>
-        public void SetRotationDeg(double v)
-        {
-            m_clear_err();
-            base.SetRotationDeg(v);
-            m_do_zoom_rotate();
-        }
-        public void SetBackground(gtBrush v)
-        {
-            m_clear_err();
-            if (v != null)
-            {
-                // GetBitmap returns an added reference, which is released at once; only m_bitmap
-                // is used afterwards.
-                gtBitmap bitmap = GetBitmap();
-                if (bitmap != null && System.Environment.HasShutdownStarted == false && bitmap.ReleaseObject() == 0)
-                    bitmap.Dispose();
-                if (m_bitmap != null)
-                {
-                    m_bitmap.SetBackground(v);
-                    if (v.GetTransparent())
-                        m_bitmap.SetTransparent(v);
-                    else
-                        m_bitmap.SetTransparent(null);
-                }
-            }
-        }
-        public gtBrush GetBackground()
-        {
-            m_clear_err();
-            gtBrush ret = null;
-            gtBitmap bitmap = GetBitmap();
-            if (bitmap != null && System.Environment.HasShutdownStarted == false && bitmap.ReleaseObject() == 0)
-                bitmap.Dispose();
-            if (m_bitmap != null)
-            {
-                // The returned brush comes from the transparent color when one is set, and from
-                // the background otherwise. Its transparent flag is then set to match the bitmap.
-                if (m_bitmap.IsTransparent())
-                    ret = m_bitmap.GetTransparent();
-                else
-                    ret = m_bitmap.GetBackground();
-                ret.SetTransparent(m_bitmap.IsTransparent());
-            }
-            return ret;
-        }
-        /// <summary>
-        /// Creates an empty metadata set on demand. A found entry's value is copied into a new
-        /// string and the entry's reference is released. Returns null when the name is missing or
-        /// has no value.
-        /// </summary>
-        public unsafe gtString GetMetaDataString(gtString strName)
-        {
-            m_clear_err();
-            if (m_metadata == null)
-                m_metadata = new gtMetaData();
-            gtString string_v = null;
-            gtKeyValue key_value = m_metadata.GetMetaData(strName);
-            if (key_value != null)
-            {
-                if (key_value.GetValue() != null)
-                    string_v = new gtString(key_value.GetValue(), key_value.GetValueSize());
-                if (System.Environment.HasShutdownStarted == false && key_value.ReleaseObject() == 0)
-                    key_value.Dispose();
-            }
-            return string_v;
-        }
-        public unsafe void SetMetaDataString(gtString strName, gtString strValue)
-        {
-            if (m_metadata == null)
-                m_metadata = new gtMetaData();
-            // Stores the raw characters of the value with its length, replacing any existing entry
-            // that has the same name.
-            m_metadata.SetMetaData(strName, strValue.CharString(), strValue.Len());
-        }
-        public bool RemoveMetaDataString(gtString strName)
-        {
-            bool ret = false;
-            if (m_metadata != null)
-                ret = m_metadata.Remove(strName);
-            return ret;
-        }
-        public int GetMetaDataCount()
-        {
-            int ret = 0;
-            if (m_metadata != null)
-                ret = m_metadata.GetCount();
-            return ret;
-        }
-        public gtKeyValue GetMetaData(int index)
-        {
-            m_clear_err();
-            if (m_metadata == null)
-                m_metadata = new gtMetaData();
-            return (m_metadata.GetMetaData(index));
         }
         /// <summary>
         /// The new bitmap is referenced before the old one is released. The object size is then
@@ -193,7 +62,7 @@ namespace MapLibNET
             if (m_bitmap != null && System.Environment.HasShutdownStarted == false)
             {
                 if (m_bitmap.ReleaseObject() == 0)
-                    m_bitmap.Dispose();
+                    m_bitmap.__dtor();
                 m_bitmap = null;
             }
             m_bitmap = bitmap;
@@ -206,7 +75,7 @@ namespace MapLibNET
             if (m_file != null && System.Environment.HasShutdownStarted == false)
             {
                 if (m_file.ReleaseObject() == 0)
-                    m_file.Dispose();
+                    m_file.__dtor();
                 m_file = null;
             }
             m_file_pos = 0;
@@ -283,7 +152,7 @@ namespace MapLibNET
                     if (m_alt_bitmap != null && System.Environment.HasShutdownStarted == false)
                     {
                         if (m_alt_bitmap.ReleaseObject() == 0)
-                            m_alt_bitmap.Dispose();
+                            m_alt_bitmap.__dtor();
                         m_alt_bitmap = null;
                     }
                     // The offsets and the size are truncated to integers before being passed on.
@@ -302,7 +171,7 @@ namespace MapLibNET
                         if (m_alt_bitmap != null && System.Environment.HasShutdownStarted == false)
                         {
                             if (m_alt_bitmap.ReleaseObject() == 0)
-                                m_alt_bitmap.Dispose();
+                                m_alt_bitmap.__dtor();
                             m_alt_bitmap = null;
                         }
                     }
@@ -313,7 +182,7 @@ namespace MapLibNET
                 if (m_alt_bitmap != null && System.Environment.HasShutdownStarted == false)
                 {
                     if (m_alt_bitmap.ReleaseObject() == 0)
-                        m_alt_bitmap.Dispose();
+                        m_alt_bitmap.__dtor();
                     m_alt_bitmap = null;
                 }
                 if (m_bitmap != null)
@@ -323,10 +192,133 @@ namespace MapLibNET
                 }
             }
         }
-        public new void Dispose()
+        void m_init()
         {
-            System.GC.SuppressFinalize(this);
-            Finalize();
+            m_file = null;
+            m_file_pos = 0;
+            m_bitmap = null;
+            m_name = null;
+            m_guid = null;
+            m_description = null;
+            m_alt_bitmap = null;
+            m_metadata = null;
+        }
+        /// <summary>
+        /// The caller gets an added reference and must release it.
+        /// </summary>
+        public gtString GetName()
+        {
+            m_clear_err();
+            if (m_name != null)
+                m_name.AddReference();
+            return m_name;
+        }
+        public void SetName(gtString name)
+        {
+            m_clear_err();
+            if (name != null)
+                name.AddReference();
+            if (m_name != null && System.Environment.HasShutdownStarted == false)
+            {
+                if (m_name.ReleaseObject() == 0)
+                    m_name.__dtor();
+                m_name = null;
+            }
+            m_name = name;
+        }
+        /// <summary>
+        /// An icon without a description gives an empty string. The caller owns one reference.
+        /// </summary>
+        public gtString GetDescription()
+        {
+            m_clear_err();
+            if (m_description == null)
+                return new gtString("");
+            m_description.AddReference();
+            return m_description;
+        }
+        /// <summary>
+        /// Writes the icon chunk (header, name, guid, description), its metadata and its bitmap.
+        /// </summary>
+        public unsafe void Save(gtFile file)
+        {
+            m_clear_err();
+            gtBitmap bitmap = GetBitmap();
+            if (bitmap == null)
+                return;
+            gtChunk chunk = new gtChunk();
+            m_header.width = bitmap.GetWidth();
+            m_header.height = bitmap.GetHeight();
+            m_header.offset_x = GetOffsetX();
+            m_header.offset_y = GetOffsetY();
+            m_header.compression = 0;
+            chunk.WriteHeader(file, gtChunk.ID_ICON, 0);
+            fixed (gt_icon_header* header = &m_header)
+                file.Write((void*)header, sizeof(gt_icon_header));
+            chunk.WriteString(file, m_name);
+            chunk.WriteString(file, m_guid);
+            chunk.WriteString(file, m_description);
+            chunk.WriteSize(file, file.Tell() - chunk.GetLastChunk() - 8);
+            if (m_copy_err(chunk) == 0)
+            {
+                if (m_metadata == null)
+                    m_metadata = new gtMetaData();
+                m_metadata.Save(file);
+                if (m_copy_err(m_metadata) == 0)
+                {
+                    bitmap.SavePICH(file, m_header.compression);
+                    bitmap.SavePICP(file);
+                    bitmap.SavePICD(file, m_header.compression);
+                    m_copy_err(bitmap);
+                }
+            }
+            if (System.Environment.HasShutdownStarted == false && chunk.ReleaseObject() == 0)
+                chunk.__dtor();
+            if (System.Environment.HasShutdownStarted == false && bitmap.ReleaseObject() == 0)
+                bitmap.__dtor();
+        }
+        /// <summary>
+        /// Reads what Save wrote. The bitmap stays in the file and GetBitmap reads it on first
+        /// use; size and offsets come from the header.
+        /// </summary>
+        public unsafe void LoadFromMapLib(gtFile file)
+        {
+            uint id;
+            int size;
+
+            m_clear_err();
+            gtChunk chunk = new gtChunk();
+            chunk.ReadHeader(file, &id, &size);
+            if (m_copy_err(chunk) == 0 && id != gtChunk.ID_ICON)
+                m_set_err(10011, gtChunk.ERRMSG_INVALID_MAPLIB);
+            if (m_err_num == 0)
+            {
+                fixed (gt_icon_header* header = &m_header)
+                    file.Read((void*)header, sizeof(gt_icon_header));
+                m_name = chunk.ReadString(file);
+                m_guid = chunk.ReadString(file);
+                m_description = chunk.ReadString(file);
+                if (m_copy_err(chunk) == 0)
+                {
+                    m_metadata = new gtMetaData();
+                    m_metadata.LoadFromMapLib(file);
+                    m_copy_err(m_metadata);
+                }
+            }
+            if (m_err_num == 0)
+            {
+                file.AddReference();
+                m_file = file;
+                m_file_pos = file.Tell();
+                SetWidth(m_header.width);
+                SetHeight(m_header.height);
+                SetOffsetX(m_header.offset_x);
+                SetOffsetY(m_header.offset_y);
+                chunk.SkipChunks(file, 3);
+                m_copy_err(chunk);
+            }
+            if (System.Environment.HasShutdownStarted == false && chunk.ReleaseObject() == 0)
+                chunk.__dtor();
         }
     }
 }

@@ -28,19 +28,19 @@ namespace MapLibNET
                 AddDecoder(gifDecoder);
                 if (gifDecoder != null && !System.Environment.HasShutdownStarted && gifDecoder.ReleaseObject() == 0)
                 {
-                    gifDecoder.py();
+                    gifDecoder.__dtor();
                 }
                 gtBmpImageDecoder bmpDecoder = new gtBmpImageDecoder();
                 AddDecoder(bmpDecoder);
                 if (bmpDecoder != null && !System.Environment.HasShutdownStarted && bmpDecoder.ReleaseObject() == 0)
                 {
-                    bmpDecoder.pr();
+                    bmpDecoder.DestroyBmpImageDecoder();
                 }
                 gtBmpImageEncoder bmpEncoder = new gtBmpImageEncoder();
                 AddEncoder(bmpEncoder);
                 if (bmpEncoder != null && !System.Environment.HasShutdownStarted && bmpEncoder.ReleaseObject() == 0)
                 {
-                    bmpEncoder.ps();
+                    bmpEncoder.DestroyBmpImageEncoder();
                 }
                 constructed = true;
             }
@@ -48,8 +48,163 @@ namespace MapLibNET
             {
                 if (!constructed)
                 {
-                    om();
+                    __dtor();
                 }
+            }
+        }
+
+        /// <summary>
+        /// The list takes its own reference to the codec.
+        /// </summary>
+        public void AddDecoder(gtImageDecoder decoder)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            m_listDecoders.Insert(decoder);
+        }
+
+        public void AddEncoder(gtImageEncoder encoder)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            m_listEncoders.Insert(encoder);
+        }
+
+        /// <summary>
+        /// The first registered decoder whose codec info the predicate accepts, with a reference for
+        /// the caller to release; null with error 10011 when none does.
+        /// </summary>
+        public gtImageDecoder GetDecoder(gtCodecPredicate predicate)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            return (gtImageDecoder)m_find(m_listDecoders, predicate, null);
+        }
+
+        public gtImageEncoder GetEncoder(gtCodecPredicate predicate)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            return (gtImageEncoder)m_find(m_listEncoders, predicate, null);
+        }
+
+        /// <summary>
+        /// Like GetDecoder, but the decoder must also accept the file itself; the file is left
+        /// where it was. A file that did not open gives its own error.
+        /// </summary>
+        public gtImageDecoder FindDecoder(gtFile hFile, gtCodecPredicate predicate)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            if (m_copy_err(hFile) != 0)
+            {
+                return null;
+            }
+            return (gtImageDecoder)m_find(m_listDecoders, predicate, hFile);
+        }
+
+        /// <summary>
+        /// Walks a codec list in registration order for the first codec the predicate accepts and,
+        /// when hFile is given, that can load the file.
+        /// </summary>
+        private unsafe gtObject m_find(gtLinkedList list, gtCodecPredicate predicate, gtFile hFile)
+        {
+            gtObject codec = list.First();
+            while (codec != null)
+            {
+                gtImageDecoder decoder = codec as gtImageDecoder;
+                gtCodecInfo info = (decoder != null) ? decoder.GetCodecInfo() : ((gtImageEncoder)codec).GetCodecInfo();
+                bool accepted = predicate.Apply(info);
+                if (info != null && !System.Environment.HasShutdownStarted && info.ReleaseObject() == 0)
+                {
+                    info.DestroyCodecInfo();
+                }
+                if (accepted && (hFile == null || decoder.CanLoad(hFile)))
+                {
+                    return codec;
+                }
+                if (!System.Environment.HasShutdownStarted && codec.ReleaseObject() == 0)
+                {
+                    codec.__dtor();
+                }
+                codec = list.Next();
+            }
+            m_set_err(10011, Module.ERRMSG_INVALID_IMAGE_FORMAT);
+            return null;
+        }
+
+        /// <summary>
+        /// "desc|ext" pairs of the decoders joined by '|', as GetSaveFilterString does for the
+        /// encoders, with "All files|*.*" after them when appendAllFiles is set.
+        /// </summary>
+        public gtString GetLoadFilterString(bool appendAllFiles)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            gtStringBuffer buffer = new gtStringBuffer();
+            gtImageDecoder decoder = (gtImageDecoder)m_listDecoders.First();
+            while (decoder != null)
+            {
+                if (buffer.GetLength() > 0)
+                {
+                    buffer.Append((sbyte)'|');
+                }
+                m_append_filter(buffer, decoder.GetCodecInfo());
+                if (!System.Environment.HasShutdownStarted && decoder.ReleaseObject() == 0)
+                {
+                    decoder.__dtor();
+                }
+                decoder = (gtImageDecoder)m_listDecoders.Next();
+            }
+            if (appendAllFiles)
+            {
+                gtString allFiles = new gtString(buffer.GetLength() > 0 ? "|All files|*.*" : "All files|*.*");
+                buffer.Append(allFiles);
+                if (!System.Environment.HasShutdownStarted && allFiles.ReleaseObject() == 0)
+                {
+                    allFiles.__dtor();
+                }
+            }
+            gtString filterString = buffer.GetString();
+            if (!System.Environment.HasShutdownStarted && buffer.ReleaseObject() == 0)
+            {
+                buffer.__dtor();
+            }
+            return filterString;
+        }
+
+        /// <summary>
+        /// Appends "desc|ext" of one codec and releases its info.
+        /// </summary>
+        private void m_append_filter(gtStringBuffer buffer, gtCodecInfo info)
+        {
+            gtString description = info.Description();
+            gtString extensions = info.Extensions();
+            buffer.Append(description);
+            buffer.Append((sbyte)'|');
+            buffer.Append(extensions);
+            foreach (gtString text in new[] { extensions, description })
+            {
+                if (text != null && !System.Environment.HasShutdownStarted && text.ReleaseObject() == 0)
+                {
+                    text.__dtor();
+                }
+            }
+            if (!System.Environment.HasShutdownStarted && info.ReleaseObject() == 0)
+            {
+                info.DestroyCodecInfo();
             }
         }
 
@@ -193,7 +348,7 @@ namespace MapLibNET
             gtImageDecoder decoder = FindDecoder(file);
             if (file != null && !System.Environment.HasShutdownStarted && file.ReleaseObject() == 0)
             {
-                file.oz();
+                file.__dtor();
             }
             return decoder;
         }
@@ -208,7 +363,7 @@ namespace MapLibNET
             gtImageDecoder decoder = FindDecoder(file);
             if (file != null && !System.Environment.HasShutdownStarted && file.ReleaseObject() == 0)
             {
-                file.oz();
+                file.__dtor();
             }
             return decoder;
         }
@@ -249,7 +404,7 @@ namespace MapLibNET
             // A counter of Count minus one puts a separator after every pair except the last. With
             // no encoders the result is empty.
             int remaining = m_listEncoders.Count() - 1;
-            gtImageEncoder encoder = m_listEncoders.First();
+            gtImageEncoder encoder = (gtImageEncoder)m_listEncoders.First();
             while (encoder != null)
             {
                 gtCodecInfo info = encoder.GetCodecInfo();
@@ -264,28 +419,28 @@ namespace MapLibNET
                 }
                 if (extensions != null && !System.Environment.HasShutdownStarted && extensions.ReleaseObject() == 0)
                 {
-                    extensions.ow();
+                    extensions.__dtor();
                 }
                 if (description != null && !System.Environment.HasShutdownStarted && description.ReleaseObject() == 0)
                 {
-                    description.ow();
+                    description.__dtor();
                 }
                 if (info != null && !System.Environment.HasShutdownStarted && info.ReleaseObject() == 0)
                 {
-                    info.pt();
+                    info.DestroyCodecInfo();
                 }
                 // Each encoder comes back from First or Next with a reference taken, so it is
                 // released on every pass.
                 if (!System.Environment.HasShutdownStarted && encoder.ReleaseObject() == 0)
                 {
-                    encoder.pp();
+                    encoder.__dtor();
                 }
-                encoder = m_listEncoders.Next();
+                encoder = (gtImageEncoder)m_listEncoders.Next();
             }
             gtString filterString = buffer.GetString();
             if (buffer != null && !System.Environment.HasShutdownStarted && buffer.ReleaseObject() == 0)
             {
-                buffer.oy();
+                buffer.__dtor();
             }
             return filterString;
         }
@@ -293,7 +448,6 @@ namespace MapLibNET
         public void DestroyCodecManager()
         {
             System.GC.SuppressFinalize((object)this);
-            Finalize();
         }
     }
 }

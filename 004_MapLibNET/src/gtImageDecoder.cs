@@ -8,8 +8,36 @@ internal abstract partial class gtImageDecoder : gtObject {
         /// Codec description for this decoder.
         /// </summary>
         public abstract gtCodecInfo GetCodecInfo ();
-        protected abstract gtBitmap _Load (gtFile hFile);
-        protected abstract gtImageInfo _GetImageInfo (gtFile hFile);
+
+	/// <summary>
+	/// Size, depth and palette read from the head of the file, or null when this decoder cannot
+	/// read it; the file is left where it was.
+	/// </summary>
+	public gtImageInfo GetImageInfo (gtFile hFile)
+	{
+		if (m_err_num != 0) {
+			m_clear_err0();
+		}
+		return _GetImageInfo (hFile);
+	}
+	public gtBitmap Load (gtFile hFile)
+	{
+		if (m_err_num != 0) {
+			m_clear_err0();
+		}
+		return _Load (hFile);
+	}
+	public gtBitmap Load (gtFile hFile, gtWindow window)
+	{
+		if (m_err_num != 0) {
+			m_clear_err0();
+		}
+		return _Load (hFile, window);
+	}
+	public bool CanLoad (gtFile hFile)
+	{
+		return _CanLoad (hFile);
+	}
 	protected virtual gtBitmap _Load (gtFile hFile,
 				gtWindow window)
     {
@@ -32,15 +60,10 @@ internal abstract partial class gtImageDecoder : gtObject {
 		if (info != null && !Environment.HasShutdownStarted) {
 		    // Destroyed only when the last reference is dropped; skipped during shutdown.
 		    if (info.ReleaseObject () == 0) {
-		        info.DestroyImageInfo ();
+		        info.__dtor ();
 		    }
 		}
 		
         return b;
 	}
-    public void DestroyImageDecoder()
-    {
-        System.GC.SuppressFinalize(this);
-        Finalize();
-    }
 }

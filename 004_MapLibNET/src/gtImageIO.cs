@@ -29,7 +29,7 @@ namespace MapLibNET
             {
                 if (!constructed)
                 {
-                    om();
+                    __dtor();
                 }
             }
         }
@@ -50,7 +50,7 @@ namespace MapLibNET
             {
                 if (!constructed)
                 {
-                    om();
+                    __dtor();
                 }
             }
         }
@@ -257,7 +257,6 @@ namespace MapLibNET
         public void DestroyImageIO()
         {
             System.GC.SuppressFinalize((object)this);
-            Finalize();
         }
     }
 }

@@ -6,9 +6,7 @@ using System;
 /// Owns a native copy of a bitmap info header and a palette pointer; both are freed through
 /// mapnative.
 /// </summary>
-internal class gtImageInfo : gtObject {
-	private unsafe BITMAPINFOHEADER* m_header;
-	private unsafe RGBQUAD* m_palette;
+internal partial class gtImageInfo : gtObject {
 
 	public unsafe gtImageInfo () {
 		BITMAPINFOHEADER* t;
@@ -19,7 +17,7 @@ try {
 		m_header = t;
 		m_palette = null;
 ___rt_b = true;
-} finally { if (!___rt_b) { om (); } }
+} finally { if (!___rt_b) { __dtor (); } }
 }
 
 	public unsafe int Width () {
@@ -48,13 +46,6 @@ ___rt_b = true;
 	/// </summary>
 	public unsafe int GetTotalByteSize () {
         return (int) m_header->biSizeImage;
-	}
-	public unsafe void GetBitmapInfoHeader (
-			BITMAPINFOHEADER* header) {
-		if (header != null) {
-			mapnative.nm_memcpy (header, (void*) m_header, sizeof (
-							BITMAPINFOHEADER));
-		}
 	}
 	/// <summary>
 	/// Replaces the held header with a fresh copy; a null argument leaves it unchanged.
@@ -102,9 +93,14 @@ ___rt_b = true;
 		}
 		m_palette=palette;
 	}
-public void DestroyImageInfo()
-{
-    System.GC.SuppressFinalize(this);
-    Finalize();
-}
+	/// <summary>
+	/// Frees the header and the palette when the last reference goes.
+	/// </summary>
+	public override unsafe void Close () {
+		if (m_header != null) {
+			mapnative.nm_delete (m_header);
+			m_header = null;
+		}
+		SetPalette (null);
+	}
 }

@@ -26,7 +26,7 @@ namespace MapLibNET
             {
                 if (!constructed)
                 {
-                    om();
+                    __dtor();
                 }
             }
         }
@@ -58,7 +58,7 @@ namespace MapLibNET
             {
                 if (!constructed)
                 {
-                    om();
+                    __dtor();
                 }
             }
         }
@@ -77,7 +77,7 @@ namespace MapLibNET
             gtBitmap bitmap = Load(file, window, decoder);
             if (file != null && !System.Environment.HasShutdownStarted && file.ReleaseObject() == 0)
             {
-                file.oz();
+                file.__dtor();
             }
             return bitmap;
         }
@@ -92,7 +92,7 @@ namespace MapLibNET
             gtBitmap bitmap = Load(file, window, decoder);
             if (file != null && !System.Environment.HasShutdownStarted && file.ReleaseObject() == 0)
             {
-                file.oz();
+                file.__dtor();
             }
             return bitmap;
         }
@@ -111,7 +111,7 @@ namespace MapLibNET
             gtBitmap bitmap = Load(szPath, window);
             if (window != null && !System.Environment.HasShutdownStarted && window.ReleaseObject() == 0)
             {
-                window.pk();
+                window.__dtor();
             }
             return bitmap;
         }
@@ -126,9 +126,104 @@ namespace MapLibNET
             gtBitmap bitmap = Load(file, window);
             if (file != null && !System.Environment.HasShutdownStarted && file.ReleaseObject() == 0)
             {
-                file.oz();
+                file.__dtor();
             }
             return bitmap;
+        }
+
+        /// <summary>
+        /// Loads through decoder, or through the first registered decoder that accepts the file
+        /// (one that can load a part when a window is given) when decoder is null. The window asks
+        /// for that part of the image only.
+        /// </summary>
+        public gtBitmap Load(gtFile hFile, gtWindow window, gtImageDecoder decoder)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            if (decoder != null)
+            {
+                decoder.AddReference();
+            }
+            else
+            {
+                if (window != null)
+                {
+                    gtMatchPartial predicate = new gtMatchPartial();
+                    decoder = m_codecManager.FindDecoder(hFile, predicate);
+                    if (!System.Environment.HasShutdownStarted && predicate.ReleaseObject() == 0)
+                    {
+                        predicate.DestroyMatchPartial();
+                    }
+                }
+                else
+                {
+                    decoder = m_codecManager.FindDecoder(hFile);
+                }
+                if (m_copy_err(m_codecManager) != 0)
+                {
+                    return null;
+                }
+            }
+            gtBitmap bitmap = (window != null) ? decoder.Load(hFile, window) : decoder.Load(hFile);
+            m_copy_err(decoder);
+            if (!System.Environment.HasShutdownStarted && decoder.ReleaseObject() == 0)
+            {
+                decoder.__dtor();
+            }
+            return bitmap;
+        }
+
+        public gtBitmap Load(gtFile hFile, gtWindow window)
+        {
+            return Load(hFile, window, null);
+        }
+
+        public gtBitmap Load(gtFile hFile, gtImageDecoder decoder)
+        {
+            return Load(hFile, null, decoder);
+        }
+
+        public gtBitmap Load(gtFile hFile)
+        {
+            return Load(hFile, null, null);
+        }
+
+        /// <summary>
+        /// Size, depth and palette of the image in the file, from the first decoder that accepts
+        /// it; null with error 10011 when none does.
+        /// </summary>
+        public gtImageInfo GetImageInfo(gtFile hFile)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            gtImageDecoder decoder = m_codecManager.FindDecoder(hFile);
+            if (m_copy_err(m_codecManager) != 0)
+            {
+                return null;
+            }
+            gtImageInfo info = decoder.GetImageInfo(hFile);
+            m_copy_err(decoder);
+            if (!System.Environment.HasShutdownStarted && decoder.ReleaseObject() == 0)
+            {
+                decoder.__dtor();
+            }
+            return info;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool IsImage(gtFile hFile)
+        {
+            gtImageInfo info = GetImageInfo(hFile);
+            bool isImage = info != null;
+            if (info != null && !System.Environment.HasShutdownStarted && info.ReleaseObject() == 0)
+            {
+                info.__dtor();
+            }
+            return isImage;
         }
 
         public gtBitmap Load(gtString strPath, int x0, int y0, int width, int height)
@@ -141,7 +236,7 @@ namespace MapLibNET
             gtBitmap bitmap = Load(strPath, window);
             if (window != null && !System.Environment.HasShutdownStarted && window.ReleaseObject() == 0)
             {
-                window.pk();
+                window.__dtor();
             }
             return bitmap;
         }
@@ -156,7 +251,7 @@ namespace MapLibNET
             gtBitmap bitmap = Load(file, window);
             if (file != null && !System.Environment.HasShutdownStarted && file.ReleaseObject() == 0)
             {
-                file.oz();
+                file.__dtor();
             }
             return bitmap;
         }
@@ -171,7 +266,7 @@ namespace MapLibNET
             gtBitmap bitmap = Load(hFile, window);
             if (window != null && !System.Environment.HasShutdownStarted && window.ReleaseObject() == 0)
             {
-                window.pk();
+                window.__dtor();
             }
             return bitmap;
         }
@@ -186,7 +281,7 @@ namespace MapLibNET
             gtBitmap bitmap = Load(file, decoder);
             if (file != null && !System.Environment.HasShutdownStarted && file.ReleaseObject() == 0)
             {
-                file.oz();
+                file.__dtor();
             }
             return bitmap;
         }
@@ -201,7 +296,7 @@ namespace MapLibNET
             gtBitmap bitmap = Load(file, decoder);
             if (file != null && !System.Environment.HasShutdownStarted && file.ReleaseObject() == 0)
             {
-                file.oz();
+                file.__dtor();
             }
             return bitmap;
         }
@@ -216,7 +311,7 @@ namespace MapLibNET
             gtBitmap bitmap = Load(file);
             if (file != null && !System.Environment.HasShutdownStarted && file.ReleaseObject() == 0)
             {
-                file.oz();
+                file.__dtor();
             }
             return bitmap;
         }
@@ -231,7 +326,7 @@ namespace MapLibNET
             gtBitmap bitmap = Load(file);
             if (file != null && !System.Environment.HasShutdownStarted && file.ReleaseObject() == 0)
             {
-                file.oz();
+                file.__dtor();
             }
             return bitmap;
         }
@@ -246,7 +341,7 @@ namespace MapLibNET
             gtImageInfo info = GetImageInfo(file);
             if (file != null && !System.Environment.HasShutdownStarted && file.ReleaseObject() == 0)
             {
-                file.oz();
+                file.__dtor();
             }
             return info;
         }
@@ -261,7 +356,7 @@ namespace MapLibNET
             gtImageInfo info = GetImageInfo(file);
             if (file != null && !System.Environment.HasShutdownStarted && file.ReleaseObject() == 0)
             {
-                file.oz();
+                file.__dtor();
             }
             return info;
         }
@@ -277,7 +372,7 @@ namespace MapLibNET
             bool isImage = IsImage(file);
             if (file != null && !System.Environment.HasShutdownStarted && file.ReleaseObject() == 0)
             {
-                file.oz();
+                file.__dtor();
             }
             return isImage;
         }
@@ -293,7 +388,7 @@ namespace MapLibNET
             bool isImage = IsImage(file);
             if (file != null && !System.Environment.HasShutdownStarted && file.ReleaseObject() == 0)
             {
-                file.oz();
+                file.__dtor();
             }
             return isImage;
         }
@@ -367,7 +462,6 @@ namespace MapLibNET
         public void DestroyImageLoader()
         {
             System.GC.SuppressFinalize((object)this);
-            Finalize();
         }
     }
 }

@@ -25,7 +25,7 @@ namespace MapLibNET
             {
                 if (!constructed)
                 {
-                    om();
+                    __dtor();
                 }
             }
         }
@@ -51,7 +51,7 @@ namespace MapLibNET
             {
                 if (!constructed)
                 {
-                    om();
+                    __dtor();
                 }
             }
         }
@@ -67,7 +67,7 @@ namespace MapLibNET
             Save(image, file, encoder);
             if (file != null && !System.Environment.HasShutdownStarted && file.ReleaseObject() == 0)
             {
-                file.oz();
+                file.__dtor();
             }
         }
 
@@ -81,7 +81,44 @@ namespace MapLibNET
             Save(image, file, encoder);
             if (file != null && !System.Environment.HasShutdownStarted && file.ReleaseObject() == 0)
             {
-                file.oz();
+                file.__dtor();
+            }
+        }
+
+        /// <summary>
+        /// Writes image through encoder; a file that did not open gives its own error.
+        /// </summary>
+        public void Save(gtBitmap image, gtFile hFile, gtImageEncoder encoder)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            if (m_copy_err(hFile) != 0)
+            {
+                return;
+            }
+            encoder.Save(hFile, image);
+            m_copy_err(encoder);
+        }
+
+        /// <summary>
+        /// Picks the encoder by the path's extension and saves only when the lookup left no error.
+        /// </summary>
+        public void Save(gtBitmap image, gtString strPath)
+        {
+            if (m_err_num != 0)
+            {
+                m_clear_err0();
+            }
+            gtImageEncoder encoder = m_codecManager.GetEncoderByExtension(strPath);
+            if (m_copy_err(m_codecManager) == 0)
+            {
+                Save(image, strPath, encoder);
+            }
+            if (encoder != null && !System.Environment.HasShutdownStarted && encoder.ReleaseObject() == 0)
+            {
+                encoder.__dtor();
             }
         }
 
@@ -98,7 +135,7 @@ namespace MapLibNET
             gtImageEncoder encoder = m_codecManager.GetEncoderByExtension(strExtension);
             if (strExtension != null && !System.Environment.HasShutdownStarted && strExtension.ReleaseObject() == 0)
             {
-                strExtension.ow();
+                strExtension.__dtor();
             }
             if (m_copy_err(m_codecManager) == 0)
             {
@@ -108,7 +145,7 @@ namespace MapLibNET
             // not the save ran.
             if (encoder != null && !System.Environment.HasShutdownStarted && encoder.ReleaseObject() == 0)
             {
-                encoder.pp();
+                encoder.__dtor();
             }
         }
 
@@ -125,7 +162,7 @@ namespace MapLibNET
             Save(image, strPath);
             if (strPath != null && !System.Environment.HasShutdownStarted && strPath.ReleaseObject() == 0)
             {
-                strPath.ow();
+                strPath.__dtor();
             }
         }
 
@@ -185,7 +222,6 @@ namespace MapLibNET
         public void DestroyImageSaver()
         {
             System.GC.SuppressFinalize((object)this);
-            Finalize();
         }
     }
 }

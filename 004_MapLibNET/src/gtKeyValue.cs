@@ -5,12 +5,8 @@ namespace MapLibNET
     /// <summary>
     /// Pairs a reference-counted key with a private copy of a raw byte value of known size.
     /// </summary>
-    internal class gtKeyValue : gtObject
+    internal partial class gtKeyValue : gtObject
     {
-        private gtString m_strKey;
-        private unsafe sbyte* m_pValue;
-        private int m_iValueSize;
-
         /// <summary>
         /// The key is shared by reference count, but the value bytes are copied, so the caller
         /// keeps ownership of pValue and may free it after this returns.
@@ -31,7 +27,7 @@ namespace MapLibNET
                 m_strKey = strKey;
                 // A size of zero still asks for an allocation and copies nothing; pValue must
                 // point to at least iValueSize readable bytes.
-                m_pValue = (sbyte*)Module1.@new((uint)iValueSize);
+                m_pValue = (sbyte*)Module.@new((uint)iValueSize);
                 for (int index = 0; index < iValueSize; index++)
                 {
                     m_pValue[index] = pValue[index];
@@ -43,7 +39,7 @@ namespace MapLibNET
             {
                 if (!constructed)
                 {
-                    om();
+                    __dtor();
                 }
             }
         }
@@ -78,15 +74,6 @@ namespace MapLibNET
             return m_pValue;
         }
 
-        public int GetValueSize()
-        {
-            if (m_err_num != 0)
-            {
-                m_clear_err0();
-            }
-            return m_iValueSize;
-        }
-
         /// <summary>
         /// Frees the old buffer before copying, so pValue must not point into the current value or
         /// it will be read after it is freed.
@@ -99,21 +86,15 @@ namespace MapLibNET
             }
             if (m_pValue != null)
             {
-                Module1.delete((void*)m_pValue);
+                Module.delete((void*)m_pValue);
                 m_pValue = null;
             }
-            m_pValue = (sbyte*)Module1.@new((uint)iValueSize);
+            m_pValue = (sbyte*)Module.@new((uint)iValueSize);
             for (int index = 0; index < iValueSize; index++)
             {
                 m_pValue[index] = pValue[index];
             }
             m_iValueSize = iValueSize;
-        }
-
-        public void DestroyKeyValue()
-        {
-            System.GC.SuppressFinalize((object)this);
-            Finalize();
         }
     }
 }

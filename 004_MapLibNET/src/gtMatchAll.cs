@@ -18,7 +18,6 @@ namespace MapLibNET
         public void DestroyMatchAll()
         {
             System.GC.SuppressFinalize((object)this);
-            ((gtObject)this).Finalize();
         }
     }
 }

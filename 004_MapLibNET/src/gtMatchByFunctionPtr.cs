@@ -4,13 +4,28 @@ namespace MapLibNET
 {
     internal partial class gtMatchByFunctionPtr : gtCodecPredicate
     {
+        private System.Func<gtCodecInfo, bool> m_function;
+
+        public gtMatchByFunctionPtr(System.Func<gtCodecInfo, bool> function)
+        {
+            m_function = function;
+        }
+
+        /// <summary>
+        /// The given function decides the match.
+        /// </summary>
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        protected override bool _Apply(gtCodecInfo info)
+        {
+            return m_function(info);
+        }
+
         /// <summary>
         /// Releases this predicate without waiting for the garbage collector.
         /// </summary>
         public void DestroyMatchByFunctionPtr()
         {
             System.GC.SuppressFinalize((object)this);
-            ((gtObject)this).Finalize();
         }
     }
 }

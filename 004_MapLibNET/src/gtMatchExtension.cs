@@ -11,15 +11,34 @@ namespace MapLibNET
     {
         private gtString m_strExtension;
 
+        /// <summary>
+        /// Keeps the extension as the codecs list it, "*.bmp": a path gives the text after its last
+        /// dot, and "C:\MAP.BMP", "bmp" and ".bmp" all give "*.bmp".
+        /// </summary>
+        public gtMatchExtension(gtString strPathOrExtension)
+        {
+            string path = strPathOrExtension.NETGetString();
+            m_strExtension = new gtString("*." + path.Substring(path.LastIndexOf('.') + 1).ToLowerInvariant());
+        }
+
+        public override void Close()
+        {
+            if (m_strExtension != null && !System.Environment.HasShutdownStarted && m_strExtension.ReleaseObject() == 0)
+            {
+                m_strExtension.__dtor();
+            }
+            m_strExtension = null;
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         protected override bool _Apply(gtCodecInfo info)
         {
             gtString extensions = info.Extensions();
-            // How a full path is reduced to its extension is left to Compare.
+            // The constructor has reduced a full path to its extension.
             bool matches = m_strExtension.Compare(extensions);
             if (extensions != null && !System.Environment.HasShutdownStarted && extensions.ReleaseObject() == 0)
             {
-                extensions.ow();
+                extensions.__dtor();
             }
             return matches;
         }
@@ -27,7 +46,6 @@ namespace MapLibNET
         public void DestroyMatchExtension()
         {
             System.GC.SuppressFinalize((object)this);
-            Finalize();
         }
     }
 }

@@ -10,6 +10,14 @@ namespace MapLibNET
     {
         private gtString m_strMimeType;
 
+        /// <summary>
+        /// Borrows the caller's string: the predicate lives only through the lookup it is made for.
+        /// </summary>
+        public gtMatchMimeType(gtString strMimeType)
+        {
+            m_strMimeType = strMimeType;
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         protected override bool _Apply(gtCodecInfo info)
         {
@@ -18,7 +26,7 @@ namespace MapLibNET
             bool matches = m_strMimeType.Compare(mimeTypes);
             if (mimeTypes != null && !System.Environment.HasShutdownStarted && mimeTypes.ReleaseObject() == 0)
             {
-                mimeTypes.ow();
+                mimeTypes.__dtor();
             }
             return matches;
         }
@@ -26,7 +34,6 @@ namespace MapLibNET
         public void DestroyMatchMimeType()
         {
             System.GC.SuppressFinalize((object)this);
-            Finalize();
         }
     }
 }

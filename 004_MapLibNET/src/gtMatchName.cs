@@ -10,6 +10,14 @@ namespace MapLibNET
     {
         private gtString m_strName;
 
+        /// <summary>
+        /// Borrows the caller's string: the predicate lives only through the lookup it is made for.
+        /// </summary>
+        public gtMatchName(gtString strName)
+        {
+            m_strName = strName;
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         protected override bool _Apply(gtCodecInfo info)
         {
@@ -19,7 +27,7 @@ namespace MapLibNET
             bool matches = m_strName.Compare(name);
             if (name != null && !System.Environment.HasShutdownStarted && name.ReleaseObject() == 0)
             {
-                name.ow();
+                name.__dtor();
             }
             return matches;
         }
@@ -27,7 +35,6 @@ namespace MapLibNET
         public void DestroyMatchName()
         {
             System.GC.SuppressFinalize((object)this);
-            Finalize();
         }
     }
 }

@@ -17,7 +17,6 @@ namespace MapLibNET
         public void DestroyMatchPartial()
         {
             System.GC.SuppressFinalize((object)this);
-            ((gtObject)this).Finalize();
         }
     }
 }

@@ -2,10 +2,8 @@ using System;
 
 namespace MapLibNET
 {
-    class gtMetaData : gtObject
+    partial class gtMetaData : gtObject
     {
-        gtLinkedList m_listMetaData;
-
         public gtMetaData()
         {
             bool bRet = false;
@@ -18,49 +16,8 @@ namespace MapLibNET
             finally
             {
                 if (bRet == false)
-                    base.Dispose();
+                    __dtor();
             }
-        }
-        /// <summary>
-        /// Sums, per entry, the value size, the key length and two 4-byte fields. Example: key "ab"
-        /// with a 5-byte value adds 15. Entries without a key add nothing.
-        /// </summary>
-        public int GetTotalMetaDataSize()
-        {
-            m_clear_err();
-            int ret = 0;
-            gtKeyValue key_value = (gtKeyValue)m_listMetaData.First();
-            if (key_value != null)
-            {
-                do
-                {
-                    if (key_value != null)
-                    {
-                        gtString key = key_value.GetKey();
-                        if (key != null)
-                        {
-                            ret += (key_value.GetValueSize() + 4 + 4);
-                            ret += key.Len();
-                            if (System.Environment.HasShutdownStarted == false && key.ReleaseObject() == 0)
-                                key.Dispose();
-                        }
-                        if (System.Environment.HasShutdownStarted == false && key_value.ReleaseObject() == 0)
-                            key_value.Dispose();
-                    }
-                    key_value = (gtKeyValue)m_listMetaData.Next();
-                } while (key_value != null);
-            }
-            return ret;
-        }
-        /// <summary>
-        /// Whatever reference GetByIndex holds passes on to the caller.
-        /// </summary>
-        public gtKeyValue GetMetaData(int index)
-        {
-            m_clear_err();
-            gtObject object_in_list = m_listMetaData.GetByIndex(index);
-            m_copy_err(m_listMetaData);
-            return (gtKeyValue)object_in_list;
         }
         /// <summary>
         /// Linear scan. A match is returned with its reference still held, and the caller must
@@ -83,58 +40,17 @@ namespace MapLibNET
                         {
                             found = key.Compare(strName);
                             if (System.Environment.HasShutdownStarted == false && key.ReleaseObject() == 0)
-                                key.Dispose();
+                                key.__dtor();
                         }
                         if (found)
                             break;
                         if (System.Environment.HasShutdownStarted == false && key_value.ReleaseObject() == 0)
-                            key_value.Dispose();
+                            key_value.__dtor();
                     }
                     key_value = (gtKeyValue)m_listMetaData.Next();
                 } while (key_value != null);
             }
             return key_value;
-        }
-        public int GetCount()
-        {
-            m_clear_err();
-            int ret = m_listMetaData.Count();
-            m_copy_err(m_listMetaData);
-            return ret;
-        }
-        public unsafe void SetMetaData(gtString strName, sbyte *pBuffer, int iBufferSize)
-        {
-            m_clear_err();
-            gtKeyValue key_value = GetMetaData(strName);
-            // An existing entry is updated in place; otherwise a new entry is appended at the end
-            // of the list.
-            if (m_copy_err(key_value) == 0 && key_value != null)
-            {
-                key_value.SetValue(pBuffer, iBufferSize);
-                if (System.Environment.HasShutdownStarted == false)
-                {
-                    if (key_value.ReleaseObject() == 0)
-                        key_value.Dispose();
-                    key_value = null;
-                }
-                m_copy_err(key_value);
-            }
-            else
-            {
-                key_value = new gtKeyValue(strName, pBuffer, iBufferSize);
-                // The local reference is released after insertion, leaving ownership with the
-                // list.
-                m_listMetaData.Insert(key_value, -1, false);
-                if (key_value != null && System.Environment.HasShutdownStarted == false)
-                {
-                    if (key_value.ReleaseObject() == 0)
-                        key_value.Dispose();
-                    key_value = null;
-                }
-                m_copy_err(m_listMetaData);
-            }
-            if (key_value != null && System.Environment.HasShutdownStarted == false && key_value.ReleaseObject() == 0)
-                key_value.Dispose();
         }
         public bool Remove(gtString strName)
         {
@@ -148,7 +64,7 @@ namespace MapLibNET
                 m_copy_err(m_listMetaData);
             }
             if (key_value != null && System.Environment.HasShutdownStarted == false && key_value.ReleaseObject() == 0)
-                key_value.Dispose();
+                key_value.__dtor();
             return ret;
         }
 
@@ -169,10 +85,72 @@ namespace MapLibNET
             }
             return pHeader;
         }
-        public new void Dispose()
+        /// <summary>
+        /// Writes the metadata chunk: per entry a gt_meta_chunk_header, the key bytes and the
+        /// value bytes, as GetTotalMetaDataSize counts them.
+        /// </summary>
+        public unsafe void Save(gtFile file)
         {
-            System.GC.SuppressFinalize(this);
-            Finalize();
+            m_clear_err();
+            gtChunk chunk = new gtChunk();
+            chunk.WriteHeader(file, gtChunk.ID_META, GetTotalMetaDataSize());
+            m_copy_err(chunk);
+            gtKeyValue key_value = (gtKeyValue)m_listMetaData.First();
+            while (key_value != null)
+            {
+                gtString key = key_value.GetKey();
+                if (key != null && m_err_num == 0)
+                {
+                    gt_meta_chunk_header header;
+                    header.key_size = key.Len();
+                    header.value_size = key_value.GetValueSize();
+                    file.Write((void*)&header, sizeof(gt_meta_chunk_header));
+                    file.Write((void*)key.CharString(), header.key_size);
+                    file.Write((void*)key_value.GetValue(), header.value_size);
+                    m_copy_err(file);
+                }
+                if (key != null && System.Environment.HasShutdownStarted == false && key.ReleaseObject() == 0)
+                    key.__dtor();
+                if (System.Environment.HasShutdownStarted == false && key_value.ReleaseObject() == 0)
+                    key_value.__dtor();
+                key_value = (gtKeyValue)m_listMetaData.Next();
+            }
+            if (System.Environment.HasShutdownStarted == false && chunk.ReleaseObject() == 0)
+                chunk.__dtor();
+        }
+        /// <summary>
+        /// Reads the metadata chunk Save wrote and adds its entries.
+        /// </summary>
+        public unsafe void LoadFromMapLib(gtFile file)
+        {
+            uint id;
+            int size;
+            gt_meta_chunk_header header;
+
+            m_clear_err();
+            gtChunk chunk = new gtChunk();
+            chunk.ReadHeader(file, &id, &size);
+            if (m_copy_err(chunk) == 0 && id != gtChunk.ID_META)
+                m_set_err(10011, gtChunk.ERRMSG_INVALID_MAPLIB);
+            while (m_err_num == 0 && size > 0)
+            {
+                m_readHeader(&header, file);
+                if (m_err_num != 0)
+                    break;
+                sbyte* buf = (sbyte*)Module.@new((uint)(header.key_size + header.value_size + 1));
+                file.Read((void*)buf, header.key_size + header.value_size);
+                if (m_copy_err(file) == 0)
+                {
+                    gtString key = new gtString(buf, header.key_size);
+                    SetMetaData(key, buf + header.key_size, header.value_size);
+                    if (System.Environment.HasShutdownStarted == false && key.ReleaseObject() == 0)
+                        key.__dtor();
+                }
+                Module.delete((void*)buf);
+                size -= 8 + header.key_size + header.value_size;
+            }
+            if (System.Environment.HasShutdownStarted == false && chunk.ReleaseObject() == 0)
+                chunk.__dtor();
         }
     }
 }

@@ -2,9 +2,8 @@ using System;
 
 namespace MapLibNET
 {
-    internal class gtNOPCryptService : gtCryptService
+    internal partial class gtNOPCryptService : gtCryptService
     {
-        private gtString m_strKey;
         public gtNOPCryptService()
         {
             bool fin_called = false;
@@ -20,7 +19,7 @@ namespace MapLibNET
             finally
             {
                 if (!fin_called)
-                    pc();
+                    __dtor();
             }
         }
         public override void SetKey(gtString strKey)
@@ -38,23 +37,11 @@ namespace MapLibNET
                 {
                     oldKey = this.m_strKey;
                     if (oldKey != null)
-                        oldKey.ow();
+                        oldKey.__dtor();
                 }
                 this.m_strKey = null;
             }
             this.m_strKey = strKey;
-        }
-        public override gtString GetKey()
-        {
-            gtString key;
-            if (m_err_num != 0)
-            {
-                this.m_clear_err0();
-            }
-            key = this.m_strKey;
-            if (key != null)
-                key.AddReference();
-            return this.m_strKey;
         }
         public override unsafe void Encrypt(uint offset, void* buffer, int size)
         {
@@ -63,11 +50,6 @@ namespace MapLibNET
         public override unsafe void Decrypt(uint offset, void* buffer, int size)
         {
             // Empty function
-        }
-        public void Destroy()
-        {
-            System.GC.SuppressFinalize(this);
-            this.Finalize();
         }
     }
 }

@@ -11,8 +11,6 @@ namespace MapLibNET
         /// exclude each other across all instances.
         /// </summary>
         private static gtCriticalSection m_cs = null;
-        private int m_refcnt;
-        private int m_handle;
 
         public unsafe gtObject(int iErrCode, sbyte* strErrDesc)
             : base(iErrCode, strErrDesc)
@@ -27,7 +25,7 @@ namespace MapLibNET
                 m_refcnt = 1;
                 // Handles come from one process-wide counter, so every object made through these
                 // constructors gets a distinct, increasing handle until the int wraps.
-                int p_iHandle = gtInterlocked.Increment(ref Module1.gh);
+                int p_iHandle = gtInterlocked.Increment(ref Module.im);
                 m_handle = p_iHandle;
                 bInit = true;
             }
@@ -37,7 +35,7 @@ namespace MapLibNET
                 // construction leaves no live error state behind.
                 if (!bInit)
                 {
-                    ol();
+                    __dtor();
                 }
             }
 
@@ -50,7 +48,7 @@ namespace MapLibNET
             {
                 if (m_cs == null) { m_cs = new gtCriticalSection(); }
                 m_refcnt = 1;
-                int p_iHandle = gtInterlocked.Increment(ref Module1.gh);
+                int p_iHandle = gtInterlocked.Increment(ref Module.im);
                 m_handle = p_iHandle;
                 bInit = true;
             }
@@ -58,41 +56,11 @@ namespace MapLibNET
             {
                 if (!bInit)
                 {
-                    ol();
+                    __dtor();
                 }
             }
 
         }
-
-        public virtual void Close() { }
-
-        public void AddReference()
-        {
-            gtInterlocked.Increment( ref m_refcnt);
-        }
-
-        /// <summary>
-        /// Close runs exactly once, when the count reaches zero; a further release drives the count
-        /// negative and does not call Close again.
-        /// </summary>
-        public int ReleaseObject()
-        {
-            int iRtn = gtInterlocked.Decrement( ref m_refcnt);
-            if (iRtn == 0)
-            {
-                this.Close();
-            }
-            return (iRtn);
-        }
-
-        public int GetRefCnt() { return m_refcnt; }
-
-
-        public static void InitLock()
-        {
-            if (m_cs == null) { m_cs = new gtCriticalSection(); }
-        }
-
 
         /// <summary>
         /// Throws a NullReferenceException if no gtObject was constructed and InitLock was never
@@ -103,55 +71,5 @@ namespace MapLibNET
             m_cs.Lock();
         }
 
-        public void ExitLock()
-        {
-            m_cs.Unlock();
-        }
-
-
-        public static void StaticLock()
-        {
-            m_cs.Lock();
-        }
-
-
-        public static void StaticUnlock()
-        {
-            m_cs.Unlock();
-        }
-
-
-        public int GetHandle() {return m_handle;}
-
-
-        public void SetHandle(int v) {m_handle = v;}
-
-
-        /// <summary>
-        /// Compares references, not contents; two equal datums built separately are not the same.
-        /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool IsSame(gtObject obj) { return (this == obj); }
-
-
-
-        public virtual void Callback(gtObject a, gtObject b) {}
-
-
-        public virtual gtString GetString() { return null; }
-
-
-        private void m_init()
-        {
-            if (m_cs == null) { m_cs = new gtCriticalSection(); }
-            m_refcnt = 1;
-            m_handle = gtInterlocked.Increment(ref Module1.gh);
-                
-        }
-
-        /// <summary>
-        /// Destroys the object
-        /// </summary>
-        public void om() { GC.SuppressFinalize(this); Finalize(); }
     }
 }

@@ -3,10 +3,8 @@ using System.Runtime.InteropServices;
 
 namespace MapLibNET
 {
-    internal class gtPoint : gtObject
+    internal partial class gtPoint : gtObject
     {
-        private double m_dblX;
-        private double m_dblY;
         public gtPoint(double x, double y)
         {
             bool fin_called = false;
@@ -19,7 +17,7 @@ namespace MapLibNET
             finally
             {
                 if (!fin_called)
-                    om();
+                    __dtor();
             }
         }
         public gtPoint(int x, int y)
@@ -34,7 +32,7 @@ namespace MapLibNET
             finally
             {
                 if (!fin_called)
-                    om();
+                    __dtor();
             }
         }
         public gtPoint()
@@ -49,50 +47,8 @@ namespace MapLibNET
             finally
             {
                 if (!fin_called)
-                    om();
+                    __dtor();
             }
-        }
-        public int GetX()
-        {
-            return (int)(m_dblX);
-        }
-        public int GetY()
-        {
-            return (int)(m_dblY);
-        }
-        public void SetX(int x)
-        {
-            m_dblX = x;
-        }
-        public void SetY(int y)
-        {
-            m_dblY = y;
-        }
-        public double GetDoubleX()
-        {
-            return m_dblX;
-        }
-        public double GetDoubleY()
-        {
-            return m_dblY;
-        }
-        public void SetDoubleX(int x)
-        {
-            m_dblX = x;
-        }
-        public void SetDoubleY(int y)
-        {
-            m_dblY = y;
-        }
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool Compare(gtPoint v)
-        {
-            return this.m_dblX == v.m_dblX && this.m_dblY == v.m_dblY;
-        }
-        public void Destroy()
-        {
-            System.GC.SuppressFinalize(this);
-            this.Finalize();
         }
     }
 }

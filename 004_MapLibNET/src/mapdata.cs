@@ -6,100 +6,23 @@ namespace MapLibNET
 {
 	public partial class zIconData
 	{
-		private gtIcon m_gtIcon;
 
 		// Properties 
-		public string Name
-		{
-			get
-			{
-                // m_check_error runs before the result is used, so a failed native call raises an
-                // exception instead of returning stale text.
-                gtString name = m_gtIcon.GetName();
-                m_check_error();
-                return name.TString();
-			}
-		}
-		public zPoint Size
-		{
-			get
-			{
-                gtIcon icon = m_gtIcon;
-                // Width and height are both read before the error check, so a failure in either
-                // call is reported once.
-                gtPoint size = new gtPoint(icon.GetWidth(), icon.GetHeight());
-                m_check_error();
-                return new zPoint(size);
-			}
-		}
-		public string Description
-		{
-			set
-			{
-                gtString description = new gtString(value);
-                m_gtIcon.SetDescription(description);
-                m_check_error();
-			}
-			get
-			{
-                gtString description = m_gtIcon.GetDescription();
-                m_check_error();
-                return description.TString();
-			}
-		}
-		public int OffsetX
-		{
-			set
-			{
-                m_gtIcon.SetOffsetX(value);
-                m_check_error();
-			}
-			get
-			{
-                int offset = m_gtIcon.GetOffsetX();
-                m_check_error();
-                return offset;
-			}
-		}
-		public int OffsetY
-		{
-			set
-			{
-                m_gtIcon.SetOffsetY(value);
-                m_check_error();
-			}
-			get
-			{
-                int offset = m_gtIcon.GetOffsetY();
-                m_check_error();
-                return offset;
-			}
-		}
 
 		// Methods 
 		internal zIconData(gtIcon icon)
 		{
 			this.m_gtIcon = icon;
 		}
-		
-		internal void SetGtIcon(gtIcon icon)
-		{
-			this.m_gtIcon = icon;
-		}
-		
-		internal gtIcon GetGtIcon()
-		{
-			return this.m_gtIcon;
-		}
+
 	} // zIconData
 
 	/// <summary>
 	/// Wraps a gtPoint. The internal constructor and SetGtPoint share the given point without
 	/// copying it, so changes through X and Y affect the native object.
 	/// </summary>
-	public class zPoint
+	public partial class zPoint
 	{
-		private gtPoint m_gtPoint;
 
 		// Properties 
 		public int X
@@ -113,57 +36,13 @@ namespace MapLibNET
                 m_gtPoint.SetX(value);
 			}
 		}
-		public int Y
-		{
-			get
-			{
-				return m_gtPoint.GetY();
-			}
-			set
-			{
-				m_gtPoint.SetY(value);
-			}
-		}
-		public double DoubleX
-		{
-			get
-			{
-				return m_gtPoint.GetDoubleX();
-			}
-		}
-		public double DoubleY
-		{
-			get
-			{
-				return m_gtPoint.GetDoubleY();
-			}
-		}
 
 		// Methods 
 		public zPoint() : base()
 		{
             m_gtPoint = new gtPoint();
 		}
-		
-		internal zPoint(gtPoint point)
-		{
-            m_gtPoint = point;
-		}
-		
-		public zPoint(int X, int Y) : base()
-		{
-            m_gtPoint = new gtPoint(X, Y);
-		}
-		
-		internal gtPoint GetGtPoint()
-		{
-			return m_gtPoint;
-		}
-		
-		internal void SetGtPoint(gtPoint point)
-		{
-            m_gtPoint = point;
-		}
+
 	} // zPoint
 
 	public partial class zPosition
@@ -275,108 +154,11 @@ namespace MapLibNET
 
 	public partial class zMapData
 	{
-		private gtMap m_gtMap;
 
 		// Properties 
-		public string Name
-		{
-			get
-			{
-                gtString name = m_gtMap.GetName();
-                m_check_error();
-                return name.NETGetString();
-			}
-		}
-		public zPoint Size
-		{
-			get
-			{
-                gtPoint size = m_gtMap.GetSize();
-                m_check_error();
-                return new zPoint(size);
-			}
-		}
 
 		// Methods 
-		internal zMapData(gtMap map)
-		{
-            m_gtMap = map;
-		}
-		
-		/// <summary>
-		/// Takes three reference pairs, each a geographic position and its pixel point. A null
-		/// argument is passed on as null, and the native SetScale decides whether the calibration
-		/// is valid.
-		/// </summary>
-		public void SetScale(zPosition objPosition1, zPoint objPoint1, zPosition objPosition2, zPoint objPoint2, zPosition objPosition3, zPoint objPoint3)
-		{
-			gtPosition position1 = null;
-			gtPoint point1 = null;
-			gtPosition position2 = null;
-			gtPoint point2 = null;
-			gtPosition position3 = null;
-			gtPoint point3 = null;
 
-			if (objPoint3 != null)
-			    point3 = objPoint3.GetGtPoint();
-            if (objPosition3 != null)
-    			position3 = objPosition3.GetGtPosition();
-            if (objPoint2 != null)
-                point2 = objPoint2.GetGtPoint();
-            if (objPosition2 != null)
-    			position2 = objPosition2.GetGtPosition();
-            if (objPoint1 != null)
-    			point1 = objPoint1.GetGtPoint();
-            if (objPosition1 != null)
-    			position1 = objPosition1.GetGtPosition();
-            m_gtMap.SetScale(position1, point1, position2, point2, position3, point3);
-            m_check_error();
-		}
-
-		/// <summary>
-		/// Polar calibration uses four reference pairs instead of three. Null arguments are passed
-		/// through unchanged.
-		/// </summary>
-		public void SetScalePolar(zPosition objPosition1, zPoint objPoint1, zPosition objPosition2, zPoint objPoint2, zPosition objPosition3, zPoint objPoint3, zPosition objPosition4, zPoint objPoint4)
-		{
-			gtPosition position1 = null;
-			gtPoint point1 = null;
-			gtPosition position2 = null;
-			gtPoint point2 = null;
-			gtPosition position3 = null;
-			gtPoint point3 = null;
-			gtPosition position4 = null;
-			gtPoint point4 = null;
-
-            if (objPoint4 != null)
-                point4 = objPoint4.GetGtPoint();
-            if (objPosition4 != null)
-                position4 = objPosition4.GetGtPosition();
-            if (objPoint3 != null)
-                point3 = objPoint3.GetGtPoint();
-            if (objPosition3 != null)
-                position3 = objPosition3.GetGtPosition();
-            if (objPoint2 != null)
-                point2 = objPoint2.GetGtPoint();
-            if (objPosition2 != null)
-                position2 = objPosition2.GetGtPosition();
-            if (objPoint1 != null)
-                point1 = objPoint1.GetGtPoint();
-            if (objPosition1 != null)
-                position1 = objPosition1.GetGtPosition();
-            m_gtMap.SetScalePolar(position1, point1, position2, point2, position3, point3, position4, point4);
-            m_check_error();
-		}
-		
-		internal gtMap GetGtMap()
-		{
-		    return m_gtMap;
-		}
-		
-		internal void SetGtMap(gtMap map)
-		{
-		    m_gtMap = map;
-		}
 	} // zMapData
 
 	public partial class zMapLib
@@ -387,6 +169,14 @@ namespace MapLibNET
 		public event OnProgressEndEventHandler OnProgressEnd;
 
 		private gtMapLib m_gtMapLib;
+
+		/// <summary>
+		/// Throws the library's error from the last call as "[number] text".
+		/// </summary>
+		internal void m_check_error()
+		{
+			m_gtMapLib.m_check_err();
+		}
 
 		// Methods 
 		protected void raise_OnProgressBegin(int max, zMapLib mapLib)
@@ -433,7 +223,7 @@ namespace MapLibNET
             {
                 if (EncryptionKey2.ReleaseObject() == 0)
                 {
-                    EncryptionKey2.Destroy();
+                    EncryptionKey2.__dtor();
                 }
             }
             else
@@ -444,7 +234,7 @@ namespace MapLibNET
             {
                 if (FilePath2.ReleaseObject() == 0)
                 {
-                    FilePath2.Destroy();
+                    FilePath2.__dtor();
                 }
             }
             else
@@ -464,7 +254,7 @@ namespace MapLibNET
             {
                 if (FilePath2.ReleaseObject() == 0)
                 {
-                    FilePath2.Destroy();
+                    FilePath2.__dtor();
                 }
             }
             else
@@ -483,7 +273,7 @@ namespace MapLibNET
             {
                 if (EncryptionKey2.ReleaseObject() == 0)
                 {
-                    EncryptionKey2.Destroy();
+                    EncryptionKey2.__dtor();
                 }
             }
             else
@@ -494,7 +284,7 @@ namespace MapLibNET
             {
                 if (FilePath2.ReleaseObject() == 0)
                 {
-                    FilePath2.Destroy();
+                    FilePath2.__dtor();
                 }
             }
             else
@@ -523,7 +313,7 @@ namespace MapLibNET
             {
                 if (EncryptionKey2.ReleaseObject() == 0)
                 {
-                    EncryptionKey2.Destroy();
+                    EncryptionKey2.__dtor();
                 }
             }
             else
@@ -534,7 +324,7 @@ namespace MapLibNET
             {
                 if (FilePath2.ReleaseObject() == 0)
                 {
-                    FilePath2.Destroy();
+                    FilePath2.__dtor();
                 }
             }
             else
@@ -552,7 +342,7 @@ namespace MapLibNET
             {
                 if (FilePath2.ReleaseObject() == 0)
                 {
-                    FilePath2.Destroy();
+                    FilePath2.__dtor();
                 }
             }
             else
@@ -765,25 +555,19 @@ namespace MapLibNET
 		public void __dummyfinalizer()
 		{
 			GC.SuppressFinalize(this);
-			Finalize();
 		}
 	} // zMapLib
 
-	public delegate void OnProgressBeginEventHandler(int Max, zMapLib MapLib);
-	public delegate void OnProgressEndEventHandler();
-	public delegate void OnProgressEventHandler(int Value);
-	internal enum CustomDatumGrid {None, CustomDatum = 1, CustomGrid = 2}
-	/// <summary>
-	/// The void* argument is not used by the handlers shown here.
-	/// </summary>
-	internal unsafe delegate void fpOnProgress(void* dummy, int value);
-	internal unsafe delegate void fpOnProgressBegin(void* dummy, int value);
-	internal unsafe delegate void fpOnProgressEnd(void* dummy);
-	/// <summary>
-	/// Returns an ordering result for two objects, in the manner of IComparer.Compare.
-	/// </summary>
-	internal interface gtICompare
+	public partial class zPosition
 	{
-		int Compare(gtObject obj1, gtObject obj2);
-	} // gtICompare
+		/// <summary>
+		/// Throws the position's error from the last call as "[number] text".
+		/// </summary>
+		internal void m_check_error()
+		{
+			m_gtPosition.m_check_err();
+		}
+	}
+
+	internal enum CustomDatumGrid {None, CustomDatum = 1, CustomGrid = 2}
 } // MapLibNET
