@@ -154,27 +154,28 @@ namespace TorvoMex
 						try
 						{
 							//get east
-							if (line.ToLower().IndexOf("east") > 0)
+							if (line.ToLower().IndexOf("east") >= 0)
 							{
 								// Keywords are tested in the order east, west, north, south,
 								// datum, so the first one found decides the field. The number
-								// after the first '=' is read with the current culture.
+								// after the first '=' is read with the current culture. A key at
+								// the line's start (index 0, as in "North = 51.5") counts too.
 								this._CoordBounds.East = Convert.ToDouble(line.Substring(line.IndexOf("=") + 1).Trim());
 							}
-							else if (line.ToLower().IndexOf("west") > 0)
+							else if (line.ToLower().IndexOf("west") >= 0)
 							{
 								this._CoordBounds.West = Convert.ToDouble(line.Substring(line.IndexOf("=") + 1).Trim());
 
 							}
-							else if (line.ToLower().IndexOf("north") > 0)
+							else if (line.ToLower().IndexOf("north") >= 0)
 							{
 								this._CoordBounds.North = Convert.ToDouble(line.Substring(line.IndexOf("=") + 1).Trim());
 							}
-							else if (line.ToLower().IndexOf("south") > 0)
+							else if (line.ToLower().IndexOf("south") >= 0)
 							{
 								this._CoordBounds.South = Convert.ToDouble(line.Substring(line.IndexOf("=") + 1).Trim());
 							}
-							else if (line.ToLower().IndexOf("datum") > 0)
+							else if (line.ToLower().IndexOf("datum") >= 0)
 							{
 								this._CoordBounds.Datum = line.Substring(line.IndexOf("=") + 1).Trim();
 							}
