@@ -93,6 +93,26 @@ public class PackageTests
         return new[] { minX, minY, maxX, maxY };
     }
 
+    // A polar projection with the pole at pixel (200, -1000): the radius grows 5000 pixels a radian
+    // away from 90° latitude, the angle about the pole is the longitude (0° straight down).
+    static zPoint PolarPixel(double lat, double lon)
+    {
+        double r = (90 - lat) * Math.PI / 180 * 5000, a = (lon - 90) * Math.PI / 180;
+        return new zPoint((int)Math.Round(200 + r * Math.Cos(a)), (int)Math.Round(-1000 - r * Math.Sin(a)));
+    }
+
+    [Fact]
+    public void PolarScaleFromFourPairsMapsOtherPositions()
+    {
+        zMapData map = new zMapLib().NewMapData(Bmp("polar.bmp", 40, 30), "polar");
+        map.SetScalePolar(Pos(60, 0), PolarPixel(60, 0), Pos(55, 0), PolarPixel(55, 0),
+            Pos(58, -5), PolarPixel(58, -5), Pos(58, 5), PolarPixel(58, 5));
+        zPoint expected = PolarPixel(57, 12);
+        gtPoint pt = map.GetGtMap().ToPoint(Pos(57, 12).GetGtPosition());
+        Assert.InRange(pt.GetDoubleX(), expected.X - 2, expected.X + 2);
+        Assert.InRange(pt.GetDoubleY(), expected.Y - 2, expected.Y + 2);
+    }
+
     [Fact]
     public void DeleteRemovesMapAndIcon()
     {

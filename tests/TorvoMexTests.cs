@@ -112,7 +112,8 @@ namespace Tests
 				Assert.Equal(new Size(40, 30), Find<PictureBox>(form, "pbImage").Image.Size);
 				Assert.Equal(new[] { "51.5", "-0.2", "51.4", "0.1" },
 					new[] { "txtNWLat", "txtNWLong", "txtSELat", "txtSELong" }.Select(n => Find<TextBox>(form, n).Text));
-				Assert.Equal("WGS 84", form._CoordBounds.Datum);
+				TorvoMex.Form1.CoordBounds read = form._CoordBounds;
+				Assert.Equal("WGS 84", read.Datum);
 				Assert.False(Find<GroupBox>(form, "gbNorthWest").Enabled);
 				Assert.False(Find<GroupBox>(form, "gpSouthEast").Enabled);
 			}

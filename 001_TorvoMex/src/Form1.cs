@@ -158,8 +158,7 @@ namespace TorvoMex
 							{
 								// Keywords are tested in the order east, west, north, south,
 								// datum, so the first one found decides the field. The number
-								// after the first '=' is read with the current culture. A key at
-								// the line's start (index 0, as in "North = 51.5") counts too.
+								// after the first '=' is read with the current culture.
 								this._CoordBounds.East = Convert.ToDouble(line.Substring(line.IndexOf("=") + 1).Trim());
 							}
 							else if (line.ToLower().IndexOf("west") >= 0)

@@ -542,12 +542,13 @@ namespace MapLibNET
         }
         /// <summary>
         /// Polar scale: pairs 1 and 2 lie on one meridian, pairs 3 and 4 on one parallel. The
-        /// pole is where the meridian line meets the perpendicular bisector of points 3 and 4.
+        /// pole lies on the meridian line, at the point whose distance to point 3 is the radius
+        /// that the meridian's pixels give the latitude of the parallel.
         /// </summary>
         public unsafe void SetScalePolar(gtPosition position1, gtPoint point1, gtPosition position2, gtPoint point2, gtPosition position3, gtPoint point3, gtPosition position4, gtPoint point4)
         {
             double e1, n1, e2, n2, e3, n3, e4, n4;
-            double x1, y1, x2, y2, x3, y3, x4, y4, dx, dy, mx, my, det, t, r1, r2, a3, a4;
+            double x1, y1, x2, y2, x3, y3, x4, y4, dx, dy, len, c, wx, wy, det, t, r1, r2, a3, a4;
             gt_map_header_polar polar;
 
             if (this.m_err_num != 0)
@@ -570,15 +571,20 @@ namespace MapLibNET
             x2 = point2.GetDoubleX(); y2 = -point2.GetDoubleY();
             x3 = point3.GetDoubleX(); y3 = -point3.GetDoubleY();
             x4 = point4.GetDoubleX(); y4 = -point4.GetDoubleY();
+            // The pole is p1 + t * u (u the unit vector from point 1 to point 2): the radius
+            // along the meridian is linear in the northing, which puts the parallel of point 3
+            // at radius c - t; |p1 + t * u - p3| = |c - t| is linear in t.
             dx = x2 - x1; dy = y2 - y1;
-            mx = (x3 + x4) / 2.0; my = (y3 + y4) / 2.0;
-            det = dx * (x4 - x3) + dy * (y4 - y3);
+            len = System.Math.Sqrt(dx * dx + dy * dy);
+            wx = x1 - x3; wy = y1 - y3;
+            c = (n1 != n2) ? (n3 - n1) / (n2 - n1) * len : 0.0;
+            det = (len != 0.0) ? (wx * dx + wy * dy) / len + c : 0.0;
             if (det == 0.0 || n1 == n2 || e3 == e4)
             {
                 m_set_err(10003, Module.ERRMSG_INVALID_ARGUMENT);
                 return;
             }
-            t = ((mx - x1) * (x4 - x3) + (my - y1) * (y4 - y3)) / det;
+            t = (c * c - wx * wx - wy * wy) / (2.0 * det) / len;
             polar.x0 = x1 + t * dx;
             polar.y0 = y1 + t * dy;
             r1 = System.Math.Sqrt((x1 - polar.x0) * (x1 - polar.x0) + (y1 - polar.y0) * (y1 - polar.y0));
