@@ -9,6 +9,8 @@
  *   Marshal.GetLastWin32Error;
  * - CreateFile takes GENERIC_READ / GENERIC_WRITE and the dispositions gtFile passes (CREATE_ALWAYS,
  *   OPEN_EXISTING); paths are char* strings (Mono marshals CharSet.Auto as UTF-8), `\` taken as `/`;
+ *   the share mode gtFile passes, FILE_SHARE_READ, lets readers share a file and gives a writer it
+ *   alone (flock), so saving over a file that is still open for reading fails, as on Windows;
  * - the serial-port imports have no callers and are not here.
  */
 #include <errno.h>
@@ -16,6 +18,7 @@
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
+#include <sys/file.h>
 #include <sys/types.h>
 #include <unistd.h>
 
@@ -47,14 +50,9 @@ int CreateFile(const char *name, uint32_t access, uint32_t share, void *security
 		errno = EINVAL;
 		return -1;
 	}
-	if ((access & GENERIC_READ) && (access & GENERIC_WRITE))
-		oflags = O_RDWR;
-	else if (access & GENERIC_WRITE)
-		oflags = O_WRONLY;
-	else
-		oflags = O_RDONLY;
+	oflags = (access & GENERIC_WRITE) ? O_WRONLY : O_RDONLY;
 	if (disposition == CREATE_ALWAYS)
-		oflags |= O_CREAT | O_TRUNC;
+		oflags |= O_CREAT;
 	else if (disposition != OPEN_EXISTING) {
 		errno = EINVAL;
 		return -1;
@@ -64,7 +62,18 @@ int CreateFile(const char *name, uint32_t access, uint32_t share, void *security
 		return -1;
 	fd = open(path, oflags, 0666);
 	free(path);
-	return fd < 0 ? -1 : fd + 1;
+	if (fd < 0)
+		return -1;
+	/* Truncated only once the writer has the file alone. */
+	if (flock(fd, ((access & GENERIC_WRITE) ? LOCK_EX : LOCK_SH) | LOCK_NB) != 0 ||
+	    (disposition == CREATE_ALWAYS && ftruncate(fd, 0) != 0)) {
+		int err = errno;
+
+		close(fd);
+		errno = err;
+		return -1;
+	}
+	return fd + 1;
 }
 
 /* Windows reads and writes a whole file request at once; short counts only at end of file. */
@@ -115,18 +124,14 @@ int WriteFile(int handle, const void *buffer, uint32_t size, uint32_t *done, voi
 }
 
 /* FILE_BEGIN, FILE_CURRENT and FILE_END are SEEK_SET, SEEK_CUR and SEEK_END (0, 1, 2). */
+/* gtFile passes no high part (distance_high is NULL): its files stay under 2 GB. */
 int SetFilePointer(int handle, int distance, int *distance_high, int method)
 {
-	off_t offset = distance, pos;
+	off_t pos;
 
-	if (distance_high != NULL)
-		offset = (off_t)(((uint64_t)(uint32_t)*distance_high << 32) | (uint32_t)distance);
-	pos = lseek(handle - 1, offset, method);
-	if (pos == (off_t)-1)
-		return -1;
-	if (distance_high != NULL)
-		*distance_high = (int)((uint64_t)pos >> 32);
-	return (int)(uint32_t)pos;
+	(void)distance_high;
+	pos = lseek(handle - 1, distance, method);
+	return pos == (off_t)-1 ? -1 : (int)pos;
 }
 
 int CloseHandle(int handle)

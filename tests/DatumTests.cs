@@ -68,6 +68,16 @@ namespace Tests
 			back.Northing = 5710142.3391;
 			Assert.Equal(51.5072, back.GetGtPosition().GetLatitudeDecDeg(), 1e-7);
 			Assert.Equal(-0.1275, back.GetGtPosition().GetLongitudeDecDeg(), 1e-7);
+
+			// The zone's latitude band carries the hemisphere back.
+			gtPosition sydney = Wgs84(-33.8688, 151.2093, 1).GetGtPosition();
+			zPosition south = new zPosition();
+			south.Grid = 1;
+			south.Zone = sydney.GetZoneStr().TString();
+			south.Easting = sydney.GetEasting();
+			south.Northing = sydney.GetNorthing();
+			Assert.Equal("56H", sydney.GetZoneStr().TString());
+			Assert.Equal(-33.8688, south.GetGtPosition().GetLatitudeDecDeg(), 1e-7);
 		}
 
 		[Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using GpsViewNET;
 using Xunit;
@@ -169,6 +170,7 @@ namespace Tests
 				while (!complete && DateTime.Now < end)
 				{
 					Application.DoEvents();
+					Thread.Sleep(10);
 				}
 				Assert.True(complete);
 			});
@@ -179,7 +181,7 @@ namespace Tests
 		{
 			Hosted(map =>
 			{
-				string missing = Path.Combine(Path.GetTempPath(), "no-such-map.MapLib");
+				string missing = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".MapLib");
 				Exception e = Assert.Throws<Exception>(() => map.Open(missing));
 				Assert.Equal("[2] Unable to open map file " + missing, e.Message);
 				Assert.Throws<Exception>(() => map.Merge(missing));

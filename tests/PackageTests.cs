@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using MapLibNET;
 using Xunit;
 
@@ -8,7 +9,7 @@ using Xunit;
 // progress and cancel, and the library's errors.
 public class PackageTests
 {
-    static readonly string Dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "PackageTests")).FullName;
+    static readonly string Dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
 
     // A 24-bit BMP of width x height.
     static string Bmp(string name, int width, int height)
@@ -136,7 +137,7 @@ public class PackageTests
         lib.Save(path);
         lib.Open(path);
         string[] one = { "begin 3", "step 1", "step 2", "step 3", "end" };
-        Assert.Equal(new List<string>(one) { "begin 3", "step 1", "step 2", "step 3", "end" }, events);
+        Assert.Equal(one.Concat(one), events);
 
         // Cancel stops the save after its first step and removes the unfinished file; the next
         // save runs to the end (its bitmaps now come from the opened package).
@@ -159,6 +160,12 @@ public class PackageTests
         lib.Save(keyed, "secret");
         Assert.StartsWith("[10010]", Assert.Throws<Exception>(() => new zMapLib().Open(Path.Combine(Dir, "none.MapLib"))).Message);
         Assert.StartsWith("[10011]", Assert.Throws<Exception>(() => new zMapLib().Open(keyed, "other")).Message);
+        // Saving over a package that is still open for reading fails and leaves it whole.
+        zMapLib opened = new zMapLib();
+        opened.Open(keyed, "secret");
+        Assert.StartsWith("[10010]", Assert.Throws<Exception>(() => opened.Save(keyed, "secret")).Message);
+        Assert.Equal(2, opened.MapDataCount);
+        new zMapLib().Open(keyed, "secret");
         zMapData map = lib.GetMapDataByIndex(0);
         Exception e = Assert.Throws<Exception>(() => map.SetScale(Pos(1, 1), new zPoint(5, 5), Pos(2, 2), new zPoint(5, 5), null, null));
         Assert.StartsWith("[10003]", e.Message);

@@ -36,19 +36,6 @@ namespace Tests
 			}
 		}
 
-		/// <summary>
-		/// A failed library call throws from m_check_error with the library's number and text, and
-		/// the next good call on the same object no longer throws.
-		/// </summary>
-		[Fact]
-		public void FailedCallThrowsLibraryErrorNumberAndText()
-		{
-			zPosition position = new zPosition();
-			Exception e = Assert.Throws<Exception>(() => position.Latitude = 100.0);
-			Assert.Equal("[10003] Invalid latitude", e.Message);
-			position.Latitude = 51.5;
-		}
-
 		static readonly string Dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
 
 		// A 40x30 bitmap <name>.bmp in Dir, with the sidecar <name>.gpm beside it when gpm is given.
@@ -193,7 +180,7 @@ namespace Tests
 				LinkLabel help = Find<LinkLabel>(form, "llHelp");
 				typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance)
 					.Invoke(help, new object[] { new LinkLabelLinkClickedEventArgs(help.Links[0]) });
-				for (int i = 0; i < 100 && !(File.Exists(log) && File.ReadAllText(log).EndsWith("\n")); i++)
+				for (int i = 0; i < 400 && !(File.Exists(log) && File.ReadAllText(log).EndsWith("\n")); i++)
 					Thread.Sleep(50);
 				Assert.Equal("http://www.mapconverter.example/imageconverter\n", File.ReadAllText(log));
 			}

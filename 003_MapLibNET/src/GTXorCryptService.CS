@@ -52,14 +52,10 @@ namespace MapLibNET
 
         /// <summary>
         /// Xors each byte with the key byte at its file offset (offset modulo the key length), so
-        /// the same call encrypts and decrypts; no key leaves the data as it is.
+        /// the same call encrypts and decrypts.
         /// </summary>
         private unsafe void m_XorBuffer(uint destinationOffset, void* data, int len)
         {
-            if ((m_strKey == null) || (m_strKey.Len() == 0))
-            {
-                return;
-            }
             sbyte* keyChars = m_strKey.CharString();
             uint keyLen = (uint)m_strKey.Len();
             byte* bytes = (byte*)data;

@@ -340,6 +340,7 @@ internal partial class Module
     public static readonly unsafe sbyte* ERRMSG_FILE_ERROR = (sbyte*)Marshal.StringToHGlobalAnsi("File error");
     public static readonly unsafe sbyte* ERRMSG_INVALID_ARGUMENT = (sbyte*)Marshal.StringToHGlobalAnsi("Invalid argument");
     public static readonly unsafe sbyte* ERRMSG_INVALID_IMAGE_FORMAT = (sbyte*)Marshal.StringToHGlobalAnsi("Invalid image format");
+    public static readonly unsafe sbyte* ERRMSG_INVALID_MAPLIB = (sbyte*)Marshal.StringToHGlobalAnsi("Invalid map library file or wrong key");
     public static readonly unsafe sbyte* ERRMSG_MAPLIB_NOT_OPENED = (sbyte*)Marshal.StringToHGlobalAnsi("Map library not opened");
     public static readonly unsafe sbyte* ERRMSG_OUT_OF_MEMORY = (sbyte*)Marshal.StringToHGlobalAnsi("Out of memory");
     public static readonly unsafe sbyte* ERRMSG_PARAMETER_NO_VALID_OBJECT = (sbyte*)Marshal.StringToHGlobalAnsi("Parameter is no valid object");
@@ -359,7 +360,6 @@ internal partial class Module
     public const double PI = System.Math.PI;
     public const double PI_2 = System.Math.PI / 2.0;
     public const double TWO_PI = System.Math.PI * 2.0;
-    public const double INV_TWO_PI = 1.0 / (System.Math.PI * 2.0);
     public const double DEGS_TO_RADS = System.Math.PI / 180.0;
     public const double RADS_TO_DEGS = 180.0 / System.Math.PI;
     public const double MINS_TO_RADS = System.Math.PI / (180.0 * 60.0);

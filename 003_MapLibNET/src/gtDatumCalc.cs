@@ -45,6 +45,7 @@ internal partial class gtDatumCalc : gtObject
 		northing = p_datum_calc.northing;
 		easting = p_datum_calc.easting;
 		fixed_utm_zone = p_datum_calc.fixed_utm_zone;
+		zone_band = p_datum_calc.zone_band;
 		// Reset the cached zone string so it is rebuilt for the copied zone.
 		m_zone_str = null;
 		m_last_zone_num = -1;

@@ -572,6 +572,9 @@ public unsafe void SetZoneStr( gtString zone_str )
       // be recomputed from them in the new zone.
       m_recalc_lonlat();
       m_pDatumCalc.fixed_utm_zone = z;
+      // A latitude band after the number ("56H") gives the hemisphere.
+      sbyte band = zone_str.GetChar(zone_str.Len() - 1);
+      m_pDatumCalc.zone_band = (band >= 'C' && band <= 'X') ? band : (sbyte)0;
       m_grid_dirty = true;
     }//end if
     else if (m_pDatumCalc.gridInx == 29)

@@ -160,7 +160,7 @@ internal partial class gtMapLib : gtObject
     public unsafe void* Parent;
     /// <summary>
     /// Set by Cancel, possibly from another thread. Long operations are expected to poll this flag.
-    /// Nothing shown here resets it.
+    /// Save and Open clear it when they end.
     /// </summary>
     public bool m_bCancel;
     private gtLinkedList m_icons;
@@ -728,7 +728,7 @@ internal partial class gtMapLib : gtObject
             chunk.ReadHeader(file, &id, &size);
             if ((this.m_copy_err(chunk) == 0) && ((id != gtChunk.ID_MAPLIB) || (size != 8)))
             {
-                m_set_err(10011, gtChunk.ERRMSG_INVALID_MAPLIB);
+                m_set_err(10011, Module.ERRMSG_INVALID_MAPLIB);
             }
         }
         if (this.m_err_num == 0)
@@ -776,7 +776,7 @@ internal partial class gtMapLib : gtObject
                 }
                 else
                 {
-                    m_set_err(10011, gtChunk.ERRMSG_INVALID_MAPLIB);
+                    m_set_err(10011, Module.ERRMSG_INVALID_MAPLIB);
                     break;
                 }
                 this.m_progress(++step);

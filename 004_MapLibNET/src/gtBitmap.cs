@@ -312,7 +312,7 @@ namespace MapLibNET
             gtChunk chunk = new gtChunk();
             chunk.ReadHeader(file, &id, &size);
             if (m_copy_err(chunk) == 0 && id != gtChunk.ID_PICH)
-                m_set_err(10011, gtChunk.ERRMSG_INVALID_MAPLIB);
+                m_set_err(10011, Module.ERRMSG_INVALID_MAPLIB);
             if (m_err_num == 0)
             {
                 file.Read((void*)(&header), 40);
@@ -323,7 +323,7 @@ namespace MapLibNET
                     *(int*)((byte*)(this.m_pDIB) + 32) = (int)header.biClrUsed;
                     chunk.ReadHeader(file, &id, &size);
                     if (m_copy_err(chunk) == 0 && id != gtChunk.ID_PICP)
-                        m_set_err(10011, gtChunk.ERRMSG_INVALID_MAPLIB);
+                        m_set_err(10011, Module.ERRMSG_INVALID_MAPLIB);
                 }
             }
             if (m_err_num == 0)
@@ -331,7 +331,7 @@ namespace MapLibNET
                 file.Read((void*)((byte*)(this.m_pDIB) + 40), size);
                 chunk.ReadHeader(file, &id, &size);
                 if (m_copy_err(chunk) == 0 && id != gtChunk.ID_PICD)
-                    m_set_err(10011, gtChunk.ERRMSG_INVALID_MAPLIB);
+                    m_set_err(10011, Module.ERRMSG_INVALID_MAPLIB);
             }
             if (m_err_num == 0)
             {

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 
 namespace MapLibNET
 {
@@ -14,7 +13,6 @@ namespace MapLibNET
         public const uint ID_PICP = 0x50494350;
         public const uint ID_PICD = 0x50494344;
         public const uint ID_END = 0x4D454E44;      // 'MEND' end of the package
-        public static readonly unsafe sbyte* ERRMSG_INVALID_MAPLIB = (sbyte*)Marshal.StringToHGlobalAnsi("Invalid map library file or wrong key");
         public gtChunk()
         {
             bool fin_called = false;

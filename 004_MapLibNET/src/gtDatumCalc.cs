@@ -5,6 +5,12 @@ namespace MapLibNET
 {
     partial class gtDatumCalc : gtObject
     {
+        /// <summary>
+        /// The UTM latitude band letter ('C' to 'X', south below 'N') of the zone, 0 when not known:
+        /// set by CalcGrid and by a zone such as "56H"; CalcLongLat takes the hemisphere from it.
+        /// </summary>
+        public sbyte zone_band;
+        private sbyte m_last_zone_band;
 
 
         // constructor
@@ -360,12 +366,13 @@ namespace MapLibNET
             easting = e;
             northing = n;
             zoneNum = gridInx == 1 ? zone : (short)0;
+            zone_band = gridInx == 1 ? (sbyte)"CDEFGHJKLMNPQRSTUVWX"[Math.Min(19, Math.Max(0, (int)Math.Floor((lat * 180.0 / Math.PI + 80.0) / 8.0)))] : (sbyte)0;
         }
 
         /// <summary>
         /// The inverse of CalcGrid: easting and northing in grid gridInx, zone zoneNum (or the fixed
         /// UTM zone), to latitude and longitude in datum datumInx. UTM takes the southern false
-        /// northing while the last latitude is south.
+        /// northing for a southern latitude band, or without a band while the last latitude is south.
         /// </summary>
         public unsafe void CalcLongLat()
         {
@@ -373,7 +380,7 @@ namespace MapLibNET
             double lat, lon, h = altitude;
             gtGrid grid;
             gtEllipsoid ellipsoid;
-            if (!m_grid_datum(fixed_utm_zone != 0 ? fixed_utm_zone : zoneNum, latitude < 0.0, &grid, &ellipsoid)) { return; }
+            if (!m_grid_datum(fixed_utm_zone != 0 ? fixed_utm_zone : zoneNum, zone_band != 0 ? zone_band < 'N' : latitude < 0.0, &grid, &ellipsoid)) { return; }
             if (!m_unproject(&grid, &ellipsoid, northing, easting, &lat, &lon)) { return; }
             if (grid.datum_inx != 0 && !m_change_datum(&grid, false, &lat, &lon, &h)) { return; }
             latitude = lat;
@@ -421,20 +428,24 @@ namespace MapLibNET
             gridInx = inx;
             zoneNum = 0;
             fixed_utm_zone = 0;
+            zone_band = 0;
         }
 
         /// <summary>
-        /// The zone number as a string ("0" for a grid without zones). The string is kept until the
-        /// zone changes; each call adds a reference the caller must release.
+        /// The zone number as a string, with its latitude band for UTM ("56H"; "0" for a grid without
+        /// zones). The string is kept until the zone changes; each call adds a reference the caller
+        /// must release.
         /// </summary>
         public gtString GetZoneStr()
         {
             if (m_err_num != 0) { this.m_clear_err0(); }
-            if (m_zone_str == null || m_last_zone_num != zoneNum)
+            sbyte band = gridInx == 1 ? zone_band : (sbyte)0;
+            if (m_zone_str == null || m_last_zone_num != zoneNum || m_last_zone_band != band)
             {
                 if (m_zone_str != null && !Environment.HasShutdownStarted && m_zone_str.ReleaseObject() == 0) { m_zone_str.__dtor(); }
-                m_zone_str = new gtString((int)zoneNum);
+                m_zone_str = new gtString(band != 0 ? zoneNum.ToString() + (char)band : zoneNum.ToString());
                 m_last_zone_num = zoneNum;
+                m_last_zone_band = band;
             }
             m_zone_str.AddReference();
             return m_zone_str;

@@ -290,7 +290,7 @@ namespace MapLibNET
             gtChunk chunk = new gtChunk();
             chunk.ReadHeader(file, &id, &size);
             if (m_copy_err(chunk) == 0 && id != gtChunk.ID_ICON)
-                m_set_err(10011, gtChunk.ERRMSG_INVALID_MAPLIB);
+                m_set_err(10011, Module.ERRMSG_INVALID_MAPLIB);
             if (m_err_num == 0)
             {
                 fixed (gt_icon_header* header = &m_header)

@@ -785,7 +785,7 @@ namespace MapLibNET
             gtChunk chunk = new gtChunk();
             chunk.ReadHeader(file, &id, &size);
             if (this.m_copy_err(chunk) == 0 && id != gtChunk.ID_MAP)
-                m_set_err(10011, gtChunk.ERRMSG_INVALID_MAPLIB);
+                m_set_err(10011, Module.ERRMSG_INVALID_MAPLIB);
             if (this.m_err_num == 0)
             {
                 fixed (gt_map_header* header = &this.m_header)

@@ -131,7 +131,7 @@ namespace MapLibNET
             gtChunk chunk = new gtChunk();
             chunk.ReadHeader(file, &id, &size);
             if (m_copy_err(chunk) == 0 && id != gtChunk.ID_META)
-                m_set_err(10011, gtChunk.ERRMSG_INVALID_MAPLIB);
+                m_set_err(10011, Module.ERRMSG_INVALID_MAPLIB);
             while (m_err_num == 0 && size > 0)
             {
                 m_readHeader(&header, file);
