@@ -26,6 +26,15 @@ public class PackageTests
         return path;
     }
 
+    // A GIF of width x height, written by System.Drawing.
+    static string Gif(string name, int width, int height)
+    {
+        string path = Path.Combine(Dir, name);
+        using (System.Drawing.Bitmap image = new System.Drawing.Bitmap(width, height))
+            image.Save(path, System.Drawing.Imaging.ImageFormat.Gif);
+        return path;
+    }
+
     static zPosition Pos(double lat, double lon)
     {
         zPosition p = new zPosition();
@@ -34,13 +43,13 @@ public class PackageTests
         return p;
     }
 
-    // Two maps (one scaled from 2 pairs, one from 3) and an icon.
+    // Two maps (a BMP scaled from 2 pairs, a GIF from 3) and an icon.
     static zMapLib NewLib()
     {
         zMapLib lib = new zMapLib();
         zMapData a = lib.NewMapData(Bmp("a.bmp", 40, 30), "north");
         a.SetScale(Pos(51.5, -0.2), new zPoint(0, 0), Pos(51.4, 0.0), new zPoint(40, 30), null, null);
-        zMapData b = lib.NewMapData(Bmp("b.bmp", 20, 10), "south", 16, 16);
+        zMapData b = lib.NewMapData(Gif("b.gif", 20, 10), "south", 16, 16);
         b.SetScale(Pos(10, 20), new zPoint(0, 0), Pos(10, 21), new zPoint(20, 0), Pos(9, 20), new zPoint(0, 10));
         zIconData icon = lib.NewIconData(Bmp("i.bmp", 5, 7), "pin");
         icon.Description = "a pin";
