@@ -177,6 +177,26 @@ namespace Tests
 		}
 
 		[Fact]
+		public void G5_OnDrawHandlerDrawsOverTheMap()
+		{
+			Hosted(map =>
+			{
+				Exception thrown = null;
+				map.OnDraw += (m, g) =>
+				{
+					try { g.FillRectangle(System.Drawing.Brushes.Red, 10, 10, 20, 20); }
+					catch (Exception e) { thrown = e; }
+				};
+				using (System.Drawing.Bitmap shot = new System.Drawing.Bitmap(map.Width, map.Height))
+				{
+					map.DrawToBitmap(shot, new System.Drawing.Rectangle(0, 0, map.Width, map.Height));
+					Assert.Null(thrown);
+					Assert.Equal(System.Drawing.Color.Red.ToArgb(), shot.GetPixel(20, 20).ToArgb());
+				}
+			});
+		}
+
+		[Fact]
 		public void G6_NativeErrorBecomesExceptionAndIsClearedByTheNextCall()
 		{
 			Hosted(map =>

@@ -159,6 +159,13 @@ public class PackageTests
         Assert.False(File.Exists(other));
         lib.Save(other);
         Assert.True(File.Exists(other));
+
+        // A Cancel made while nothing runs stops neither the next save nor the next open.
+        lib.Cancel();
+        lib.Save(other);
+        lib.Cancel();
+        lib.Open(other);
+        Assert.Equal(2, lib.MapDataCount);
     }
 
     [Fact]

@@ -1332,17 +1332,16 @@ namespace GpsViewNET
                 Graphics backBufferGraphics = System.Drawing.Graphics.FromImage(backBuffer);
 
                 // The native renderer draws through the bitmap's HDC. The handle is passed as an
-                // int, the same width as the P/Invoke signature.
+                // int, the same width as the P/Invoke signature. The HDC is released before the
+                // handlers run, since GDI+ refuses drawing on a Graphics whose HDC is held.
                 IntPtr backBufferHdc = backBufferGraphics.GetHdc();
                 Viewer_OnDraw(m_handle, 0, 0, Width, Height, (int)backBufferHdc);
+                backBufferGraphics.ReleaseHdc(backBufferHdc);
 
                 m_ControlDraw(this, backBufferGraphics);
 
                 e.Graphics.DrawImage(backBuffer, 0, 0);
 
-                // The HDC is released only after the handlers have used the Graphics and the
-                // bitmap has been copied to the screen.
-                backBufferGraphics.ReleaseHdc(backBufferHdc);
                 backBufferGraphics.Dispose();
                 backBuffer.Dispose();
             }

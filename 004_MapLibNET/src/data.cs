@@ -160,7 +160,7 @@ internal partial class gtMapLib : gtObject
     public unsafe void* Parent;
     /// <summary>
     /// Set by Cancel, possibly from another thread. Long operations are expected to poll this flag.
-    /// Save and Open clear it when they end.
+    /// Save and Open clear it when they start, so only a Cancel made while one runs stops it.
     /// </summary>
     public bool m_bCancel;
     private gtLinkedList m_icons;
@@ -640,6 +640,7 @@ internal partial class gtMapLib : gtObject
     /// </summary>
     public unsafe void Save(gtString FilePath, gtString key)
     {
+        this.m_bCancel = false;
         if (this.m_err_num != 0)
         {
             this.m_clear_err0();
@@ -698,7 +699,6 @@ internal partial class gtMapLib : gtObject
         {
             file.__dtor();
         }
-        this.m_bCancel = false;
     }
 
     /// <summary>
@@ -713,6 +713,7 @@ internal partial class gtMapLib : gtObject
         int map_count = 0;
         int icon_count = 0;
 
+        this.m_bCancel = false;
         if (this.m_err_num != 0)
         {
             this.m_clear_err0();
@@ -791,7 +792,6 @@ internal partial class gtMapLib : gtObject
         {
             file.__dtor();
         }
-        this.m_bCancel = false;
     }
 
     public void __dummyfinalizer()
