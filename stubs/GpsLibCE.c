@@ -162,6 +162,16 @@ static int32_t byname(int32_t h, int b, const u16 *name)
 }
 static int32_t count(int32_t h, int b) { lk(); use(h); list *l = lst(h, b); int r = l ? l->n : 0; ul(); return r; }
 static void drop(int32_t h, int b, int32_t v) { lk(); use(h); list *l = lst(h, b); int i = indexof(l, v); if (i >= 0) removeat(l, i); ul(); }
+static int32_t index_in(int32_t h, int32_t v) { lk(); use(h); int r = indexof(lst(h, 0), v); ul(); return r; }
+static void move_in(int32_t h, int32_t v, int32_t i) { lk(); use(h); list *l = lst(h, 0); if (l) moveto(l, indexof(l, v), i); ul(); }
+/* the object of that name in the list under list_key becomes active_key; the active one is given */
+static int32_t active(int32_t h, const char *list_key, const char *active_key, const u16 *name)
+{
+	lk();
+	if (name) { int32_t o = byname(peek_h(h, list_key), 0, name); if (o) set_h(h, active_key, o); rel(o); }
+	int32_t r = get_h(h, active_key, 0);
+	ul(); return r;
+}
 
 /* ---- generic entry points, by property name ---- */
 #define DEL(P)      void P##_Delete(int32_t h) { rel(h); } int32_t P##_GetErrHandle(int32_t h) { return h; }
@@ -219,8 +229,8 @@ int32_t Layers_GetCount(int32_t h) { return count(h, 0); }
 void Layers_DeleteLayer(int32_t h, int32_t layer) { drop(h, 0, layer); }
 int32_t Layers_GetByIndex(int32_t h, int32_t i) { return item(h, 0, i); }
 int32_t Layers_GetByName(int32_t h, const u16 *name) { return byname(h, 0, name); }
-int32_t Layers_GetIndex(int32_t h, int32_t layer) { lk(); use(h); int r = indexof(lst(h, 0), layer); ul(); return r; }
-void Layers_SetIndex(int32_t h, int32_t layer, int32_t i) { lk(); use(h); list *l = lst(h, 0); if (l) moveto(l, indexof(l, layer), i); ul(); }
+int32_t Layers_GetIndex(int32_t h, int32_t layer) { return index_in(h, layer); }
+void Layers_SetIndex(int32_t h, int32_t layer, int32_t i) { move_in(h, layer, i); }
 int32_t Layers_NewLayer(int32_t h, const u16 *name)
 {
 	lk(); use(h);
@@ -288,8 +298,7 @@ int16_t Error_ErrDesc(int32_t h, u16 **msg)
 int32_t SysFreeString(u16 *s) { if (s) free((uint32_t *)s - 1); return 0; }
 
 /* ---- refresh: the worker thread of the control waits here ---- */
-int32_t Refresh_GetErrHandle(int32_t h) { return h; }
-void Refresh_Delete(int32_t h) { rel(h); }
+DEL(Refresh)
 void Refresh_Wait(int32_t h)
 {
 	lk();
@@ -408,23 +417,11 @@ int32_t Viewer_GetByPoint(int32_t h, int32_t pt, int32_t *type)
 	}
 	ul(); return r;
 }
-int32_t Viewer_GetIndex(int32_t h, int32_t o, int32_t type) { lk(); use(h); int r = indexof(lst(h, 0), o); ul(); return r; }
-void Viewer_SetIndex(int32_t h, int32_t o, int32_t type, int32_t i) { lk(); use(h); list *l = lst(h, 0); if (l) moveto(l, indexof(l, o), i); ul(); }
+int32_t Viewer_GetIndex(int32_t h, int32_t o, int32_t type) { return index_in(h, o); }
+void Viewer_SetIndex(int32_t h, int32_t o, int32_t type, int32_t i) { move_in(h, o, i); }
 
-int32_t Viewer_ActiveLayer(int32_t h, const u16 *name)
-{
-	lk();
-	if (name) { int32_t l = byname(peek_h(h, "Layers"), 0, name); if (l) set_h(h, "ActiveLayer", l); rel(l); }
-	int32_t r = get_h(h, "ActiveLayer", 0);
-	ul(); return r;
-}
-int32_t Viewer_ActiveMapData(int32_t h, const u16 *name)
-{
-	lk();
-	if (name) { int32_t m = byname(peek_h(h, "MapLib"), 0, name); if (m) set_h(h, "ActiveMapData", m); rel(m); }
-	int32_t r = get_h(h, "ActiveMapData", 0);
-	ul(); return r;
-}
+int32_t Viewer_ActiveLayer(int32_t h, const u16 *name) { return active(h, "Layers", "ActiveLayer", name); }
+int32_t Viewer_ActiveMapData(int32_t h, const u16 *name) { return active(h, "MapLib", "ActiveMapData", name); }
 
 /* points and positions: a position keeps the point it was made from */
 static int32_t copyxy(int32_t h, int32_t from)

@@ -59,7 +59,8 @@ namespace Tests
 			Assert.Equal(5710142.3391, london.GetNorthing(), 0.01);
 			Assert.Equal(30, london.GetZoneStr().ToInt());
 			// South of the equator the northing counts from 10 000 km.
-			Assert.Equal(6250948.3454, Wgs84(-33.8688, 151.2093, 1).GetGtPosition().GetNorthing(), 0.01);
+			gtPosition sydney = Wgs84(-33.8688, 151.2093, 1).GetGtPosition();
+			Assert.Equal(6250948.3454, sydney.GetNorthing(), 0.01);
 
 			zPosition back = new zPosition();
 			back.Grid = 1;
@@ -70,7 +71,6 @@ namespace Tests
 			Assert.Equal(-0.1275, back.GetGtPosition().GetLongitudeDecDeg(), 1e-7);
 
 			// The zone's latitude band carries the hemisphere back.
-			gtPosition sydney = Wgs84(-33.8688, 151.2093, 1).GetGtPosition();
 			zPosition south = new zPosition();
 			south.Grid = 1;
 			south.Zone = sydney.GetZoneStr().TString();

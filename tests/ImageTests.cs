@@ -19,7 +19,7 @@ public unsafe class ImageTests : IDisposable
     string Write(string name, byte[] data) { string p = Path.Combine(dir, name); File.WriteAllBytes(p, data); return p; }
 
     /// <summary>A BMP file: 40-byte header, palette (0xRRGGBB each), then the rows as given.</summary>
-    static byte[] Bmp(int width, int height, int bpp, int[] palette, byte[] rows)
+    internal static byte[] Bmp(int width, int height, int bpp, int[] palette, byte[] rows)
     {
         var s = new MemoryStream();
         var w = new BinaryWriter(s);

@@ -16,13 +16,7 @@ public class PackageTests
     {
         string path = Path.Combine(Dir, name);
         int row = (width * 3 + 3) & ~3;
-        using (BinaryWriter w = new BinaryWriter(File.Create(path)))
-        {
-            w.Write((byte)'B'); w.Write((byte)'M'); w.Write(54 + row * height); w.Write(0); w.Write(54);
-            w.Write(40); w.Write(width); w.Write(height); w.Write((short)1); w.Write((short)24);
-            w.Write(0); w.Write(row * height); w.Write(0); w.Write(0); w.Write(0); w.Write(0);
-            for (int i = 0; i < row * height; i++) w.Write((byte)(i * 7));
-        }
+        File.WriteAllBytes(path, ImageTests.Bmp(width, height, 24, new int[0], Enumerable.Range(0, row * height).Select(i => (byte)(i * 7)).ToArray()));
         return path;
     }
 

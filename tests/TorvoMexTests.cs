@@ -27,7 +27,7 @@ namespace Tests
 				Application.DoEvents();
 				Assert.True(form.Visible);
 				Assert.NotNull(form.Icon);
-				ComboBox datums = (ComboBox)form.Controls.Find("cboDatum", true)[0];
+				ComboBox datums = Find<ComboBox>(form, "cboDatum");
 				Assert.Equal(27, datums.Items.Count);
 				Assert.Equal(0, datums.SelectedIndex);
 				Assert.Equal("WGS 84", datums.SelectedItem);

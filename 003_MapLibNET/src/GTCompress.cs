@@ -17,13 +17,7 @@ namespace MapLibNET
                 m_clear_err0();
             }
             z_stream_s stream = new z_stream_s();
-            // zlib accepts the stream of any caller built for a 1.x version.
-            gtString version = new gtString("1.2.13");
-            int rtn = Module.deflateInit_(&stream, -1, version.CharString(), sizeof(z_stream_s));
-            if (!Environment.HasShutdownStarted && (version.ReleaseObject() == 0))
-            {
-                version.__dtor();
-            }
+            int rtn = Module.deflateInit_(&stream, -1, Module.ZLIB_VERSION, sizeof(z_stream_s));
             if (rtn != 0)
             {
                 m_set_err(0x271c, Module.ERRMSG_OUT_OF_MEMORY);

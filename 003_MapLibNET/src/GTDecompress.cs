@@ -22,13 +22,12 @@ namespace MapLibNET
             }
             int rtn;
             int outCount;
-            gtString version = new gtString("1.2.13");
             m_input_size = 0x1000;
             m_input_buf = (byte*)Module.@new((uint)m_input_size);
             fixed (z_stream_s* stream = &m_stream)
             {
                 *stream = new z_stream_s();
-                rtn = Module.inflateInit_(stream, version.CharString(), sizeof(z_stream_s));
+                rtn = Module.inflateInit_(stream, Module.ZLIB_VERSION, sizeof(z_stream_s));
                 stream->next_out = (byte*)data;
                 stream->avail_out = (uint)size;
                 // Z_OK (0) until Z_STREAM_END (1), which comes after zlib's check value has been read.
@@ -52,10 +51,6 @@ namespace MapLibNET
             }
             Module.delete(m_input_buf);
             m_input_buf = null;
-            if (!Environment.HasShutdownStarted && (version.ReleaseObject() == 0))
-            {
-                version.__dtor();
-            }
             if (rtn != 1)
             {
                 m_set_err(0x271a, Module.ERRMSG_FILE_ERROR);

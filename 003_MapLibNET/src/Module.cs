@@ -73,8 +73,10 @@ internal partial class Module
 
     /// <summary>
     /// deflateInit_ and inflateInit_ take the zlib version string and the stream struct size so the
-    /// library can reject a mismatched z_stream layout.
+    /// library can reject a mismatched z_stream layout. zlib accepts the stream of any caller built
+    /// for a 1.x version.
     /// </summary>
+    public static readonly unsafe sbyte* ZLIB_VERSION = (sbyte*)Marshal.StringToHGlobalAnsi("1.2.13");
     [DllImport("libz.so.1")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public static extern unsafe int deflateInit_(z_stream_s* stream, int level, sbyte* version, int streamSize);

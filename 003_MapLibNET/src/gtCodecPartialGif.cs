@@ -59,7 +59,6 @@ namespace MapLibNET
 			byte block;
 			int colors = 0;
 			int imgWidth, imgHeight;
-			gtWindow frame;
 			gtRle iter;
 			gtBitmap result;
 
@@ -101,20 +100,7 @@ namespace MapLibNET
 				hFile.Read((void*)rgb, colors * 3);
 			}
 			m_interlaced = desc[8] & 0x40;
-			if (x0 == -1 && y0 == -1 && width == -1 && heigth == -1)
-			{
-				x0 = 0;
-				y0 = 0;
-				width = imgWidth;
-				heigth = imgHeight;
-			}
-			m_window = new gtWindow(x0, y0, width, heigth);
-			frame = new gtWindow(0, 0, imgWidth, imgHeight);
-			m_window.SetInside(frame);
-			if ((frame != null) && (!Environment.HasShutdownStarted) && (frame.ReleaseObject() == 0))
-			{
-				frame.__dtor();
-			}
+			m_window = gtWindow.Clip(x0, y0, width, heigth, imgWidth, imgHeight);
 			if (m_window.GetWidth() <= 0 || m_window.GetHeight() <= 0)
 			{
 				this.m_set_err(10003, Module.ERRMSG_INVALID_ARGUMENT);

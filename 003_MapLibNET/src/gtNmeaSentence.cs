@@ -468,10 +468,7 @@ namespace MapLibNET
             if (command.Length > 0)
             {
                 m_charPrefix = (sbyte)command[0];
-                m_strCommandIncludingPrefix = new gtString(command);
-                m_strFullCmd = new gtString(command.Substring(1));
-                // The sentence type is the last three letters, after the talker id: GPRMC gives RMC.
-                m_strCmd = new gtString(command.Length > 4 ? command.Substring(command.Length - 3) : command.Substring(1));
+                m_set_cmd(command.Substring(1));
             }
             m_iFieldsCount = 0;
             string body = m_sentence_body(text);
@@ -526,12 +523,20 @@ namespace MapLibNET
             m_strCommandIncludingPrefix = null;
             if (cmd != null)
             {
-                string command = cmd.NETGetString();
-                m_strFullCmd = new gtString(command);
-                m_strCmd = new gtString(command.Length > 3 ? command.Substring(command.Length - 3) : command);
-                m_strCommandIncludingPrefix = new gtString(((char)m_charPrefix).ToString() + command);
+                m_set_cmd(cmd.NETGetString());
             }
             m_bSentenceDirty = true;
+        }
+
+        /// <summary>
+        /// The command with its talker, without and with the prefix, and the sentence type: the
+        /// last three letters, after the talker id (GPRMC gives RMC).
+        /// </summary>
+        private void m_set_cmd(string command)
+        {
+            m_strFullCmd = new gtString(command);
+            m_strCmd = new gtString(command.Length > 3 ? command.Substring(command.Length - 3) : command);
+            m_strCommandIncludingPrefix = new gtString(((char)m_charPrefix).ToString() + command);
         }
 
         /// <summary>

@@ -287,9 +287,6 @@ namespace MapLibNET
             return (int)writeCount;
         }
 
-        public unsafe int Write(sbyte* data, short size) => 
-            Write((void*)data, (int)size);
-
         public unsafe int Write(gtString strData) => 
             ((strData != null) ? Write(strData.CharString(), strData.Len()) : 0);
 

@@ -693,7 +693,7 @@ internal partial class gtMapLib : gtObject
         file.Close();
         if (this.m_bCancel && (this.m_err_num == 0))
         {
-            file.Delete(FilePath.CharString());
+            file.Delete(FilePath);
         }
         if (!(Environment.HasShutdownStarted) && (file.ReleaseObject() == 0))
         {

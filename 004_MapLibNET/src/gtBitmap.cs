@@ -366,6 +366,7 @@ namespace MapLibNET
         {
             gtBitmap dest;
             byte* palette;
+            byte* image;
             byte* row;
             byte* pixel;
             double cos_zoom;
@@ -387,6 +388,7 @@ namespace MapLibNET
             dest.SetBackground(this.m_background);
             dest.Clear();
             palette = (byte*)(this.m_pDIB) + 40;
+            image = this.GetImage();
             cos_zoom = Math.Cos(rotation) / zoom;
             sin_zoom = Math.Sin(rotation) / zoom;
             for (y = 0; y < dest_height; y++)
@@ -399,7 +401,7 @@ namespace MapLibNET
                     sy = (int)(Math.Floor(src_top + x * sin_zoom + y * cos_zoom));
                     if (sx < 0 || sx >= width || sy < 0 || sy >= height)
                         continue;
-                    row = this.GetImage() + (height - 1 - sy) * this.m_width_bytes;
+                    row = image + (height - 1 - sy) * this.m_width_bytes;
                     if (depth == 24)
                     {
                         pixel[0] = row[sx * 3];

@@ -74,7 +74,7 @@ namespace MapLibNET
             int len = (str != null) ? str.Len() : 0;
             file.Write((void*)(&len), 4);
             if (len > 0)
-                file.Write((void*)str.CharString(), len);
+                file.Write(str);
             this.m_copy_err(file);
         }
         public unsafe gtString ReadString(gtFile file)

@@ -103,22 +103,11 @@ internal partial class gtCodecBmp : gtObject
 		depth = *(ushort*) ((byte*) &header + 14);
 		// A negative height marks rows stored top-down.
 		rows = (bmpHeight < 0) ? -bmpHeight : bmpHeight;
-		if (x0 == -1 && y0 == -1 && width == -1 && height == -1) {
-			x0 = 0;
-			y0 = 0;
-			width = bmpWidth;
-			height = rows;
-		}
-		gtWindow window = new gtWindow(x0, y0, width, height);
-		gtWindow frame = new gtWindow(0, 0, bmpWidth, rows);
-		window.SetInside(frame);
+		gtWindow window = gtWindow.Clip(x0, y0, width, height, bmpWidth, rows);
 		x0 = window.GetLeft();
 		y0 = window.GetTop();
 		width = window.GetWidth();
 		height = window.GetHeight();
-		if (frame != null && !Environment.HasShutdownStarted && frame.ReleaseObject() == 0) {
-			frame.__dtor();
-		}
 		if (window != null && !Environment.HasShutdownStarted && window.ReleaseObject() == 0) {
 			window.__dtor();
 		}

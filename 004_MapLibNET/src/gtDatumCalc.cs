@@ -360,8 +360,9 @@ namespace MapLibNET
             }
             gtGrid grid;
             gtEllipsoid ellipsoid;
-            if (!m_grid_datum(zone, lat < 0.0, &grid, &ellipsoid)) { return; }
-            if (grid.datum_inx != 0 && !m_change_datum(&grid, true, &lat, &lon, &h)) { return; }
+            gtDatum datum;
+            if (!m_grid_datum(zone, lat < 0.0, &grid, &ellipsoid, &datum)) { return; }
+            if (grid.datum_inx != 0 && !m_change_datum(&ellipsoid, &datum, true, &lat, &lon, &h)) { return; }
             if (!m_project(&grid, &ellipsoid, lat, lon, &n, &e)) { return; }
             easting = e;
             northing = n;
@@ -380,9 +381,10 @@ namespace MapLibNET
             double lat, lon, h = altitude;
             gtGrid grid;
             gtEllipsoid ellipsoid;
-            if (!m_grid_datum(fixed_utm_zone != 0 ? fixed_utm_zone : zoneNum, zone_band != 0 ? zone_band < 'N' : latitude < 0.0, &grid, &ellipsoid)) { return; }
+            gtDatum datum;
+            if (!m_grid_datum(fixed_utm_zone != 0 ? fixed_utm_zone : zoneNum, zone_band != 0 ? zone_band < 'N' : latitude < 0.0, &grid, &ellipsoid, &datum)) { return; }
             if (!m_unproject(&grid, &ellipsoid, northing, easting, &lat, &lon)) { return; }
-            if (grid.datum_inx != 0 && !m_change_datum(&grid, false, &lat, &lon, &h)) { return; }
+            if (grid.datum_inx != 0 && !m_change_datum(&ellipsoid, &datum, false, &lat, &lon, &h)) { return; }
             latitude = lat;
             longitude = lon;
         }
@@ -503,12 +505,11 @@ namespace MapLibNET
         }
 
         /// <summary>
-        /// Fills grid gridInx (UTM in the zone given) and the ellipsoid it is drawn on. Sets the
-        /// error and gives false for a grid or datum with no parameters.
+        /// Fills grid gridInx (UTM in the zone given) and the ellipsoid and datum it is drawn on. Sets
+        /// the error and gives false for a grid or datum with no parameters.
         /// </summary>
-        private unsafe bool m_grid_datum(short zone, bool south, gtGrid *grid, gtEllipsoid *ellipsoid)
+        private unsafe bool m_grid_datum(short zone, bool south, gtGrid *grid, gtEllipsoid *ellipsoid, gtDatum *datum)
         {
-            gtDatum datum;
             if (gridInx == 1)
             {
                 if (zone < 1 || zone > 60)
@@ -538,12 +539,12 @@ namespace MapLibNET
             }
             if (grid->datum_inx == 0)
             {
-                if (m_get_datum(datumInx, m_custom_datum, ellipsoid, &datum)) { return true; }
+                if (m_get_datum(datumInx, m_custom_datum, ellipsoid, datum)) { return true; }
                 m_set_err(10003, Module.ERRMSG_UNKNOWN_DATUM);
                 return false;
             }
             gtCustomDatum custom = grid->datum_inx == 28 ? m_custom_grid.GetCustomDatum() : null;
-            bool r = m_get_datum(grid->datum_inx, custom, ellipsoid, &datum);
+            bool r = m_get_datum(grid->datum_inx, custom, ellipsoid, datum);
             if (custom != null && !Environment.HasShutdownStarted && custom.ReleaseObject() == 0) { custom.__dtor(); }
             if (!r) { m_set_err(10003, Module.ERRMSG_UNKNOWN_DATUM); }
             return r;
@@ -552,20 +553,17 @@ namespace MapLibNET
         /// <summary>
         /// Moves a point from the position's datum to the grid's datum (to_grid) or back.
         /// </summary>
-        private unsafe bool m_change_datum(gtGrid *grid, bool to_grid, double *lat, double *lon, double *h)
+        private unsafe bool m_change_datum(gtEllipsoid *e_grid, gtDatum *d_grid, bool to_grid, double *lat, double *lon, double *h)
         {
-            gtEllipsoid e_pos, e_grid;
-            gtDatum d_pos, d_grid;
-            gtCustomDatum custom = grid->datum_inx == 28 ? m_custom_grid.GetCustomDatum() : null;
-            bool r = m_get_datum(datumInx, m_custom_datum, &e_pos, &d_pos) && m_get_datum(grid->datum_inx, custom, &e_grid, &d_grid);
-            if (custom != null && !Environment.HasShutdownStarted && custom.ReleaseObject() == 0) { custom.__dtor(); }
-            if (!r)
+            gtEllipsoid e_pos;
+            gtDatum d_pos;
+            if (!m_get_datum(datumInx, m_custom_datum, &e_pos, &d_pos))
             {
                 m_set_err(10003, Module.ERRMSG_UNKNOWN_DATUM);
                 return false;
             }
-            if (to_grid) { m_shift(&e_pos, &d_pos, &e_grid, &d_grid, lat, lon, h); }
-            else { m_shift(&e_grid, &d_grid, &e_pos, &d_pos, lat, lon, h); }
+            if (to_grid) { m_shift(&e_pos, &d_pos, e_grid, d_grid, lat, lon, h); }
+            else { m_shift(e_grid, d_grid, &e_pos, &d_pos, lat, lon, h); }
             return true;
         }
 

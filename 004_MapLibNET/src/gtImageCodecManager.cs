@@ -144,68 +144,12 @@ namespace MapLibNET
         }
 
         /// <summary>
-        /// "desc|ext" pairs of the decoders joined by '|', as GetSaveFilterString does for the
-        /// encoders, with "All files|*.*" after them when appendAllFiles is set.
+        /// As GetSaveFilterString for the decoders, with "All files|*.*" after them when
+        /// appendAllFiles is set.
         /// </summary>
         public gtString GetLoadFilterString(bool appendAllFiles)
         {
-            if (m_err_num != 0)
-            {
-                m_clear_err0();
-            }
-            gtStringBuffer buffer = new gtStringBuffer();
-            gtImageDecoder decoder = (gtImageDecoder)m_listDecoders.First();
-            while (decoder != null)
-            {
-                if (buffer.GetLength() > 0)
-                {
-                    buffer.Append((sbyte)'|');
-                }
-                m_append_filter(buffer, decoder.GetCodecInfo());
-                if (!System.Environment.HasShutdownStarted && decoder.ReleaseObject() == 0)
-                {
-                    decoder.__dtor();
-                }
-                decoder = (gtImageDecoder)m_listDecoders.Next();
-            }
-            if (appendAllFiles)
-            {
-                gtString allFiles = new gtString(buffer.GetLength() > 0 ? "|All files|*.*" : "All files|*.*");
-                buffer.Append(allFiles);
-                if (!System.Environment.HasShutdownStarted && allFiles.ReleaseObject() == 0)
-                {
-                    allFiles.__dtor();
-                }
-            }
-            gtString filterString = buffer.GetString();
-            if (!System.Environment.HasShutdownStarted && buffer.ReleaseObject() == 0)
-            {
-                buffer.__dtor();
-            }
-            return filterString;
-        }
-
-        /// <summary>
-        /// Appends "desc|ext" of one codec and releases its info.
-        /// </summary>
-        private void m_append_filter(gtStringBuffer buffer, gtCodecInfo info)
-        {
-            gtString description = info.Description();
-            gtString extensions = info.Extensions();
-            buffer.Append(description);
-            buffer.Append((sbyte)'|');
-            buffer.Append(extensions);
-            foreach (gtString text in new[] { extensions, description })
-            {
-                if (text != null && !System.Environment.HasShutdownStarted && text.ReleaseObject() == 0)
-                {
-                    text.__dtor();
-                }
-            }
-            if (!System.Environment.HasShutdownStarted && info.ReleaseObject() == 0)
-            {
-                info.DestroyCodecInfo();
-            }
+            return m_filter_string(m_listDecoders, appendAllFiles);
         }
 
         public int GetNumDecoders()
@@ -396,18 +340,24 @@ namespace MapLibNET
         /// </summary>
         public gtString GetSaveFilterString()
         {
+            return m_filter_string(m_listEncoders, false);
+        }
+
+        private gtString m_filter_string(gtLinkedList list, bool appendAllFiles)
+        {
             if (m_err_num != 0)
             {
                 m_clear_err0();
             }
             gtStringBuffer buffer = new gtStringBuffer();
             // A counter of Count minus one puts a separator after every pair except the last. With
-            // no encoders the result is empty.
-            int remaining = m_listEncoders.Count() - 1;
-            gtImageEncoder encoder = (gtImageEncoder)m_listEncoders.First();
-            while (encoder != null)
+            // no codecs the result is empty.
+            int remaining = list.Count() - 1;
+            gtObject codec = list.First();
+            while (codec != null)
             {
-                gtCodecInfo info = encoder.GetCodecInfo();
+                gtImageDecoder decoder = codec as gtImageDecoder;
+                gtCodecInfo info = (decoder != null) ? decoder.GetCodecInfo() : ((gtImageEncoder)codec).GetCodecInfo();
                 gtString description = info.Description();
                 gtString extensions = info.Extensions();
                 buffer.Append(description);
@@ -429,13 +379,22 @@ namespace MapLibNET
                 {
                     info.DestroyCodecInfo();
                 }
-                // Each encoder comes back from First or Next with a reference taken, so it is
+                // Each codec comes back from First or Next with a reference taken, so it is
                 // released on every pass.
-                if (!System.Environment.HasShutdownStarted && encoder.ReleaseObject() == 0)
+                if (!System.Environment.HasShutdownStarted && codec.ReleaseObject() == 0)
                 {
-                    encoder.__dtor();
+                    codec.__dtor();
                 }
-                encoder = (gtImageEncoder)m_listEncoders.Next();
+                codec = list.Next();
+            }
+            if (appendAllFiles)
+            {
+                gtString allFiles = new gtString(buffer.GetLength() > 0 ? "|All files|*.*" : "All files|*.*");
+                buffer.Append(allFiles);
+                if (!System.Environment.HasShutdownStarted && allFiles.ReleaseObject() == 0)
+                {
+                    allFiles.__dtor();
+                }
             }
             gtString filterString = buffer.GetString();
             if (buffer != null && !System.Environment.HasShutdownStarted && buffer.ReleaseObject() == 0)

@@ -360,8 +360,6 @@ namespace MapLibNET
             this.m_bScaled = false;
             this.m_zoom = 1.0;
             this.m_rotation_rads = 0.0;
-            this.m_zoom_buf = 0.0;
-            this.m_rotation_buf = 0.0;
             this.m_header.seg_width = 0x100;
             this.m_header.seg_height = 0x100;
             this.m_background = new gtBrush(0xff, 0xff, 0xff);
@@ -653,10 +651,6 @@ namespace MapLibNET
             this.m_rot_dvde = this.m_polar.dvde;
             this.m_rot_n0 = this.m_polar.n0;
             this.m_rot_e0 = (this.m_polar.dvde != 0.0) ? this.m_polar.e0 + this.m_rotation_rads / this.m_polar.dvde : this.m_polar.e0;
-            this.m_zoom_buf = this.m_zoom;
-            this.m_rotation_buf = this.m_rotation_rads;
-            this.m_zoom_changed = false;
-            this.m_rotation_changed = false;
         }
         /// <summary>
         /// The viewer pixel of a position, or null while the map has no scale.

@@ -53,6 +53,14 @@ namespace MapLibNET
 		{
 			this.m_gtPosition = position;
 		}
+
+		/// <summary>
+		/// Throws the position's error from the last call as "[number] text".
+		/// </summary>
+		internal void m_check_error()
+		{
+			m_gtPosition.m_check_err();
+		}
 		
 		// Methods 
 		public zPosition() : base()
@@ -557,17 +565,6 @@ namespace MapLibNET
 			GC.SuppressFinalize(this);
 		}
 	} // zMapLib
-
-	public partial class zPosition
-	{
-		/// <summary>
-		/// Throws the position's error from the last call as "[number] text".
-		/// </summary>
-		internal void m_check_error()
-		{
-			m_gtPosition.m_check_err();
-		}
-	}
 
 	internal enum CustomDatumGrid {None, CustomDatum = 1, CustomGrid = 2}
 } // MapLibNET
