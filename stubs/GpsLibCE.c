@@ -375,11 +375,9 @@ int32_t Viewer_NewEllipse(int32_t h) { return newdraw(h, ELLIPSE, 0); }
 int32_t Viewer_NewRectangle(int32_t h) { return newdraw(h, RECTANGLE, 0); }
 int32_t Viewer_NewLabel(int32_t h) { return newdraw(h, LABEL, 0); }
 int32_t Viewer_NewMapShape(int32_t h, int32_t shape) { int32_t r = newdraw(h, MAP_SHAPE, 0); set_i(r, "Shape", shape); return r; }
-int32_t Viewer_NewMapShapeFile(int32_t h, int32_t file, const char *layerName)
+int32_t Viewer_NewMapShapeFile(int32_t h, int32_t file, const u16 *layerName)
 {
-	u16 w[256] = { 0 };
-	for (int i = 0; layerName && layerName[i] && i < 255; i++) w[i] = (unsigned char)layerName[i];
-	int32_t layer = layerName ? byname(peek_h(h, "Layers"), 0, w) : 0;
+	int32_t layer = layerName ? byname(peek_h(h, "Layers"), 0, layerName) : 0;
 	int32_t r = newdraw(h, MAP_SHAPE_FILE, layer);
 	rel(layer);
 	set_i(r, "ShapeFile", file);

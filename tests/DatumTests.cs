@@ -78,6 +78,12 @@ namespace Tests
 			south.Northing = sydney.GetNorthing();
 			Assert.Equal("56H", sydney.GetZoneStr().TString());
 			Assert.Equal(-33.8688, south.GetGtPosition().GetLatitudeDecDeg(), 1e-7);
+
+			// A position moved into the next zone compares by its new zone.
+			zPosition moved = Wgs84(51.5072, -0.1275, 1);
+			Assert.Equal(30, moved.GetGtPosition().GetZoneStr().ToInt());
+			moved.Longitude = 3.0;
+			Assert.True(moved.GetGtPosition().IsSameGrid(Wgs84(51.5072, 3.0, 1).GetGtPosition()));
 		}
 
 		[Fact]

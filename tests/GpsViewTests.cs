@@ -45,6 +45,8 @@ namespace Tests
 				Assert.Equal(2.5, map.Zoom);
 				Assert.Equal(0.25, map.Rotation);
 				map.Close();
+				map.Dispose();
+				Assert.True(map.IsDisposed);
 			});
 			File.Delete(file);
 		}
@@ -119,6 +121,10 @@ namespace Tests
 				Assert.Null(map.GetByIndex(0));
 				map.Layers.Delete(map.Layers.GetByIndex(0));
 				Assert.Equal(1, map.Layers.Count);
+
+				map.Layers.NewLayer("rivers");
+				MapShapeFile shapes = map.NewMapShapeFile(null, "rivers");
+				Assert.True(map.Layers.GetByName("rivers").IsObjectOnLayer(shapes));
 			});
 		}
 

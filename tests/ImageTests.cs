@@ -172,6 +172,58 @@ public unsafe class ImageTests : IDisposable
     }
 
     [Fact]
+    public void CodecManager_StaysWhileOwnedAndGoesWithItsLastOwner()
+    {
+        // The caller's manager keeps the caller's reference when an image IO moves to another one.
+        var mine = new gtImageCodecManager();
+        new gtImageIO(mine).SetCodecManager(new gtImageCodecManager());
+        Assert.Equal(1, mine.GetRefCnt());
+        // The default saver owns its manager alone: once replaced, only the reference taken here is left.
+        var saver = new gtImageSaver();
+        gtImageCodecManager own = saver.GetCodecManager();
+        saver.SetCodecManager(mine);
+        Assert.Equal(1, own.GetRefCnt());
+    }
+
+    [Fact]
+    public void Rle_StepsBackAndForthAcrossRows()
+    {
+        // 4 x 4 pixels of 8 bits, the bytes numbered 0 to 15 row by row.
+        var b = new gtBitmap(4, 4, 8);
+        for (int i = 0; i < 16; i++) b.GetImage()[i] = (byte)i;
+        var it = new gtRle(b);
+        it.SetY(1);
+        Assert.Equal(1, it.PrevByte());
+        Assert.Equal(3, it.GetByte());
+        it.Reset();
+        it.SetSteps(2, 2);
+        it.NextStep();
+        Assert.Equal(1, it.NextStep());
+        Assert.Equal(new[] { 2, 8 }, new[] { it.GetY(), (int)it.GetByte() });
+        Assert.Equal(1, it.PrevStep());
+        Assert.Equal(new[] { 0, 3 }, new[] { it.GetY(), (int)it.GetByte() });
+    }
+
+    [Fact]
+    public void Icon_SizeFollowsZoomAndSegmentWindowFollowsPoint()
+    {
+        var icon = new gtIcon();
+        icon.SetBitmap(new gtBitmap(10, 20, 24));
+        icon.SetZoom(2);
+        icon.SetRotationDeg(0);
+        Assert.Equal(new[] { 20, 40 }, new[] { icon.GetWidth(), icon.GetHeight() });
+        icon.SetBitmap(null);
+
+        var map = new gtMap();
+        map.SetBitmap(new gtBitmap(300, 300, 24), 100, 100);
+        icon.SetMap(map);
+        icon.SetPoint(50, 50);
+        Assert.Equal(0, icon.GetSegWin().GetLeft());
+        icon.SetPoint(250, 250);
+        Assert.Equal(200, icon.GetSegWin().GetLeft());
+    }
+
+    [Fact]
     public void NoImage_GivesError10011()
     {
         string path = Write("f.bmp", System.Text.Encoding.ASCII.GetBytes("no image in here, only text\n"));

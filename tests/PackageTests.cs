@@ -79,6 +79,11 @@ public class PackageTests
         gtPoint pt = map.ToPoint(Pos(9.5, 20.5).GetGtPosition());
         Assert.Equal(10.0, pt.GetDoubleX(), 6);
         Assert.Equal(5.0, pt.GetDoubleY(), 6);
+        // Projection 0 maps as the linear projection 1 does.
+        map.m_projection = 0;
+        pt = map.ToPoint(Pos(9.5, 20.5).GetGtPosition());
+        Assert.Equal(10.0, pt.GetDoubleX(), 6);
+        Assert.Equal(5.0, pt.GetDoubleY(), 6);
         double[] box = BoundingBox(opened.GetMapDataByName("north").GetGtMap());
         Assert.Equal(new[] { -0.2, 51.5 - 0.1 * 29 / 30, -0.2 + 0.2 * 39 / 40, 51.5 }, Array.ConvertAll(box, v => v * 180 / Math.PI), new Near());
     }

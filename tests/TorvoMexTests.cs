@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -55,11 +56,13 @@ namespace Tests
 		}
 
 		// Clicks a button of the form while a timer answers the modal forms it opens (under Mono both
-		// are forms): the file dialog gets `image` and Open, a message box is closed; returns what
-		// the message boxes said.
+		// are forms): the file dialog gets `image` and Open after a few ticks (Mono's hangs when closed
+		// while its own thread still makes thumbnails of the folder's images), a message box is
+		// closed; returns what the message boxes said.
 		static List<string> Click(Form form, string button, string image = null)
 		{
 			List<string> said = new List<string>();
+			int ticks = 0;
 			using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 })
 			{
 				timer.Tick += (s, e) =>
@@ -69,6 +72,8 @@ namespace Tests
 						FieldInfo text = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
 						if (text != null)
 							said.Add((string)text.GetValue(dialog));
+						else if (++ticks < 6)
+							continue;
 						else
 						{
 							dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = image;
@@ -103,6 +108,20 @@ namespace Tests
 				Assert.Equal("WGS 84", read.Datum);
 				Assert.False(Find<GroupBox>(form, "gbNorthWest").Enabled);
 				Assert.False(Find<GroupBox>(form, "gpSouthEast").Enabled);
+
+				// On a system whose decimal separator is a comma, the sidecar reads the same.
+				CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+				Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+				try
+				{
+					Click(form, "btnSelectImage", bmp);
+					read = form._CoordBounds;
+					Assert.Equal(new[] { 51.5, -0.2, 51.4, 0.1 }, new[] { read.North, read.West, read.South, read.East });
+				}
+				finally
+				{
+					Thread.CurrentThread.CurrentCulture = culture;
+				}
 			}
 		}
 

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using System.IO;
@@ -42,6 +43,8 @@ namespace TorvoMex
 
 			txtImagePath.Text = ofd.FileName;
 
+			if (pbImage.Image != null)
+				pbImage.Image.Dispose();
 			pbImage.Image = null;
 			gbNorthWest.Enabled = true;
 			gpSouthEast.Enabled = true;
@@ -158,21 +161,21 @@ namespace TorvoMex
 							{
 								// Keywords are tested in the order east, west, north, south,
 								// datum, so the first one found decides the field. The number
-								// after the first '=' is read with the current culture.
-								this._CoordBounds.East = Convert.ToDouble(line.Substring(line.IndexOf("=") + 1).Trim());
+								// after the first '=' is read with a dot as decimal separator.
+								this._CoordBounds.East = Convert.ToDouble(line.Substring(line.IndexOf("=") + 1).Trim(), CultureInfo.InvariantCulture);
 							}
 							else if (line.ToLower().IndexOf("west") >= 0)
 							{
-								this._CoordBounds.West = Convert.ToDouble(line.Substring(line.IndexOf("=") + 1).Trim());
+								this._CoordBounds.West = Convert.ToDouble(line.Substring(line.IndexOf("=") + 1).Trim(), CultureInfo.InvariantCulture);
 
 							}
 							else if (line.ToLower().IndexOf("north") >= 0)
 							{
-								this._CoordBounds.North = Convert.ToDouble(line.Substring(line.IndexOf("=") + 1).Trim());
+								this._CoordBounds.North = Convert.ToDouble(line.Substring(line.IndexOf("=") + 1).Trim(), CultureInfo.InvariantCulture);
 							}
 							else if (line.ToLower().IndexOf("south") >= 0)
 							{
-								this._CoordBounds.South = Convert.ToDouble(line.Substring(line.IndexOf("=") + 1).Trim());
+								this._CoordBounds.South = Convert.ToDouble(line.Substring(line.IndexOf("=") + 1).Trim(), CultureInfo.InvariantCulture);
 							}
 							else if (line.ToLower().IndexOf("datum") >= 0)
 							{
@@ -183,6 +186,7 @@ namespace TorvoMex
 						{
 						}
 					}
+					fReader.Close();
 					return true;
 				}
 				return false;

@@ -188,7 +188,7 @@ namespace GpsViewNET
 			set
 			{
 				m_check_disposed();
-				LabelTemplate_SetBackground(m_handle, value.m_handle);
+				LabelTemplate_SetBackground(m_handle, value != null ? value.m_handle : 0);
 				m_check_err();
 			}
 		}

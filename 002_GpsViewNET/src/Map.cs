@@ -77,7 +77,7 @@ namespace GpsViewNET
         private static extern int Viewer_NewLabel(int handle);
         [DllImport("GpsLibCE")]
         private static extern int Viewer_NewMapShape(int handle, int shape);
-        [DllImport("GpsLibCE")]
+        [DllImport("GpsLibCE", CharSet = CharSet.Unicode)]
         private static extern int Viewer_NewMapShapeFile(int handle, int shapeFile, string layerName);
         [DllImport("GpsLibCE")]
         private static extern void Viewer_DeleteObject(int handle, int objectHandle, int objectType);
@@ -150,9 +150,9 @@ namespace GpsViewNET
 		public Map()
 		{
 			// The instance count is raised before the native viewer exists. The catch below lowers
-			// it again, so a failed construction does not keep Viewer_Shutdown from running when
-			// the last live Map is disposed.
-			iMapCount++;
+			// it again and drops the finalizer, so a failed construction neither keeps
+			// Viewer_Shutdown from running when the last live Map is disposed nor is disposed again.
+			Interlocked.Increment(ref iMapCount);
 		    
 		    try
 		    {
@@ -162,7 +162,8 @@ namespace GpsViewNET
 		    }
 		    catch (Exception)
 		    {
-		        iMapCount--;
+		        Interlocked.Decrement(ref iMapCount);
+		        GC.SuppressFinalize(this);
 		        throw new Exception("GpsLibCE.dll is missing! Visit www.vendor.example/gpstools for instructions on how to install it.");
 		    }
 		    
@@ -293,7 +294,7 @@ namespace GpsViewNET
 		{
 			if(!m_disposed)
 			{
-				iMapCount--;
+				Interlocked.Decrement(ref iMapCount);
 
 				// Managed references are cleared only when called from Dispose, not from the
 				// finalizer.
@@ -307,8 +308,12 @@ namespace GpsViewNET
 		        // Close both use.
 		        Close();
 
-				Viewer_Delete(m_handle);
-				m_handle = 0;
+				// Under the lock the refresh worker takes to release its refresh object.
+				lock (m_syncObject)
+				{
+					Viewer_Delete(m_handle);
+					m_handle = 0;
+				}
 
 			    // The shared native library is shut down only after the last Map instance is
 			    // disposed, because all instances share it.
@@ -319,6 +324,7 @@ namespace GpsViewNET
 			}
 			// Set outside the guard, so repeat calls stay no-ops.
 			m_disposed = true;
+			base.Dispose(disposing);
 		}
 
 		private void m_check_disposed()
@@ -1330,20 +1336,25 @@ namespace GpsViewNET
             {
                 Bitmap backBuffer = new Bitmap(Width, Height);
                 Graphics backBufferGraphics = System.Drawing.Graphics.FromImage(backBuffer);
+                try
+                {
+                    // The native renderer draws through the bitmap's HDC. The handle is passed as
+                    // an int, the same width as the P/Invoke signature. The HDC is released before
+                    // the handlers run, since GDI+ refuses drawing on a Graphics whose HDC is held.
+                    IntPtr backBufferHdc = backBufferGraphics.GetHdc();
+                    Viewer_OnDraw(m_handle, 0, 0, Width, Height, (int)backBufferHdc);
+                    backBufferGraphics.ReleaseHdc(backBufferHdc);
 
-                // The native renderer draws through the bitmap's HDC. The handle is passed as an
-                // int, the same width as the P/Invoke signature. The HDC is released before the
-                // handlers run, since GDI+ refuses drawing on a Graphics whose HDC is held.
-                IntPtr backBufferHdc = backBufferGraphics.GetHdc();
-                Viewer_OnDraw(m_handle, 0, 0, Width, Height, (int)backBufferHdc);
-                backBufferGraphics.ReleaseHdc(backBufferHdc);
+                    m_ControlDraw(this, backBufferGraphics);
 
-                m_ControlDraw(this, backBufferGraphics);
-
-                e.Graphics.DrawImage(backBuffer, 0, 0);
-
-                backBufferGraphics.Dispose();
-                backBuffer.Dispose();
+                    e.Graphics.DrawImage(backBuffer, 0, 0);
+                }
+                finally
+                {
+                    // Disposing the Graphics also releases an HDC still held after a throw.
+                    backBufferGraphics.Dispose();
+                    backBuffer.Dispose();
+                }
             }
             else
             {
@@ -1501,12 +1512,24 @@ namespace GpsViewNET
                     // the event runs.
                     if (!Terminated && objRefresh.IsComplete && m_OnDrawComplete != null)
                     {
-                        Invoke(odc);
-                        Thread.Sleep(0);
+                        try
+                        {
+                            Invoke(odc);
+                            Thread.Sleep(0);
+                        }
+                        catch
+                        {
+                            break;
+                        }
                     }
-                    // Release is called only on the path that handled a signal. A break out of the
-                    // catch skips it.
-                    objRefresh.Release();
+                    // Release is called only on the path that handled a signal. A break out of a
+                    // catch skips it, and so does a Close that ran meanwhile: Dispose deletes the
+                    // viewer under the same lock.
+                    lock (m_syncObject)
+                    {
+                        if (!m_bTerminated)
+                            objRefresh.Release();
+                    }
                 }
             }
         }

@@ -150,8 +150,8 @@ namespace MapLibNET
         }
 
         /// <summary>
-        /// Mutates the shared point in place. Unlike the gtPoint overload, this leaves m_seg_win
-        /// cached.
+        /// Mutates the shared point in place. Like the gtPoint overload, it drops the cached
+        /// m_seg_win.
         /// </summary>
         public void SetPoint (Int32 x, Int32 y)
 		{
@@ -166,6 +166,12 @@ namespace MapLibNET
 
                 m_point.SetX(x);
                 m_point.SetY(y);
+
+                if (m_seg_win != null && !Environment.HasShutdownStarted)
+                {
+                    if (m_seg_win.ReleaseObject() == 0) { m_seg_win.__dtor(); }
+                    m_seg_win = null;
+                }
             }
             ExitLock();
         }

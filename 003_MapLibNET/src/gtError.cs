@@ -89,7 +89,7 @@ namespace MapLibNET
         {
             if (m_csChangeError == null)
             {
-                m_csChangeError = new gtCriticalSection();
+                System.Threading.Interlocked.CompareExchange(ref m_csChangeError, new gtCriticalSection(), null);
             }
             m_err_desc = null;
             m_err_num = 0;

@@ -246,12 +246,12 @@
                 else
                     obj = null;
     
-                if (m_csList != null) m_csList.Unlock();
-    
-                // The reference is added after the lock is released; the caller owns it and must
-                // release it.
+                // The reference is added before the lock is released, so a removal on another
+                // thread cannot dispose the object first; the caller owns it and must release it.
                 if (obj != null)
                     obj.AddReference(); // indicate this object is in use
+    
+                if (m_csList != null) m_csList.Unlock();
     
                 return (obj);
             }
@@ -268,10 +268,10 @@
                 else
                     obj = null;
     
-                if (m_csList != null) m_csList.Unlock();
-    
                 if (obj != null)
                     obj.AddReference(); // indicate this object is in use
+    
+                if (m_csList != null) m_csList.Unlock();
     
                 return (obj);
             }
@@ -492,10 +492,10 @@
                 if (m_current != null) obj = m_current.@object;
                 else obj = null;
                 
-                if (m_csList != null) m_csList.Unlock();
-    
                 if (obj != null)
                     obj.AddReference(); // indicate this object is in use
+    
+                if (m_csList != null) m_csList.Unlock();
     
                 return (obj);
             }
@@ -615,10 +615,10 @@
                     m_current=node;
                 }
     
-                if (m_csList != null) m_csList.Unlock();
-    
                 if (value != null)
                     value.AddReference();
+    
+                if (m_csList != null) m_csList.Unlock();
     
                 return (value);
             }

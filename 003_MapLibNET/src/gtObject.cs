@@ -49,7 +49,7 @@ namespace MapLibNET
         {
             if (m_cs == null)
             {
-                m_cs = new gtCriticalSection();
+                System.Threading.Interlocked.CompareExchange(ref m_cs, new gtCriticalSection(), null);
             }
         }
 
@@ -96,7 +96,7 @@ namespace MapLibNET
         {
             if (m_cs == null)
             {
-                m_cs = new gtCriticalSection();
+                System.Threading.Interlocked.CompareExchange(ref m_cs, new gtCriticalSection(), null);
             }
             m_refcnt = 1;
             m_handle = gtHandle.CreateNewHandle();

@@ -753,6 +753,7 @@ public bool IsSameGrid( gtPosition pos )
         // A null zone string counts as zone 0, so it matches only a position whose zone number is
         // also 0.
         if (tmp_zone_str != null) zone_num=tmp_zone_str.ToInt(); else zone_num=0;
+        m_recalc_grid();
         if (m_pDatumCalc.zoneNum == zone_num) r = true;
         if (tmp_zone_str != null && !Environment.HasShutdownStarted && tmp_zone_str.ReleaseObject() == 0) tmp_zone_str.__dtor();
       }//end if

@@ -95,7 +95,7 @@ namespace MapLibNET
 			if (this.Ity >= 0)
 			{
 				this.IterImage = (byte*)(this.IterImage - this.ima.GetWidthBytes());
-				this.Itx = 0;
+				this.Itx = this.ima.GetWidthBytes() - 1;
 				return 1;
 			}
 			return 0;
@@ -125,7 +125,7 @@ namespace MapLibNET
 			this.Ity = this.Stepy + this.Ity;
 			if (this.Ity < this.ima.GetHeight())
 			{
-				this.IterImage = (byte*)(((long)this.ima.GetWidthBytes()) + this.IterImage);
+				this.IterImage = (byte*)(((long)this.ima.GetWidthBytes() * this.Stepy) + this.IterImage);
 				this.Itx = 0;
 				return 1;
 			}
@@ -141,8 +141,8 @@ namespace MapLibNET
 			this.Ity -= this.Stepy;
 			if ((this.Ity >= 0) && (this.Ity < this.ima.GetHeight()))
 			{
-				this.IterImage = (byte*)(this.IterImage - this.ima.GetWidthBytes());
-				this.Itx = 0;
+				this.IterImage = (byte*)(this.IterImage - this.ima.GetWidthBytes() * this.Stepy);
+				this.Itx = this.ima.GetWidthBytes() - 1;
 				return 1;
 			}
 			return 0;

@@ -164,10 +164,10 @@ namespace MapLibNET
                     int height = m_height;
                     m_seg_win = m_map.MakeSegWin(left, top, width, height);
                 }
-            ExitLock();
             ret = m_seg_win;
             if (ret != null)
                 ret.AddReference();
+            ExitLock();
             return (ret);
         }
         /// <summary>

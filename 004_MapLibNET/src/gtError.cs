@@ -5,8 +5,8 @@ namespace MapLibNET
     partial class gtError
     {
         /// <summary>
-        /// One lock shared by every error object, created lazily by the first constructor; the null
-        /// test is not synchronized, so two racing first constructions can each create one.
+        /// One lock shared by every error object, created lazily by the first constructor; of two
+        /// racing first constructions, only one stores its lock.
         /// </summary>
         private static gtCriticalSection m_csChangeError = null;
 
@@ -14,7 +14,7 @@ namespace MapLibNET
         {
             if (m_csChangeError == null)
             {
-                m_csChangeError = new gtCriticalSection();
+                System.Threading.Interlocked.CompareExchange(ref m_csChangeError, new gtCriticalSection(), null);
             }
             m_err_desc = (null);
             m_err_num = 0;
@@ -24,7 +24,7 @@ namespace MapLibNET
         {
             if (m_csChangeError == null)
             {
-                m_csChangeError = new gtCriticalSection();
+                System.Threading.Interlocked.CompareExchange(ref m_csChangeError, new gtCriticalSection(), null);
             }
             m_err_desc = (null);
             m_err_num = 0;

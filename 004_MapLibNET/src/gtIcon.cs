@@ -66,8 +66,11 @@ namespace MapLibNET
                 m_bitmap = null;
             }
             m_bitmap = bitmap;
-            SetWidth(bitmap.GetWidth());
-            SetHeight(m_bitmap.GetHeight());
+            if (bitmap != null)
+            {
+                SetWidth(bitmap.GetWidth());
+                SetHeight(m_bitmap.GetHeight());
+            }
         }
 
         void m_close()
@@ -117,8 +120,8 @@ namespace MapLibNET
                         yr_ycos = bitmap_ycos;
                     // The rotated bounding box, scaled by zoom. Example: a 10 by 20 bitmap at 90
                     // degrees gives 20 by 10 before zoom.
-                    double width = GetZoom() * (yr_xcos + xr_xsin);
-                    double height = GetZoom() * (yr_ycos + xr_ysin);
+                    double width = GetZoom() * (yr_ycos + xr_ysin);
+                    double height = GetZoom() * (yr_xcos + xr_xsin);
                     // Each quadrant of the angle gives its own origin offset for the rotated
                     // image. The angle is reduced by the quadrant start before the offset is
                     // computed.

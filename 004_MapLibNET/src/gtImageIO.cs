@@ -18,8 +18,12 @@ namespace MapLibNET
             bool constructed = false;
             try
             {
-                // No reference is taken for this field; the manager lives through the loader's and
-                // the saver's references.
+                // This field takes its own reference, as the loader and the saver do, since
+                // SetCodecManager releases one for it.
+                if (codecManager != null)
+                {
+                    codecManager.AddReference();
+                }
                 m_codecManager = codecManager;
                 m_ImageLoader = new gtImageLoader(codecManager);
                 m_ImageSaver = new gtImageSaver(codecManager);

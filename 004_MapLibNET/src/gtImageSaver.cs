@@ -31,8 +31,8 @@ namespace MapLibNET
         }
 
         /// <summary>
-        /// The manager's creation reference is never dropped, so the count here stays one higher
-        /// than in the default gtImageLoader constructor.
+        /// Builds a private manager holding the built-in codecs, as the default gtImageLoader
+        /// constructor does: the saver is its only owner.
         /// </summary>
         public gtImageSaver()
         {
@@ -45,6 +45,10 @@ namespace MapLibNET
                     codecManager.AddReference();
                 }
                 m_codecManager = codecManager;
+                if (codecManager != null && !System.Environment.HasShutdownStarted && codecManager.ReleaseObject() == 0)
+                {
+                    codecManager.DestroyCodecManager();
+                }
                 constructed = true;
             }
             finally

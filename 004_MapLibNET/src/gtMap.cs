@@ -324,6 +324,7 @@ namespace MapLibNET
             pointY = 0.0;
             switch (m_projection)
             {
+                case 0:
                 case 1:
                     absDedx = (m_rot_dedx < 0.0) ? (-m_rot_dedx) : (m_rot_dedx);
                     absDedy = (m_rot_dedy < 0.0) ? (-m_rot_dedy) : (m_rot_dedy);
