@@ -94,10 +94,7 @@ namespace MapLibNET
 
         private void m_init()
         {
-            if (m_cs == null)
-            {
-                System.Threading.Interlocked.CompareExchange(ref m_cs, new gtCriticalSection(), null);
-            }
+            InitLock();
             m_refcnt = 1;
             m_handle = gtHandle.CreateNewHandle();
         }

@@ -19,7 +19,7 @@ namespace MapLibNET
 
             try
             {
-                if (m_cs == null) { System.Threading.Interlocked.CompareExchange(ref m_cs, new gtCriticalSection(), null); }
+                InitLock();
                 // A new object starts owned by its creator with a count of one; each AddReference
                 // must be matched by one ReleaseObject.
                 m_refcnt = 1;
@@ -46,7 +46,7 @@ namespace MapLibNET
             bool bInit = false;
             try
             {
-                if (m_cs == null) { System.Threading.Interlocked.CompareExchange(ref m_cs, new gtCriticalSection(), null); }
+                InitLock();
                 m_refcnt = 1;
                 int p_iHandle = gtInterlocked.Increment(ref Module.im);
                 m_handle = p_iHandle;
