@@ -16,7 +16,7 @@ namespace Tests
 	public class TorvoMexTests
 	{
 		/// <summary>
-		/// T1: the window opens as Program starts it, its datum list holds the 27 datums and
+		/// The window opens as Program starts it, its datum list holds the 27 datums and
 		/// WGS 84 (datum code 1) is chosen.
 		/// </summary>
 		[Fact]
@@ -89,7 +89,7 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// T2: the chosen bitmap shows, and its sidecar (keys at the line's start, any case, any
+		/// The chosen bitmap shows, and its sidecar (keys at the line's start, any case, any
 		/// order) fills the corner boxes and locks them.
 		/// </summary>
 		[Fact]
@@ -107,7 +107,7 @@ namespace Tests
 				TorvoMex.Form1.CoordBounds read = form._CoordBounds;
 				Assert.Equal("WGS 84", read.Datum);
 				Assert.False(Find<GroupBox>(form, "gbNorthWest").Enabled);
-				Assert.False(Find<GroupBox>(form, "gpSouthEast").Enabled);
+				Assert.False(Find<GroupBox>(form, "gbSouthEast").Enabled);
 
 				// On a system whose decimal separator is a comma, the sidecar reads the same.
 				CultureInfo culture = Thread.CurrentThread.CurrentCulture;
@@ -126,7 +126,7 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// T3: Create writes &lt;name&gt;.MapLib beside the image; MapLibNET opens it with the map's
+		/// Create writes &lt;name&gt;.MapLib beside the image; MapLibNET opens it with the map's
 		/// name and size, and the typed corners in the chosen datum (OSGB 36) at pixels (0,0) and
 		/// (40,30).
 		/// </summary>
@@ -164,7 +164,7 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// T3, bad input: both corners left empty are read as 0; Create ends in "Unable to create
+		/// Both corners left empty are read as 0; Create ends in "Unable to create
 		/// Maplib" with the library's error, writes nothing and shows no success message.
 		/// </summary>
 		[Fact]
@@ -182,7 +182,7 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// T4: the help link starts the browser program IExplore (the stand-in in stubs/, found on
+		/// The help link starts the browser program IExplore (the stand-in in stubs/, found on
 		/// the PATH) with the link's address.
 		/// </summary>
 		[Fact]

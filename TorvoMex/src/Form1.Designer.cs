@@ -38,7 +38,7 @@ namespace TorvoMex
 			this.lblNWLong = new System.Windows.Forms.Label();
 			this.btnSelectImage = new System.Windows.Forms.Button();
 			this.txtImagePath = new System.Windows.Forms.TextBox();
-			this.gpSouthEast = new System.Windows.Forms.GroupBox();
+			this.gbSouthEast = new System.Windows.Forms.GroupBox();
 			this.txtSELat = new System.Windows.Forms.TextBox();
 			this.txtSELong = new System.Windows.Forms.TextBox();
 			this.lblSELat = new System.Windows.Forms.Label();
@@ -49,7 +49,7 @@ namespace TorvoMex
 			this.label1 = new System.Windows.Forms.Label();
 			((System.ComponentModel.ISupportInitialize)(this.pbImage)).BeginInit();
 			this.gbNorthWest.SuspendLayout();
-			this.gpSouthEast.SuspendLayout();
+			this.gbSouthEast.SuspendLayout();
 			this.SuspendLayout();
 			// 
 			// ofd
@@ -133,19 +133,19 @@ namespace TorvoMex
 			this.txtImagePath.Size = new System.Drawing.Size(351, 20);
 			this.txtImagePath.TabIndex = 5;
 			// 
-			// gpSouthEast
+			// gbSouthEast
 			// 
-			this.gpSouthEast.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
-			this.gpSouthEast.Controls.Add(this.txtSELat);
-			this.gpSouthEast.Controls.Add(this.txtSELong);
-			this.gpSouthEast.Controls.Add(this.lblSELat);
-			this.gpSouthEast.Controls.Add(this.lblSELong);
-			this.gpSouthEast.Location = new System.Drawing.Point(250, 330);
-			this.gpSouthEast.Name = "gpSouthEast";
-			this.gpSouthEast.Size = new System.Drawing.Size(226, 84);
-			this.gpSouthEast.TabIndex = 6;
-			this.gpSouthEast.TabStop = false;
-			this.gpSouthEast.Text = "South East";
+			this.gbSouthEast.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+			this.gbSouthEast.Controls.Add(this.txtSELat);
+			this.gbSouthEast.Controls.Add(this.txtSELong);
+			this.gbSouthEast.Controls.Add(this.lblSELat);
+			this.gbSouthEast.Controls.Add(this.lblSELong);
+			this.gbSouthEast.Location = new System.Drawing.Point(250, 330);
+			this.gbSouthEast.Name = "gbSouthEast";
+			this.gbSouthEast.Size = new System.Drawing.Size(226, 84);
+			this.gbSouthEast.TabIndex = 6;
+			this.gbSouthEast.TabStop = false;
+			this.gbSouthEast.Text = "South East";
 			// 
 			// txtSELat
 			// 
@@ -228,7 +228,7 @@ namespace TorvoMex
 			this.Controls.Add(this.cboDatum);
 			this.Controls.Add(this.llHelp);
 			this.Controls.Add(this.btnCreateMap);
-			this.Controls.Add(this.gpSouthEast);
+			this.Controls.Add(this.gbSouthEast);
 			this.Controls.Add(this.txtImagePath);
 			this.Controls.Add(this.btnSelectImage);
 			this.Controls.Add(this.gbNorthWest);
@@ -240,8 +240,8 @@ namespace TorvoMex
 			((System.ComponentModel.ISupportInitialize)(this.pbImage)).EndInit();
 			this.gbNorthWest.ResumeLayout(false);
 			this.gbNorthWest.PerformLayout();
-			this.gpSouthEast.ResumeLayout(false);
-			this.gpSouthEast.PerformLayout();
+			this.gbSouthEast.ResumeLayout(false);
+			this.gbSouthEast.PerformLayout();
 			this.ResumeLayout(false);
 			this.PerformLayout();
 
@@ -258,7 +258,7 @@ namespace TorvoMex
 		private System.Windows.Forms.Label lblNWLong;
 		private System.Windows.Forms.Button btnSelectImage;
 		private System.Windows.Forms.TextBox txtImagePath;
-		private System.Windows.Forms.GroupBox gpSouthEast;
+		private System.Windows.Forms.GroupBox gbSouthEast;
 		private System.Windows.Forms.TextBox txtSELat;
 		private System.Windows.Forms.TextBox txtSELong;
 		private System.Windows.Forms.Label lblSELat;

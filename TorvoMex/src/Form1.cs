@@ -47,7 +47,7 @@ namespace TorvoMex
 				pbImage.Image.Dispose();
 			pbImage.Image = null;
 			gbNorthWest.Enabled = true;
-			gpSouthEast.Enabled = true;
+			gbSouthEast.Enabled = true;
 			txtNWLat.Text = "";
 			txtNWLong.Text = "";
 			txtSELat.Text = "";
@@ -66,7 +66,7 @@ namespace TorvoMex
 			{
 				//disable the text boxes
 				gbNorthWest.Enabled = false;
-				gpSouthEast.Enabled = false;
+				gbSouthEast.Enabled = false;
 			
 				//get the achive co-ords
 				GetCoordsFromGPM(GPMFile);
