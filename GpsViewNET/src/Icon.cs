@@ -266,39 +266,39 @@ namespace GpsViewNET
 		///  with all its methodcalls, is invalid. The class instance should be deleted.
 		/// </summary>
 		[DllImportAttribute("GpsLibCE", EntryPoint = "Icon_Delete")]
-		private static extern void Delete(int p0);
+		private static extern void Delete(int icon_handle);
 		[DllImportAttribute("GpsLibCE", EntryPoint="Icon_GetErrHandle")]
-		private static extern int Icon_GetErrHandle(int p0);
+		private static extern int Icon_GetErrHandle(int icon_handle);
 		[DllImportAttribute("GpsLibCE", EntryPoint="Icon_GetID")]
-		private static extern int Icon_GetID(int p0);
+		private static extern int Icon_GetID(int icon_handle);
 		[DllImportAttribute("GpsLibCE", EntryPoint="Icon_SetID")]
-		private static extern void Icon_SetID(int p0, int p1);
+		private static extern void Icon_SetID(int icon_handle, int prop_value);
 		[DllImportAttribute("GpsLibCE", EntryPoint="Icon_GetPosition")]
-		private static extern int Icon_GetPosition(int p0);
+		private static extern int Icon_GetPosition(int icon_handle);
 		[DllImportAttribute("GpsLibCE", EntryPoint="Icon_SetPosition")]
-		private static extern void Icon_SetPosition(int p0, int p1);
+		private static extern void Icon_SetPosition(int icon_handle, int prop_value);
 		[DllImportAttribute("GpsLibCE", EntryPoint="Icon_GetHeight")]
-		private static extern int Icon_GetHeight(int p0);
+		private static extern int Icon_GetHeight(int icon_handle);
 		[DllImportAttribute("GpsLibCE", EntryPoint="Icon_GetWidth")]
-		private static extern int Icon_GetWidth(int p0);
+		private static extern int Icon_GetWidth(int icon_handle);
 		[DllImportAttribute("GpsLibCE", EntryPoint="Icon_GetOffsetX")]
-		private static extern int Icon_GetOffsetX(int p0);
+		private static extern int Icon_GetOffsetX(int icon_handle);
 		[DllImportAttribute("GpsLibCE", EntryPoint="Icon_SetOffsetX")]
-		private static extern void Icon_SetOffsetX(int p0, int p1);
+		private static extern void Icon_SetOffsetX(int icon_handle, int prop_value);
 		[DllImportAttribute("GpsLibCE", EntryPoint="Icon_GetOffsetY")]
-		private static extern int Icon_GetOffsetY(int p0);
+		private static extern int Icon_GetOffsetY(int icon_handle);
 		[DllImportAttribute("GpsLibCE", EntryPoint="Icon_SetOffsetY")]
-		private static extern void Icon_SetOffsetY(int p0, int p1);
+		private static extern void Icon_SetOffsetY(int icon_handle, int prop_value);
 		[DllImportAttribute("GpsLibCE", EntryPoint="Icon_GetName")]
-		private static extern void Icon_GetName(int p0, ref IntPtr p1);
+		private static extern void Icon_GetName(int icon_handle, ref IntPtr prop_value);
 		[DllImportAttribute("GpsLibCE", EntryPoint="Icon_GetZoom")]
-		private static extern void Icon_GetZoom(int p0, ref double p1);
+		private static extern void Icon_GetZoom(int icon_handle, ref double prop_value);
 		[DllImportAttribute("GpsLibCE", EntryPoint="Icon_SetZoom")]
-		private static extern void Icon_SetZoom(int p0, ref double p1);
+		private static extern void Icon_SetZoom(int icon_handle, ref double prop_value);
 		[DllImportAttribute("GpsLibCE", EntryPoint="Icon_GetRotation")]
-		private static extern void Icon_GetRotation(int p0, ref double p1);
+		private static extern void Icon_GetRotation(int icon_handle, ref double prop_value);
 		[DllImportAttribute("GpsLibCE", EntryPoint="Icon_SetRotation")]
-		private static extern void Icon_SetRotation(int p0, ref double p1);
+		private static extern void Icon_SetRotation(int icon_handle, ref double prop_value);
 
 			/// <summary>
 			/// Simple helper method for checking last error
