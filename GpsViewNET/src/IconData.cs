@@ -105,11 +105,11 @@ namespace GpsViewNET
 			{
 				m_check_disposed();
 				// It starts as zero, so if the call leaves it unset the result is a null string.
-				IntPtr bz = new IntPtr(0);
-				IconData_GetName(m_handle, ref bz);
+				IntPtr native_bstr = new IntPtr(0);
+				IconData_GetName(m_handle, ref native_bstr);
 				// The string is copied and freed before the error check, so it is released even
 				// when the check throws.
-				string r = Tools.BstrToString(bz);
+				string r = Tools.BstrToString(native_bstr);
 				m_check_err();
 				return r;
 			}
@@ -120,9 +120,9 @@ namespace GpsViewNET
 			get
 			{
 				m_check_disposed();
-				IntPtr bz = new IntPtr(0);
-				IconData_GetDescription(m_handle, ref bz);
-				string r = Tools.BstrToString(bz);
+				IntPtr native_bstr = new IntPtr(0);
+				IconData_GetDescription(m_handle, ref native_bstr);
+				string r = Tools.BstrToString(native_bstr);
 				m_check_err();
 				return r;
 			}

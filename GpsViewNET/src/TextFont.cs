@@ -141,11 +141,11 @@ namespace GpsViewNET
 			get
 			{
 				m_check_disposed();
-				IntPtr bz = new IntPtr(0);
-				TextFont_GetFace(m_handle, ref bz);
+				IntPtr native_bstr = new IntPtr(0);
+				TextFont_GetFace(m_handle, ref native_bstr);
 				// The string is copied and freed before the error check, so the native string is
 				// released even if the check throws.
-				string r = Tools.BstrToString(bz);
+				string r = Tools.BstrToString(native_bstr);
 				m_check_err();
 				return r;
 			}

@@ -14,12 +14,12 @@ namespace GpsViewNET
 		/// <summary>
 		/// Copies a native string and then frees it. A zero pointer gives null.
 		/// </summary>
-		internal static String BstrToString(IntPtr bz)
+		internal static String BstrToString(IntPtr native_bstr)
 		{
-			String str = bz != IntPtr.Zero ? Marshal.PtrToStringUni(bz) : null;
-			if (bz != IntPtr.Zero)
+			String str = native_bstr != IntPtr.Zero ? Marshal.PtrToStringUni(native_bstr) : null;
+			if (native_bstr != IntPtr.Zero)
 			{
-				SysFreeString(bz);
+				SysFreeString(native_bstr);
 			}
 			return str;
 		}
