@@ -1202,7 +1202,7 @@ namespace GpsViewNET
 
 // Events
 
-		private void Map_MouseDown(object p, System.Windows.Forms.MouseEventArgs e)
+		private void Map_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
             Point objPoint = m_make_point(e);
             GpsToolsNET.Position objPosition = null;
@@ -1479,8 +1479,8 @@ namespace GpsViewNET
             // any caller.
             m_check_disposed();
 
-            EventHandler oi = new EventHandler(Map_OnInvoke);
-            EventHandler odc = new EventHandler(Map_OnDrawComplete);
+            EventHandler refresh_handler = new EventHandler(Map_OnInvoke);
+            EventHandler draw_complete_handler = new EventHandler(Map_OnDrawComplete);
 
             int objHandle = (int)obj;
             Refresh objRefresh = new Refresh(objHandle);
@@ -1499,7 +1499,7 @@ namespace GpsViewNET
                         // Invoke runs Refresh on the UI thread, because a control must not be
                         // repainted from a pool thread. Any exception ends the worker, since it
                         // most likely means the control can no longer be invoked.
-                        Invoke(oi);
+                        Invoke(refresh_handler);
                         Thread.Sleep(0);
                     }
                     catch
@@ -1514,7 +1514,7 @@ namespace GpsViewNET
                     {
                         try
                         {
-                            Invoke(odc);
+                            Invoke(draw_complete_handler);
                             Thread.Sleep(0);
                         }
                         catch
