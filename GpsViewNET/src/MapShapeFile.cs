@@ -54,7 +54,7 @@ namespace GpsViewNET
         static extern bool MapShapeFile_GetShowLabels(int handle);
 
         [DllImport("GpsLibCE", EntryPoint = "MapShapeFile_SetShowLabels")]
-        static extern void MapShapeFile_SetShowLabels(int handle, bool showLables);
+        static extern void MapShapeFile_SetShowLabels(int handle, bool showLabels);
 
 
         /// <summary>
