@@ -180,8 +180,7 @@ namespace GpsViewNET
 
                 // Property setters and methods call m_check_err after each native call. These
                 // checks depend on m_error being set here.
-                int m_err_handle = Viewer_GetErrHandle(m_handle);
-				m_error = new Error(m_err_handle);
+				m_error = new Error(Viewer_GetErrHandle(m_handle));
 
 				Viewer_SetSize(m_handle, Width, Height);
 
@@ -189,11 +188,9 @@ namespace GpsViewNET
                 MouseMove += new System.Windows.Forms.MouseEventHandler(this.Map_MouseMove);
                 MouseUp += new System.Windows.Forms.MouseEventHandler(this.Map_MouseUp);
 
-                int hRefreshObject = Viewer_GetRefreshObject(m_handle);
-
                 // Starts the refresh worker with the native refresh object handle. The worker
                 // keeps running until Close sets Terminated.
-                ThreadPool.QueueUserWorkItem(new WaitCallback(this.m_runInvoke), hRefreshObject);
+                ThreadPool.QueueUserWorkItem(new WaitCallback(this.m_runInvoke), Viewer_GetRefreshObject(m_handle));
 			}
 		}
 
@@ -413,9 +410,7 @@ namespace GpsViewNET
 			{
 				m_check_disposed();
                 // value must not be null. Its handle is read without a check.
-                int handle = value.Handle;
-
-				Viewer_SetPosition(m_handle, handle);
+				Viewer_SetPosition(m_handle, value.Handle);
                 m_check_err();
 			}
 		}
@@ -988,10 +983,9 @@ namespace GpsViewNET
 		public void Delete(IDrawObject objDrawObject)
 		{
 			m_check_disposed();
-            int object_handle = m_get_draw_object_handle(objDrawObject);
 
 			// A null object is sent with a zero handle and a zero type.
-			Viewer_DeleteObject(m_handle, object_handle, objDrawObject != null ? (int)objDrawObject.ObjectType : 0);
+			Viewer_DeleteObject(m_handle, m_get_draw_object_handle(objDrawObject), objDrawObject != null ? (int)objDrawObject.ObjectType : 0);
 			m_check_err();
 		}
 
@@ -1482,8 +1476,7 @@ namespace GpsViewNET
             EventHandler refresh_handler = new EventHandler(Map_OnInvoke);
             EventHandler draw_complete_handler = new EventHandler(Map_OnDrawComplete);
 
-            int objHandle = (int)obj;
-            Refresh objRefresh = new Refresh(objHandle);
+            Refresh objRefresh = new Refresh((int)obj);
 
             while (!Terminated)
             {
