@@ -129,8 +129,7 @@ namespace GpsViewNET
 			{
 				m_check_disposed();
 				// A null value throws here, before the native call.
-				int v = value.Handle;
-				Ellipse_SetPosition(m_handle, v);
+				Ellipse_SetPosition(m_handle, value.Handle);
 				m_check_err();
 			}
 		}

@@ -129,8 +129,7 @@ namespace GpsViewNET
                 CheckDisposed();
                 // Null is written as handle 0, which clears the position and matches what the
                 // getter reads back as null.
-                int pos=value==null? 0:value.Handle;
-                Icon_SetPosition(m_handle, pos);
+                Icon_SetPosition(m_handle, value==null? 0:value.Handle);
                 m_check_err();
             }
         }

@@ -191,8 +191,7 @@ namespace GpsViewNET
 			{
 				m_check_disposed();
 				// A null value fails here before anything reaches the native label.
-				int position_handle = value.Handle;
-				Label_SetPosition(m_handle, position_handle);
+				Label_SetPosition(m_handle, value.Handle);
 				m_check_err();
 			}
 		}

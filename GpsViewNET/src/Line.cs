@@ -153,9 +153,7 @@ namespace GpsViewNET
 
                 // Only the position's handle goes to native code. This Line keeps no reference to
                 // the Position object.
-                Int32 v = value.Handle;
-
-                Line_SetPosition1(m_handle,v);
+                Line_SetPosition1(m_handle,value.Handle);
 
                 m_check_err();
             }
@@ -189,9 +187,7 @@ namespace GpsViewNET
             {
                 m_check_disposed();
 
-                Int32 v = value.Handle;
-
-                Line_SetPosition2(m_handle, v);
+                Line_SetPosition2(m_handle, value.Handle);
 
                 m_check_err();
             }

@@ -134,8 +134,7 @@ namespace GpsViewNET {
 			set {
 				m_check_disposed();
 				// value must not be null, because its Handle is read before the native call.
-				int h = value.Handle;
- 				MapShape_SetPosition (m_handle, h);
+				MapShape_SetPosition (m_handle, value.Handle);
 				this.m_check_err();
 			}
 		}
@@ -231,7 +230,7 @@ namespace GpsViewNET {
 				return Map.m_make_object (ret_value, (ObjectType)ret_type); }
 			set {
 				m_check_disposed();
-				int v_handle; int v_type;
+				int v_type;
 				// Clearing the template with null sends type 0, so the native side still receives
 				// a matching handle and type pair.
 				if (value == null) {
@@ -242,8 +241,7 @@ namespace GpsViewNET {
 				}
 				// The handle is looked up even for null, and both values go to native code in one
 				// call.
-				v_handle = Map.m_get_draw_object_handle(value);	
- 				MapShape_SetNodeTemplate (m_handle, v_handle, v_type);
+				MapShape_SetNodeTemplate (m_handle, Map.m_get_draw_object_handle(value), v_type);
 				this.m_check_err();
 			}
 		}
@@ -294,8 +292,7 @@ namespace GpsViewNET {
 			else {
 				v_type = 0;
 			}				  
-			int v_handle = Map.m_get_draw_object_handle (objDrawObject);
- 			MapShape_SetNodeObject (m_handle, NodeID, v_handle, v_type);
+			MapShape_SetNodeObject (m_handle, NodeID, Map.m_get_draw_object_handle (objDrawObject), v_type);
 			this.m_check_err();
 		}
 

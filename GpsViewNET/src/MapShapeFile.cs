@@ -324,9 +324,7 @@ namespace GpsViewNET
                 }
             
 
-                int handle = Map.m_get_draw_object_handle(value);
-
-                MapShapeFile_SetNodeTemplate(m_handle, handle, type);
+                MapShapeFile_SetNodeTemplate(m_handle, Map.m_get_draw_object_handle(value), type);
 
                 m_check_err();
             }

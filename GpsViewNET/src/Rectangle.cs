@@ -143,8 +143,7 @@ namespace GpsViewNET {
 				m_check_disposed();
 				// value must not be null. Its Handle is read before the native call, so null
 				// throws NullReferenceException here.
-				int h = value.Handle;
- 				Rectangle_SetPosition (m_handle, h);
+				Rectangle_SetPosition (m_handle, value.Handle);
 				this.m_check_err();
 			}
 		}
@@ -218,8 +217,7 @@ namespace GpsViewNET {
 			}
 			set {
 				m_check_disposed();
-				int h = value.Handle;
- 				Rectangle_SetPosition1 (m_handle, h);
+				Rectangle_SetPosition1 (m_handle, value.Handle);
 				this.m_check_err();
 			}
 		}
@@ -237,8 +235,7 @@ namespace GpsViewNET {
 			}
 			set {
 				m_check_disposed();
-				int h = value.Handle;
- 				Rectangle_SetPosition2 (m_handle, h);
+				Rectangle_SetPosition2 (m_handle, value.Handle);
 				this.m_check_err();
 			}
 		}
