@@ -38,8 +38,8 @@ static void init(void)
 	pthread_mutexattr_settype(&a, PTHREAD_MUTEX_RECURSIVE);
 	pthread_mutex_init(&mx, &a);
 }
-static void lk(void) { pthread_once(&once, init); pthread_mutex_lock(&mx); }
-static void ul(void) { pthread_mutex_unlock(&mx); }
+static void lock(void) { pthread_once(&once, init); pthread_mutex_lock(&mx); }
+static void unlock(void) { pthread_mutex_unlock(&mx); }
 
 /* ---- handle table and references ---- */
 static obj *find(int32_t h) { return h > 0 && h < ntab ? tab[h] : NULL; }
@@ -47,18 +47,18 @@ static obj *use(int32_t h) { obj *o = find(h); if (o) o->err = 0; return o; }	/*
 
 static int32_t create(void)
 {
-	lk();
+	lock();
 	if ((ntab & (ntab - 1)) == 0) tab = realloc(tab, sizeof(obj *) * (ntab * 2));
 	tab[ntab] = calloc(1, sizeof(obj));
 	tab[ntab]->refs = 1;
 	int32_t h = ntab++;
-	ul();
+	unlock();
 	return h;
 }
-static int32_t ref(int32_t h) { lk(); obj *o = find(h); if (o) o->refs++; ul(); return o ? h : 0; }
+static int32_t ref(int32_t h) { lock(); obj *o = find(h); if (o) o->refs++; unlock(); return o ? h : 0; }
 static void rel(int32_t h)
 {
-	lk();
+	lock();
 	obj *o = find(h);
 	if (o && --o->refs == 0) {
 		tab[h] = NULL;
@@ -72,11 +72,11 @@ static void rel(int32_t h)
 		for (int i = 0; i < o->b.n; i++) rel(o->b.h[i]);
 		free(o->a.h); free(o->b.h); free(o);
 	}
-	ul();
+	unlock();
 }
 static void seterr(int32_t h, int num, const char *desc)
 {
-	lk(); obj *o = find(h); if (o) { o->err = num; snprintf(o->desc, sizeof o->desc, "%s", desc); } ul();
+	lock(); obj *o = find(h); if (o) { o->err = num; snprintf(o->desc, sizeof o->desc, "%s", desc); } unlock();
 }
 
 /* ---- property store ---- */
@@ -91,19 +91,19 @@ static prop *slot(int32_t h, const char *key, int t, int make)
 	p->t = t; p->next = o->props; o->props = p;
 	return p;
 }
-static int64_t get_i(int32_t h, const char *k) { lk(); use(h); prop *p = slot(h, k, T_I, 0); int64_t r = p ? p->v.i : 0; ul(); return r; }
-static void set_i(int32_t h, const char *k, int64_t v) { lk(); use(h); prop *p = slot(h, k, T_I, 1); if (p) p->v.i = v; ul(); }
-static void get_d(int32_t h, const char *k, double *v) { lk(); use(h); prop *p = slot(h, k, T_D, 0); *v = p ? p->v.d : 0; ul(); }
-static void set_d(int32_t h, const char *k, const double *v) { lk(); use(h); prop *p = slot(h, k, T_D, 1); if (p) p->v.d = *v; ul(); }
+static int64_t get_i(int32_t h, const char *k) { lock(); use(h); prop *p = slot(h, k, T_I, 0); int64_t r = p ? p->v.i : 0; unlock(); return r; }
+static void set_i(int32_t h, const char *k, int64_t v) { lock(); use(h); prop *p = slot(h, k, T_I, 1); if (p) p->v.i = v; unlock(); }
+static void get_d(int32_t h, const char *k, double *v) { lock(); use(h); prop *p = slot(h, k, T_D, 0); *v = p ? p->v.d : 0; unlock(); }
+static void set_d(int32_t h, const char *k, const double *v) { lock(); use(h); prop *p = slot(h, k, T_D, 1); if (p) p->v.d = *v; unlock(); }
 
 static size_t ulen(const u16 *s) { size_t n = 0; while (s && s[n]) n++; return n; }
 static u16 *udup(const u16 *s) { size_t n = ulen(s); u16 *d = malloc((n + 1) * 2); memcpy(d, s, n * 2); d[n] = 0; return d; }
 static int ueq(const u16 *a, const u16 *b) { size_t n = ulen(a); return a && b && n == ulen(b) && !memcmp(a, b, n * 2); }
 static void set_s(int32_t h, const char *k, const u16 *s)
 {
-	lk(); use(h); prop *p = slot(h, k, T_S, 1);
+	lock(); use(h); prop *p = slot(h, k, T_S, 1);
 	if (p) { free(p->v.s); p->v.s = s ? udup(s) : NULL; }
-	ul();
+	unlock();
 }
 static const u16 *peek_s(int32_t h, const char *k) { prop *p = slot(h, k, T_S, 0); return p ? p->v.s : NULL; }
 static u16 *bstr(const u16 *s)
@@ -115,24 +115,24 @@ static u16 *bstr(const u16 *s)
 	((u16 *)(b + 1))[n] = 0;
 	return (u16 *)(b + 1);
 }
-static void get_s(int32_t h, const char *k, u16 **out) { lk(); use(h); const u16 *s = peek_s(h, k); *out = s ? bstr(s) : NULL; ul(); }
+static void get_s(int32_t h, const char *k, u16 **out) { lock(); use(h); const u16 *s = peek_s(h, k); *out = s ? bstr(s) : NULL; unlock(); }
 
 /* object-valued property: the object holds one reference, the getter hands out another */
 static int32_t peek_h(int32_t h, const char *k) { prop *p = slot(h, k, T_H, 0); return p ? (int32_t)p->v.i : 0; }
 static void set_h(int32_t h, const char *k, int32_t v)
 {
-	lk(); use(h);
+	lock(); use(h);
 	prop *p = slot(h, k, T_H, 1);
 	if (p) { int32_t old = (int32_t)p->v.i; p->v.i = ref(v); rel(old); }
-	ul();
+	unlock();
 }
 static int32_t get_h(int32_t h, const char *k, int make)	/* make: an unset style comes into being on first read */
 {
-	lk(); use(h);
+	lock(); use(h);
 	int32_t r = peek_h(h, k);
 	if (!r && make && find(h)) { r = create(); set_h(h, k, r); rel(r); }
 	r = ref(r);
-	ul();
+	unlock();
 	return r;
 }
 
@@ -153,24 +153,24 @@ static void moveto(list *l, int i, int to)
 	memmove(l->h + to + 1, l->h + to, sizeof(int32_t) * (l->n - 1 - to));
 	l->h[to] = v;
 }
-static int32_t item(int32_t h, int b, int i) { lk(); use(h); list *l = lst(h, b); int32_t r = l && i >= 0 && i < l->n ? ref(l->h[i]) : 0; ul(); return r; }
+static int32_t item(int32_t h, int b, int i) { lock(); use(h); list *l = lst(h, b); int32_t r = l && i >= 0 && i < l->n ? ref(l->h[i]) : 0; unlock(); return r; }
 static int32_t byname(int32_t h, int b, const u16 *name)
 {
-	lk(); use(h); list *l = lst(h, b); int32_t r = 0;
+	lock(); use(h); list *l = lst(h, b); int32_t r = 0;
 	for (int i = 0; l && i < l->n && !r; i++) if (ueq(peek_s(l->h[i], "Name"), name)) r = ref(l->h[i]);
-	ul(); return r;
+	unlock(); return r;
 }
-static int32_t count(int32_t h, int b) { lk(); use(h); list *l = lst(h, b); int r = l ? l->n : 0; ul(); return r; }
-static void drop(int32_t h, int b, int32_t v) { lk(); use(h); list *l = lst(h, b); int i = indexof(l, v); if (i >= 0) removeat(l, i); ul(); }
-static int32_t index_in(int32_t h, int32_t v) { lk(); use(h); int r = indexof(lst(h, 0), v); ul(); return r; }
-static void move_in(int32_t h, int32_t v, int32_t i) { lk(); use(h); list *l = lst(h, 0); if (l) moveto(l, indexof(l, v), i); ul(); }
+static int32_t count(int32_t h, int b) { lock(); use(h); list *l = lst(h, b); int r = l ? l->n : 0; unlock(); return r; }
+static void drop(int32_t h, int b, int32_t v) { lock(); use(h); list *l = lst(h, b); int i = indexof(l, v); if (i >= 0) removeat(l, i); unlock(); }
+static int32_t index_in(int32_t h, int32_t v) { lock(); use(h); int r = indexof(lst(h, 0), v); unlock(); return r; }
+static void move_in(int32_t h, int32_t v, int32_t i) { lock(); use(h); list *l = lst(h, 0); if (l) moveto(l, indexof(l, v), i); unlock(); }
 /* the object of that name in the list under list_key becomes active_key; the active one is given */
 static int32_t active(int32_t h, const char *list_key, const char *active_key, const u16 *name)
 {
-	lk();
+	lock();
 	if (name) { int32_t o = byname(peek_h(h, list_key), 0, name); if (o) set_h(h, active_key, o); rel(o); }
 	int32_t r = get_h(h, active_key, 0);
-	ul(); return r;
+	unlock(); return r;
 }
 
 /* ---- generic entry points, by property name ---- */
@@ -233,24 +233,24 @@ int32_t Layers_GetIndex(int32_t h, int32_t layer) { return index_in(h, layer); }
 void Layers_SetIndex(int32_t h, int32_t layer, int32_t i) { move_in(h, layer, i); }
 int32_t Layers_NewLayer(int32_t h, const u16 *name)
 {
-	lk(); use(h);
+	lock(); use(h);
 	int32_t r = 0;
 	if (find(h)) {
 		r = create();
 		set_s(r, "Name", name); set_i(r, "Enabled", 1); set_i(r, "Viewer", get_i(h, "Viewer"));
 		append(lst(h, 0), r);
 	}
-	ul(); return r;
+	unlock(); return r;
 }
 
 DEL(Layer) GS(Layer, Name) I(Layer, Enabled) I(Layer, BufferMode)
-int32_t Layer_IsObjectOnLayer(int32_t h, int32_t o) { lk(); use(h); int r = h && peek_h(o, "Layer") == h; ul(); return r; }
+int32_t Layer_IsObjectOnLayer(int32_t h, int32_t o) { lock(); use(h); int r = h && peek_h(o, "Layer") == h; unlock(); return r; }
 void Layer_Clear(int32_t h)
 {
-	lk(); use(h);
+	lock(); use(h);
 	list *l = lst((int32_t)get_i(h, "Viewer"), 0);
 	for (int i = l ? l->n - 1 : -1; i >= 0; i--) if (peek_h(l->h[i], "Layer") == h) removeat(l, i);
-	ul();
+	unlock();
 }
 void Layer_GetTransparentColor(int32_t h, int16_t *r, int16_t *g, int16_t *b)
 {
@@ -265,9 +265,9 @@ void Layer_SetTransparentColor(int32_t h, int32_t r, int32_t g, int32_t b)
 DEL(MapLib)
 int32_t MapLib_NewMap(int32_t h, const u16 *name)
 {
-	lk(); use(h); int32_t r = 0;
+	lock(); use(h); int32_t r = 0;
 	if (find(h)) { r = create(); set_s(r, "Name", name); append(lst(h, 0), r); }
-	ul(); return r;
+	unlock(); return r;
 }
 void MapLib_RemoveMap(int32_t h, int32_t m) { drop(h, 0, m); }
 int32_t MapLib_GetMapByIndex(int32_t h, int32_t i) { return item(h, 0, i); }
@@ -279,21 +279,21 @@ int32_t MapLib_GetIconByName(int32_t h, const u16 *name) { return byname(h, 1, n
 int32_t MapLib_GetIconCount(int32_t h) { return count(h, 1); }
 
 DEL(Map) GS(Map, Name) GH(Map, Size, 1) GH(Map, DatumGridTemplate, 1)
-void Map_SetScale(int32_t h, int32_t a, int32_t b, int32_t c, int32_t d, int32_t e, int32_t f) { lk(); use(h); ul(); }
+void Map_SetScale(int32_t h, int32_t a, int32_t b, int32_t c, int32_t d, int32_t e, int32_t f) { lock(); use(h); unlock(); }
 
 DEL(IconData) I(IconData, OffsetX) I(IconData, OffsetY) GS(IconData, Name) GS(IconData, Description) GH(IconData, Size, 1)
 	H(IconData, Background, 1)
 
 /* ---- errors and strings ---- */
-int16_t Error_ErrNum(int32_t h) { lk(); obj *o = find(h); int r = o ? o->err : 0; ul(); return (int16_t)r; }
+int16_t Error_ErrNum(int32_t h) { lock(); obj *o = find(h); int r = o ? o->err : 0; unlock(); return (int16_t)r; }
 int16_t Error_ErrDesc(int32_t h, u16 **msg)
 {
-	lk();
+	lock();
 	obj *o = find(h);
 	u16 w[300] = { 0 };
 	for (int i = 0; o && o->desc[i] && i < 299; i++) w[i] = (unsigned char)o->desc[i];
 	*msg = bstr(w);
-	ul(); return 0;
+	unlock(); return 0;
 }
 int32_t SysFreeString(u16 *s) { if (s) free((uint32_t *)s - 1); return 0; }
 
@@ -301,15 +301,15 @@ int32_t SysFreeString(u16 *s) { if (s) free((uint32_t *)s - 1); return 0; }
 DEL(Refresh)
 void Refresh_Wait(int32_t h)
 {
-	lk();
+	lock();
 	while (find(h) && !get_i(h, "Pending") && !get_i(h, "Closed")) pthread_cond_wait(&cv, &mx);
-	ul();
+	unlock();
 }
 void Refresh_Release(int32_t h) { set_i(h, "Pending", 0); }
 int32_t Refresh_IsComplete(int32_t h) { return (int32_t)get_i(h, "Complete"); }
 static void signal_refresh(int32_t h, const char *k)
 {
-	lk(); set_i(peek_h(h, "Refresh"), k, 1); set_i(peek_h(h, "Refresh"), "Complete", 1); pthread_cond_broadcast(&cv); ul();
+	lock(); set_i(peek_h(h, "Refresh"), k, 1); set_i(peek_h(h, "Refresh"), "Complete", 1); pthread_cond_broadcast(&cv); unlock();
 }
 
 /* ---- viewer ---- */
@@ -333,14 +333,14 @@ int32_t Viewer_GetRefreshObject(int32_t h) { return get_h(h, "Refresh", 0); }
 int32_t Viewer_SetControlName(int32_t h, const u16 *name) { set_s(h, "ControlName", name); return 0; }
 int32_t Viewer_SetSize(int32_t h, int32_t w, int32_t ht) { set_i(h, "Width", w); set_i(h, "Height", ht); return 0; }
 int32_t Viewer_Shutdown(void) { return 0; }
-void Viewer_OnDraw(int32_t h, int32_t l, int32_t t, int32_t w, int32_t ht, int32_t hdc) { lk(); use(h); ul(); }
-void Viewer_CancelUpdate(int32_t h) { lk(); use(h); ul(); }
+void Viewer_OnDraw(int32_t h, int32_t l, int32_t t, int32_t w, int32_t ht, int32_t hdc) { lock(); use(h); unlock(); }
+void Viewer_CancelUpdate(int32_t h) { lock(); use(h); unlock(); }
 int32_t Viewer_Update(int32_t h, int32_t w, int32_t ht) { Viewer_SetSize(h, w, ht); signal_refresh(h, "Pending"); return 0; }
 int32_t Viewer_UpdateAsync(int32_t h, int32_t w, int32_t ht) { return Viewer_Update(h, w, ht); }
 void Viewer_Close(int32_t h) { set_s(h, "File", NULL); signal_refresh(h, "Closed"); }
-int32_t Viewer_ZoomByBoundingBoxPoint(int32_t h, int32_t a, int32_t b) { lk(); use(h); ul(); return 0; }
-int32_t Viewer_ZoomByBoundingBoxPosition(int32_t h, int32_t a, int32_t b) { lk(); use(h); ul(); return 0; }
-int32_t Viewer_ZoomByBoundingBoxDouble(int32_t h, double *a, double *b, double *c, double *d, int32_t t) { lk(); use(h); ul(); return 0; }
+int32_t Viewer_ZoomByBoundingBoxPoint(int32_t h, int32_t a, int32_t b) { lock(); use(h); unlock(); return 0; }
+int32_t Viewer_ZoomByBoundingBoxPosition(int32_t h, int32_t a, int32_t b) { lock(); use(h); unlock(); return 0; }
+int32_t Viewer_ZoomByBoundingBoxDouble(int32_t h, double *a, double *b, double *c, double *d, int32_t t) { lock(); use(h); unlock(); return 0; }
 
 static void load(int32_t h, const u16 *path)
 {
@@ -349,10 +349,10 @@ static void load(int32_t h, const u16 *path)
 	for (; path && path[i] && i < sizeof p - 1; i++) p[i] = path[i] < 128 ? (char)(path[i] == '\\' ? '/' : path[i]) : '?';
 	p[i] = 0;
 	FILE *f = fopen(p, "rb");
-	lk(); use(h);
+	lock(); use(h);
 	if (f) { fclose(f); set_s(h, "File", path); }
 	else { char m[300]; snprintf(m, sizeof m, "Unable to open map file %.250s", p); seterr(h, 2, m); }
-	ul();
+	unlock();
 }
 void Viewer_Open(int32_t h, const u16 *path, const u16 *key) { load(h, path); }
 void Viewer_Merge(int32_t h, const u16 *path, const u16 *key) { load(h, path); }
@@ -360,14 +360,14 @@ void Viewer_Merge(int32_t h, const u16 *path, const u16 *key) { load(h, path); }
 /* a new draw object goes on the viewer's list and the active layer (or the named one) */
 static int32_t newdraw(int32_t h, int type, int32_t layer)
 {
-	lk(); use(h); int32_t r = 0;
+	lock(); use(h); int32_t r = 0;
 	if (find(h)) {
 		r = create();
 		set_i(r, "Type", type);
 		set_h(r, "Layer", layer ? layer : peek_h(h, "ActiveLayer"));
 		append(lst(h, 0), r);
 	}
-	ul(); return r;
+	unlock(); return r;
 }
 int32_t Viewer_NewIcon(int32_t h, const u16 *name) { int32_t r = newdraw(h, ICON, 0); set_s(r, "Name", name); return r; }
 int32_t Viewer_NewLine(int32_t h) { return newdraw(h, LINE, 0); }
@@ -388,32 +388,32 @@ void Viewer_DeleteObject(int32_t h, int32_t o, int32_t type) { drop(h, 0, o); }
 static int32_t found(int32_t o, int32_t *type) { *type = (int32_t)get_i(o, "Type"); return ref(o); }
 int32_t Viewer_GetByIndex(int32_t h, int32_t i, int32_t *type)
 {
-	lk(); int32_t r = item(h, 0, i); *type = (int32_t)get_i(r, "Type"); ul(); return r;
+	lock(); int32_t r = item(h, 0, i); *type = (int32_t)get_i(r, "Type"); unlock(); return r;
 }
 int32_t Viewer_GetByID(int32_t h, int32_t id, int32_t *type)
 {
-	lk(); use(h); list *l = lst(h, 0); int32_t r = 0;
+	lock(); use(h); list *l = lst(h, 0); int32_t r = 0;
 	for (int i = 0; l && i < l->n && !r; i++) if (get_i(l->h[i], "ID") == id) r = found(l->h[i], type);
-	ul(); return r;
+	unlock(); return r;
 }
 /* the next object after the search start whose position is the given one */
 int32_t Viewer_GetByPosition(int32_t h, int32_t pos, int32_t start, int32_t inType, int32_t *type)
 {
-	lk(); use(h); list *l = lst(h, 0); int32_t r = 0;
+	lock(); use(h); list *l = lst(h, 0); int32_t r = 0;
 	for (int i = indexof(l, start) + 1; l && i < l->n && !r; i++) if (peek_h(l->h[i], "Position") == pos) r = found(l->h[i], type);
-	ul(); return r;
+	unlock(); return r;
 }
 /* the topmost object whose box (offset, width, height) holds the point */
 int32_t Viewer_GetByPoint(int32_t h, int32_t pt, int32_t *type)
 {
-	lk(); use(h); list *l = lst(h, 0); int32_t r = 0;
+	lock(); use(h); list *l = lst(h, 0); int32_t r = 0;
 	int64_t x = get_i(pt, "X"), y = get_i(pt, "Y");
 	for (int i = l ? l->n - 1 : -1; i >= 0 && !r; i--) {
 		int32_t o = l->h[i];
 		int64_t ox = get_i(o, "OffsetX"), oy = get_i(o, "OffsetY");
 		if (x >= ox && y >= oy && x < ox + get_i(o, "Width") && y < oy + get_i(o, "Height")) r = found(o, type);
 	}
-	ul(); return r;
+	unlock(); return r;
 }
 int32_t Viewer_GetIndex(int32_t h, int32_t o, int32_t type) { return index_in(h, o); }
 void Viewer_SetIndex(int32_t h, int32_t o, int32_t type, int32_t i) { move_in(h, o, i); }
@@ -424,9 +424,9 @@ int32_t Viewer_ActiveMapData(int32_t h, const u16 *name) { return active(h, "Map
 /* points and positions: a position keeps the point it was made from */
 static int32_t copyxy(int32_t h, int32_t from)
 {
-	lk(); use(h); int32_t r = 0;
+	lock(); use(h); int32_t r = 0;
 	if (find(h) && find(from)) { r = create(); set_i(r, "X", get_i(from, "X")); set_i(r, "Y", get_i(from, "Y")); }
-	ul(); return r;
+	unlock(); return r;
 }
 int32_t Viewer_Point2Position(int32_t h, int32_t pt) { return copyxy(h, pt); }
 int32_t Viewer_Position2Point(int32_t h, int32_t pos) { return copyxy(h, pos); }
