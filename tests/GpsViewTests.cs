@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>GpsViewNET jobs G1-G6: the Map control hosted in a shown Form (needs a display: xvfb-run).</summary>
+	/// <summary>GpsViewNET: the Map control hosted in a shown Form (needs a display: xvfb-run).</summary>
 	public class GpsViewTests
 	{
 		/// <summary>A left click at (x, y) as the window system delivers it to the control.</summary>
@@ -32,7 +32,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void G1_OpenPaintZoomRotateClose()
+		public void OpenPaintZoomRotateClose()
 		{
 			string file = Path.GetTempFileName();
 			Hosted(map =>
@@ -52,7 +52,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void G2_DrawObjectFoundByIdAndIndexThenGoneAfterDelete()
+		public void DrawObjectFoundByIdAndIndexThenGoneAfterDelete()
 		{
 			Hosted(map =>
 			{
@@ -79,7 +79,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void G2_StylesKeepTheirProperties()
+		public void StylesKeepTheirProperties()
 		{
 			Hosted(map =>
 			{
@@ -103,7 +103,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void G3_LayersCreatedAndMadeActive()
+		public void LayersCreatedAndMadeActive()
 		{
 			Hosted(map =>
 			{
@@ -129,7 +129,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void G4_MapDataMadeActiveByName()
+		public void MapDataMadeActiveByName()
 		{
 			Hosted(map =>
 			{
@@ -141,7 +141,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void G5_ClickRaisesOnMouseDownOrOnObjectDown()
+		public void ClickRaisesOnMouseDownOrOnObjectDown()
 		{
 			Hosted(map =>
 			{
@@ -165,7 +165,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void G5_UpdateRaisesOnDrawComplete()
+		public void UpdateRaisesOnDrawComplete()
 		{
 			Hosted(map =>
 			{
@@ -183,7 +183,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void G5_OnDrawHandlerDrawsOverTheMap()
+		public void OnDrawHandlerDrawsOverTheMap()
 		{
 			Hosted(map =>
 			{
@@ -203,7 +203,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void G6_NativeErrorBecomesExceptionAndIsClearedByTheNextCall()
+		public void NativeErrorBecomesExceptionAndIsClearedByTheNextCall()
 		{
 			Hosted(map =>
 			{
