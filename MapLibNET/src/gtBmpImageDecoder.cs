@@ -9,11 +9,11 @@ internal partial class gtBmpImageDecoder : gtImageDecoder
 	gtCodecBmp m_decoder;
 	public gtBmpImageDecoder()
 	{
-	bool ___rt_b = false;
+	bool ctor_completed = false;
 try {
 		m_decoder = new gtCodecBmp();
-___rt_b = true;
-} finally { if (!___rt_b) { __dtor(); } }
+ctor_completed = true;
+} finally { if (!ctor_completed) { __dtor(); } }
 }
 
 	/// <summary>

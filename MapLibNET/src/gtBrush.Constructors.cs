@@ -12,15 +12,15 @@ internal partial class gtBrush : gtObject
 	public gtBrush () 
 	{
 	// The flag is set only after the body runs, so __dtor() is called only when construction throws.
-	bool ___rt_b = false;
+	bool ctor_completed = false;
 try {
     m_blue=0;
     m_green=0;
     m_red=0;
     m_transparent=true;
     m_modified_count=0;
-___rt_b = true;
-} finally { if (!___rt_b) { __dtor(); } }
+ctor_completed = true;
+} finally { if (!ctor_completed) { __dtor(); } }
 }
 
 	/// <summary>
@@ -28,7 +28,7 @@ ___rt_b = true;
 	/// </summary>
 	public gtBrush(int red, int green, int blue)
 	{
-	bool ___rt_b = false;
+	bool ctor_completed = false;
 try {
 		m_red = red;
 		m_green = green;
@@ -36,8 +36,8 @@ try {
 		m_transparent = true;
 		m_modified_count = 0;
         m_style = 0;
-___rt_b = true;
-} finally { if (!___rt_b) { __dtor(); } }
+ctor_completed = true;
+} finally { if (!ctor_completed) { __dtor(); } }
 }
 
 }

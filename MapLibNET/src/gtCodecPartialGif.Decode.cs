@@ -21,12 +21,12 @@ internal partial class gtCodecPartialGif : gtObject
 #endregion fields
 
 	public gtCodecPartialGif() {
-        bool ___rt_b = false;
+        bool ctor_completed = false;
 try {
         m_subImage = null;
         m_window = null;
-___rt_b = true;
-} finally { if (!___rt_b) { __dtor (); } }
+ctor_completed = true;
+} finally { if (!ctor_completed) { __dtor (); } }
 }
 
 }

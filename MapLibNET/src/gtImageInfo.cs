@@ -10,14 +10,14 @@ internal partial class gtImageInfo : gtObject {
 
 	public unsafe gtImageInfo () {
 		BITMAPINFOHEADER* t;
-		bool ___rt_b = false;
+		bool ctor_completed = false;
 try {
 		t = (BITMAPINFOHEADER*) mapnative.nm_new((uint) sizeof (
 						BITMAPINFOHEADER ));
 		m_header = t;
 		m_palette = null;
-___rt_b = true;
-} finally { if (!___rt_b) { __dtor (); } }
+ctor_completed = true;
+} finally { if (!ctor_completed) { __dtor (); } }
 }
 
 	public unsafe int Width () {

@@ -8,7 +8,7 @@ using System;
 internal partial class gtPen : gtObject 
 {
 	public gtPen () {
-		bool ___rt_b = false;
+		bool ctor_completed = false;
 try {
 	    m_blue=0;
 	    m_green=0;
@@ -16,7 +16,7 @@ try {
 	    m_width=1;
 	    m_modified_count=0;
         m_style = 0;
-___rt_b = true;
-} finally { if (!___rt_b) { __dtor(); } }
+ctor_completed = true;
+} finally { if (!ctor_completed) { __dtor(); } }
 }
 }

@@ -7,46 +7,46 @@ namespace MapLibNET
     {
         public gtPoint(double x, double y)
         {
-            bool fin_called = false;
+            bool ctor_completed = false;
             try
             {
                 this.m_dblX = x;
                 this.m_dblY = y;
-                fin_called = true;
+                ctor_completed = true;
             }
             finally
             {
-                if (!fin_called)
+                if (!ctor_completed)
                     __dtor();
             }
         }
         public gtPoint(int x, int y)
         {
-            bool fin_called = false;
+            bool ctor_completed = false;
             try
             {
                 this.m_dblX = x;
                 this.m_dblY = y;
-                fin_called = true;
+                ctor_completed = true;
             }
             finally
             {
-                if (!fin_called)
+                if (!ctor_completed)
                     __dtor();
             }
         }
         public gtPoint()
         {
-            bool fin_called = false;
+            bool ctor_completed = false;
             try
             {
                 this.m_dblX = 0.0;
                 this.m_dblY = 0.0;
-                fin_called = true;
+                ctor_completed = true;
             }
             finally
             {
-                if (!fin_called)
+                if (!ctor_completed)
                     __dtor();
             }
         }
