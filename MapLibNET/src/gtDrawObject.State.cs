@@ -7,19 +7,19 @@ namespace MapLibNET
 
         /// <summary>
         /// Runs m_init inside try so that a throw during field setup releases the base object in
-        /// finally; bRet is set only after m_init returns.
+        /// finally; ctor_completed is set only after m_init returns.
         /// </summary>
         public gtDrawObject(int type)
         {
-            bool bRet = false;
+            bool ctor_completed = false;
             try
             {
                 m_init(type);
-                bRet = true;
+                ctor_completed = true;
             }
             finally
             {
-                if (bRet == false)
+                if (ctor_completed == false)
                     base.Dispose();
             }
         }

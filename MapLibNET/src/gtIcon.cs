@@ -11,30 +11,30 @@ namespace MapLibNET
         /// </summary>
         public gtIcon(gtString name) : base(1)
         {
-            bool bRet = false;
+            bool ctor_completed = false;
             try
             {
                 m_init();
                 SetName(name);
-                bRet = true;
+                ctor_completed = true;
             }
             finally
             {
-                if (bRet == false)
+                if (ctor_completed == false)
                     base.Dispose();
             }
         }
         public gtIcon() : base(1)
         {
-            bool bRet = false;
+            bool ctor_completed = false;
             try
             {
                 m_init();
-                bRet = true;
+                ctor_completed = true;
             }
             finally
             {
-                if (bRet == false)
+                if (ctor_completed == false)
                     base.Dispose();
             }
         }
