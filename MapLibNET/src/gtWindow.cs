@@ -173,22 +173,22 @@ public void SetBounds( int left,int top,int width,int height )
 /// <summary>
 /// This function compares against fields against the passed objects fields.
 /// </summary>
-/// <param name="_">pointer to the object to compare against.</param>
+/// <param name="other_window">pointer to the object to compare against.</param>
 /// <returns>Returns <see cref="MapLibAPI.TRUE"/> if all fields are the same, otherwise returns <see cref="MapLibAPI.FALSE"/>.</returns>
-/*! \fn bool Compare( gtWindow* _ );
+/*! \fn bool Compare( gtWindow* other_window );
     \brief This function compares against fields against the passed objects fields.
-    \param _ pointer to the object to compare against.
+    \param other_window pointer to the object to compare against.
     \return Returns #TRUE if all fields are the same, otherwise returns #FALSE.
 */ 
 [return: MarshalAs(UnmanagedType.U1)]
-public bool Compare( gtWindow _ )
+public bool Compare( gtWindow other_window )
 {
 bool bret;
 int itmp;
     bret = false;
-    if (_ != null)
+    if (other_window != null)
     {
-      if ((m_left == _.m_left) && (m_top == _.m_top) && (m_width == _.m_width) && (m_height == _.m_height))
+      if ((m_left == other_window.m_left) && (m_top == other_window.m_top) && (m_width == other_window.m_width) && (m_height == other_window.m_height))
        itmp = 1;
       else
        itmp = 0;
@@ -201,23 +201,23 @@ int itmp;
 /// <summary>
 /// This funtion determines whether this window <em>Overlaps</em> the passed window.
 /// </summary>
-/// <param name="_">Pointer to the window to test this window against.</param>
+/// <param name="other_window">Pointer to the window to test this window against.</param>
 /// <returns>Returns <see cref="MapLibAPI.TRUE"/> if the windows <em>Overlap</em>.</returns>
-/*! \fn bool Overlaps( gtWindow* _ );
+/*! \fn bool Overlaps( gtWindow* other_window );
     \brief This funtion determines whether this window \a Overlaps the passed window.
-    \param _ Pointer to the window to test this window against.
+    \param other_window Pointer to the window to test this window against.
     \return Returns #TRUE if the windows \a Overlap.
 */ 
 [return: MarshalAs(UnmanagedType.U1)]
-public bool Overlaps( gtWindow _ )
+public bool Overlaps( gtWindow other_window )
 {
 int itmp;
     // Edges are inclusive, so windows that share only one edge column or row count as overlapping.
     // A null window is not accepted.
-    if ((m_left <= _.GetRight()) &&
-        (_.m_left <= GetRight()) &&
-        (m_top <= _.GetBottom()) &&
-        (_.m_top <= GetBottom()))
+    if ((m_left <= other_window.GetRight()) &&
+        (other_window.m_left <= GetRight()) &&
+        (m_top <= other_window.GetBottom()) &&
+        (other_window.m_top <= GetBottom()))
      itmp = 1;
     else
      itmp = 0;
