@@ -23,10 +23,10 @@ namespace MapLibNET
 		private int m_dstLine;
 		private int m_srcLine;
 		private gtWindow m_window;
-		public static gtBitmap PartialDecodeGif(gtFile hfile, int x0, int y0, int width, int heigth)
+		public static gtBitmap PartialDecodeGif(gtFile hfile, int x0, int y0, int width, int height)
 		{
 			gtCodecPartialGif pCodec = new gtCodecPartialGif();
-			gtBitmap result = pCodec.PartialDecode(hfile, x0, y0, width, heigth);
+			gtBitmap result = pCodec.PartialDecode(hfile, x0, y0, width, height);
 			if ((pCodec != null) && (!Environment.HasShutdownStarted) && (pCodec.ReleaseObject() == 0))
 			{
 				pCodec.__dtor();
@@ -47,11 +47,11 @@ namespace MapLibNET
 
 		/// <summary>
 		/// Decodes the first image of a GIF file into a new bitmap of the window x0, y0, width,
-		/// heigth (rows counted from the top, trimmed to the image); all four -1 give the whole
+		/// height (rows counted from the top, trimmed to the image); all four -1 give the whole
 		/// image. The bitmap has 1, 4 or 8 bits per pixel after the size of the colour table. A file
 		/// that is no GIF gives null and error 10011.
 		/// </summary>
-		public unsafe gtBitmap PartialDecode(gtFile hFile, int x0, int y0, int width, int heigth)
+		public unsafe gtBitmap PartialDecode(gtFile hFile, int x0, int y0, int width, int height)
 		{
 			byte* screen = stackalloc byte[13];
 			byte* desc = stackalloc byte[9];
@@ -100,7 +100,7 @@ namespace MapLibNET
 				hFile.Read((void*)rgb, colors * 3);
 			}
 			m_interlaced = desc[8] & 0x40;
-			m_window = gtWindow.Clip(x0, y0, width, heigth, imgWidth, imgHeight);
+			m_window = gtWindow.Clip(x0, y0, width, height, imgWidth, imgHeight);
 			if (m_window.GetWidth() <= 0 || m_window.GetHeight() <= 0)
 			{
 				this.m_set_err(10003, Module.ERRMSG_INVALID_ARGUMENT);

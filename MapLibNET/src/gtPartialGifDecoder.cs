@@ -12,17 +12,17 @@ internal partial class gtPartialGifDecoder : gtImageDecoder
 			gtWindow window) {
 		gtCodecPartialGif decoder;
 		gtBitmap temp;
-		int x0, width, heigth;
+		int x0, width, height;
 		int y0;
 
 		x0 = window.GetLeft ();
 		y0 = window.GetTop ();
 		width = window.GetWidth ();
-		heigth = window.GetHeight ();
+		height = window.GetHeight ();
 
 		decoder = new gtCodecPartialGif ();
 
-		temp = decoder.PartialDecode (hFile, x0, y0, width, heigth);
+		temp = decoder.PartialDecode (hFile, x0, y0, width, height);
 		m_copy_err (decoder);
 
 		if (decoder != null && !Environment.HasShutdownStarted) {
