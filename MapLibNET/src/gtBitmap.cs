@@ -211,7 +211,7 @@ namespace MapLibNET
                 size = 0;
             else
                 size = *(int*)((byte*)(dib) + 32) << 2;
-            chunk.WriteHeader(file, 1346978640u, size);
+            chunk.WriteHeader(file, gtChunk.ID_PICP, size);
             if (chunk != null && !(System.Environment.HasShutdownStarted) && chunk.ReleaseObject() == 0)
             {
                 chunk.__dtor();
@@ -236,7 +236,7 @@ namespace MapLibNET
             gtChunk chunk = new gtChunk();
 
             size = 0;
-            chunk.WriteHeader(file, 1346978628u, 0);
+            chunk.WriteHeader(file, gtChunk.ID_PICD, 0);
             if (compression == 0)
             {
                 byte* image;

@@ -648,7 +648,7 @@ namespace MapLibNET
             // Degrees to radians with the sign flipped, so a positive angle turns the other way on
             // screen. Example: 90 gives about -1.5708. The value is stored as Single, so very
             // small changes may not mark the object dirty.
-            Single val = (Single)(v * (-0.01745329251994329500));
+            Single val = (Single)(v * -Module.DEGS_TO_RADS);
             if (val != m_rotation_rads)
 			{
                 m_rotation_rads = val;

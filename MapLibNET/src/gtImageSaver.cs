@@ -66,8 +66,8 @@ namespace MapLibNET
             {
                 m_clear_err0();
             }
-            // The mode value 2 is passed to gtFile for every file this class saves to.
-            gtFile file = new gtFile(szPath, (short)2);
+            // Every file this class saves to is opened for writing.
+            gtFile file = new gtFile(szPath, InputOutput.omWrite);
             Save(image, file, encoder);
             if (file != null && !System.Environment.HasShutdownStarted && file.ReleaseObject() == 0)
             {
@@ -81,7 +81,7 @@ namespace MapLibNET
             {
                 m_clear_err0();
             }
-            gtFile file = new gtFile(strPath, (short)2);
+            gtFile file = new gtFile(strPath, InputOutput.omWrite);
             Save(image, file, encoder);
             if (file != null && !System.Environment.HasShutdownStarted && file.ReleaseObject() == 0)
             {
