@@ -147,7 +147,7 @@ namespace MapLibNET
 
             dib = this.m_pDIB;
             if (dib != null)
-                return (int)(*(int*)((byte*)(dib) + 4));
+                return *(int*)((byte*)(dib) + 4);
             else
                 return 0;
         }
@@ -157,7 +157,7 @@ namespace MapLibNET
 
             dib = this.m_pDIB;
             if (dib != null)
-                return (int)(*(int*)((byte*)(dib) + 8));
+                return *(int*)((byte*)(dib) + 8);
             else
                 return 0;
         }
@@ -245,7 +245,7 @@ namespace MapLibNET
                 if (dib == null)
                     size = 0;
                 else
-                    size = (int)(*(int*)((byte*)(dib) + 20));
+                    size = *(int*)((byte*)(dib) + 20);
                 if (dib != null)
                     image = (byte*)(dib) + *(int*)(dib) + (*(int*)((byte*)(dib) + 32) << 2);
                 else
@@ -260,8 +260,8 @@ namespace MapLibNET
                 if (dib == null)
                     size = 0;
                 else
-                    size = (int)(*(int*)((byte*)(dib) + 20));
-                size = (int)(compressor.Compress((void*)(this.GetImage()), size));
+                    size = *(int*)((byte*)(dib) + 20);
+                size = compressor.Compress((void*)(this.GetImage()), size);
                 m_copy_err(compressor);
                 if (compressor != null && !(System.Environment.HasShutdownStarted) && compressor.ReleaseObject() == 0)
                 {

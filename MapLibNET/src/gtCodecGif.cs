@@ -52,7 +52,7 @@ namespace MapLibNET
 									depth = (byte)((1 - iCol % 2) * 4);
 									mask = (byte)((byte)~(15u << depth) & *pSetBit);
 									*pSetBit = mask;
-									*(sbyte*)pSetBit = (sbyte)((*(byte*)(iCol + pixels) & 15) << depth | mask);
+									*(sbyte*)pSetBit = (sbyte)((*(iCol + pixels) & 15) << depth | mask);
 								}
 								break;
 
@@ -61,7 +61,7 @@ namespace MapLibNET
 									bit = (byte)(7 - iCol % 8);
 									nbit = (byte)((byte)~(1u << bit) & *pSetBit);
 									*pSetBit = nbit;
-									*(sbyte*)pSetBit = (sbyte)((*(byte*)(iCol + pixels) & 1) << bit | nbit);
+									*(sbyte*)pSetBit = (sbyte)((*(iCol + pixels) & 1) << bit | nbit);
 								}
 								break;
 						}

@@ -94,8 +94,8 @@ namespace MapLibNET
                 if (GetDirty())
                 {
                     double rad = GetRotationRads();
-                    double sin_rad = (double)System.Math.Sin(rad);
-                    double cos_rad = (double)System.Math.Cos(rad);
+                    double sin_rad = System.Math.Sin(rad);
+                    double cos_rad = System.Math.Cos(rad);
                     gtBitmap bitmap = m_bitmap;
                     double bitmap_ysin = (double)bitmap.GetHeight() * sin_rad;
                     double bitmap_xcos = (double)bitmap.GetHeight() * cos_rad;
@@ -133,23 +133,23 @@ namespace MapLibNET
                     else if (sin_rad >= 0 && cos_rad <= 0)
                     {
                         rad -= System.Math.PI / 2.0;
-                        double cos_rc = (double)System.Math.Cos(rad);
+                        double cos_rc = System.Math.Cos(rad);
                         xr_xsin = m_bitmap.GetWidth() - cos_rc * bitmap_xcos;
-                        yr_xcos = -((double)System.Math.Sin(rad) * bitmap_xcos);
+                        yr_xcos = -(System.Math.Sin(rad) * bitmap_xcos);
                     }
                     else if (sin_rad <= 0 && cos_rad <= 0)
                     {
                         rad -= System.Math.PI;
-                        double sin_rc = (double)System.Math.Sin(rad);
+                        double sin_rc = System.Math.Sin(rad);
                         xr_xsin = m_bitmap.GetWidth() + sin_rc * bitmap_xsin;
-                        double cos_rc = (double)System.Math.Cos(rad);
+                        double cos_rc = System.Math.Cos(rad);
                         yr_xcos = m_bitmap.GetHeight() - cos_rc * bitmap_xsin;
                     }
                     else
                     {
                         rad -= 3.0 * System.Math.PI / 2.0;
-                        xr_xsin = -((double)System.Math.Cos(rad) * bitmap_xcos);
-                        double sin_rc = (double)System.Math.Sin(rad);
+                        xr_xsin = -(System.Math.Cos(rad) * bitmap_xcos);
+                        double sin_rc = System.Math.Sin(rad);
                         yr_xcos = m_bitmap.GetHeight() - sin_rc * bitmap_xcos;
                     }
                     if (m_alt_bitmap != null && System.Environment.HasShutdownStarted == false)
@@ -160,7 +160,7 @@ namespace MapLibNET
                     }
                     // The offsets and the size are truncated to integers before being passed on.
                     m_alt_bitmap = m_bitmap.ZoomRotate((float)((int)xr_xsin), (float)((int)yr_xcos),
-                                                       (int)width, (int)height, (float)GetZoom(), (float)GetRotationRads(),
+                                                       (int)width, (int)height, (float)GetZoom(), GetRotationRads(),
                                                        24);
                     // If the source bitmap reports an error, the partial result is discarded and
                     // the current size is kept.

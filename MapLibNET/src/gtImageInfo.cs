@@ -37,7 +37,7 @@ ctor_completed = true;
 		BITMAPINFOHEADER *t;
 		int w;
 		
-		t = (BITMAPINFOHEADER*) m_header;
+		t = m_header;
 		w = ((t)->biWidth * ((t)->biBitCount));
 		return (int) ((uint) (w + 31) >> 3) & ~(0x3);
 	}
@@ -70,9 +70,9 @@ ctor_completed = true;
 	public unsafe int PaletteSize () {
 		int ret;
 		uint palSize;
-		palSize = ((BITMAPINFOHEADER *) m_header)->biClrUsed;
-			if (palSize == 0 && ((BITMAPINFOHEADER *) m_header)->biBitCount <= (ushort) 8) {
-				ret = 1 << (int) ((BITMAPINFOHEADER *) m_header)->biBitCount;
+		palSize = m_header->biClrUsed;
+			if (palSize == 0 && m_header->biBitCount <= (ushort) 8) {
+				ret = 1 << (int) m_header->biBitCount;
 			}
 			else {
 				ret = (int) palSize;

@@ -46,7 +46,7 @@ namespace MapLibNET
 		}
 		public unsafe void SetByte(byte b)
 		{
-			*((byte*)(((long)this.Itx) + this.IterImage)) = b;
+			*(((long)this.Itx) + this.IterImage) = b;
 		}
 		public unsafe int NextRow()
 		{
@@ -55,7 +55,7 @@ namespace MapLibNET
 			{
 				return 0;
 			}
-			this.IterImage = (byte*)(((long)this.ima.GetWidthBytes()) + this.IterImage);
+			this.IterImage = ((long)this.ima.GetWidthBytes()) + this.IterImage;
 			return 1;
 		}
 		public unsafe int PrevRow()
@@ -65,7 +65,7 @@ namespace MapLibNET
 			{
 				return 0;
 			}
-			this.IterImage = (byte*)(this.IterImage - this.ima.GetWidthBytes());
+			this.IterImage = this.IterImage - this.ima.GetWidthBytes();
 			return 1;
 		}
 		public unsafe int NextByte()
@@ -78,7 +78,7 @@ namespace MapLibNET
 			this.Ity++;
 			if (this.Ity < this.ima.GetHeight())
 			{
-				this.IterImage = (byte*)(((long)this.ima.GetWidthBytes()) + this.IterImage);
+				this.IterImage = ((long)this.ima.GetWidthBytes()) + this.IterImage;
 				this.Itx = 0;
 				return 1;
 			}
@@ -94,7 +94,7 @@ namespace MapLibNET
 			this.Ity--;
 			if (this.Ity >= 0)
 			{
-				this.IterImage = (byte*)(this.IterImage - this.ima.GetWidthBytes());
+				this.IterImage = this.IterImage - this.ima.GetWidthBytes();
 				this.Itx = this.ima.GetWidthBytes() - 1;
 				return 1;
 			}
@@ -125,7 +125,7 @@ namespace MapLibNET
 			this.Ity = this.Stepy + this.Ity;
 			if (this.Ity < this.ima.GetHeight())
 			{
-				this.IterImage = (byte*)(((long)this.ima.GetWidthBytes() * this.Stepy) + this.IterImage);
+				this.IterImage = ((long)this.ima.GetWidthBytes() * this.Stepy) + this.IterImage;
 				this.Itx = 0;
 				return 1;
 			}
@@ -141,7 +141,7 @@ namespace MapLibNET
 			this.Ity -= this.Stepy;
 			if ((this.Ity >= 0) && (this.Ity < this.ima.GetHeight()))
 			{
-				this.IterImage = (byte*)(this.IterImage - this.ima.GetWidthBytes() * this.Stepy);
+				this.IterImage = this.IterImage - this.ima.GetWidthBytes() * this.Stepy;
 				this.Itx = this.ima.GetWidthBytes() - 1;
 				return 1;
 			}
@@ -152,7 +152,7 @@ namespace MapLibNET
 			if ((y >= 0) && (y < this.ima.GetHeight()))
 			{
 				this.Ity = y;
-				this.IterImage = (byte*)(this.ima.GetWidthBytes() * y + this.ima.GetImage());
+				this.IterImage = this.ima.GetWidthBytes() * y + this.ima.GetImage();
 			}
 		}
 		public int GetY()
