@@ -32,7 +32,7 @@ namespace MapLibNET
 			byte mask;
 			byte bit;
 			byte nbit;
-			byte depth;
+			byte nibble_shift;
 			int iWidth = iter.GetBitmapWidth();
 			iDepth = iter.GetBitmapDepth();
 			if (iDepth < 8)
@@ -49,10 +49,10 @@ namespace MapLibNET
 						{
 							case 4:
 								{
-									depth = (byte)((1 - iCol % 2) * 4);
-									mask = (byte)((byte)~(15u << depth) & *pSetBit);
+									nibble_shift = (byte)((1 - iCol % 2) * 4);
+									mask = (byte)((byte)~(15u << nibble_shift) & *pSetBit);
 									*pSetBit = mask;
-									*(sbyte*)pSetBit = (sbyte)((*(iCol + pixels) & 15) << depth | mask);
+									*(sbyte*)pSetBit = (sbyte)((*(iCol + pixels) & 15) << nibble_shift | mask);
 								}
 								break;
 
