@@ -61,7 +61,7 @@ namespace MapLibNET
                 {
                     oldTemplate = this.m_template;
                     if (oldTemplate != null)
-                        oldTemplate.os();
+                        oldTemplate.__dtor();
                 }
                 this.m_template = null;
             }
@@ -472,7 +472,7 @@ namespace MapLibNET
             }
             this.m_copy_err(position);
             if (!(System.Environment.HasShutdownStarted) && position.ReleaseObject() == 0)
-                position.os();
+                position.__dtor();
         }
         /// <summary>
         /// Scale from two pairs (no rotation: east follows x, north follows y) or three pairs (any

@@ -12,7 +12,7 @@ namespace MapLibNET
 		/// </summary>
 		public gtPosition(double lat, double lon, double alt_sea_level, double alt_elipsoid, short datum_inx)
 		{
-			// flag stays false if any step throws, and the finally block then calls os() on the
+			// flag stays false if any step throws, and the finally block then calls __dtor() on the
 			// half-built object.
 			bool flag = false;
 			try
@@ -36,7 +36,7 @@ namespace MapLibNET
 			{
 				if (!flag)
 				{
-					os();
+					__dtor();
 				}
 			}
 		}
@@ -90,7 +90,7 @@ namespace MapLibNET
 			{
 				if (!flag)
 				{
-					os();
+					__dtor();
 				}
 			}
 		}
@@ -109,7 +109,7 @@ namespace MapLibNET
 			{
 				if (!flag)
 				{
-					os();
+					__dtor();
 				}
 			}
 		}
@@ -253,7 +253,7 @@ namespace MapLibNET
 			return a;
 		}
 
-		public void os()
+		public new void __dtor()
 		{
 			System.GC.SuppressFinalize(this);
 		}
