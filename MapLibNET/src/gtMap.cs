@@ -7,30 +7,30 @@ namespace MapLibNET
     {
         public gtMap()
         {
-            bool fin_called = false;
+            bool ctor_completed = false;
             try
             {
                 this.m_init();
-                fin_called = true;
+                ctor_completed = true;
             }
             finally
             {
-                if (!fin_called)
+                if (!ctor_completed)
                     __dtor();
             }
         }
         public gtMap(gtString Name)
         {
-            bool fin_called = false;
+            bool ctor_completed = false;
             try
             {
                 this.m_init();
                 this.SetName(Name);
-                fin_called = true;
+                ctor_completed = true;
             }
             finally
             {
-                if (!fin_called)
+                if (!ctor_completed)
                     __dtor();
             }
         }

@@ -171,7 +171,7 @@ internal partial class gtMapLib : gtObject
     {
         // If either list allocation throws, the finally block calls __dummyfinalizer so that a half-built
         // object is torn down before the exception propagates.
-        bool flag = false;
+        bool ctor_completed = false;
         try
         {
             this.m_maps = new gtLinkedList();
@@ -180,11 +180,11 @@ internal partial class gtMapLib : gtObject
             this.CallbackProgressBegin = null;
             this.CallbackProgressEnd = null;
             this.Parent = (void*) new IntPtr(0);
-            flag = true;
+            ctor_completed = true;
         }
         finally
         {
-            if (!flag)
+            if (!ctor_completed)
             {
                 this.__dummyfinalizer();
             }

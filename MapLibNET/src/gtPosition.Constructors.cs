@@ -12,9 +12,9 @@ namespace MapLibNET
 		/// </summary>
 		public gtPosition(double lat, double lon, double alt_sea_level, double alt_elipsoid, short datum_inx)
 		{
-			// flag stays false if any step throws, and the finally block then calls __dtor() on the
+			// ctor_completed stays false if any step throws, and the finally block then calls __dtor() on the
 			// half-built object.
-			bool flag = false;
+			bool ctor_completed = false;
 			try
 			{
 				m_init();
@@ -30,11 +30,11 @@ namespace MapLibNET
 				pDatumCalc2.altitude = alt_elipsoid;
 				m_set_lat_dms();
 				m_set_long_dms();
-				flag = true;
+				ctor_completed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!ctor_completed)
 				{
 					__dtor();
 				}
@@ -43,7 +43,7 @@ namespace MapLibNET
 
 		public gtPosition(gtString lat, gtString lon, gtString hemi_lat, gtString hemi_lon, gtString alt_sea_level, gtString alt_elipsoid, short datum_inx)
 		{
-			bool flag = false;
+			bool ctor_completed = false;
 			try
 			{
 				m_init();
@@ -78,17 +78,17 @@ namespace MapLibNET
 				// altitude was given.
 				if (alt_elipsoid == null)
 				{
-					flag = true;
+					ctor_completed = true;
 					return;
 				}
 				// The ellipsoid altitude is stored as the ellipsoid figure plus the sea-level
 				// altitude.
 				m_pDatumCalc.altitude = alt_elipsoid.ToDouble() + m_alt_sea_level;
-				flag = true;
+				ctor_completed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!ctor_completed)
 				{
 					__dtor();
 				}
@@ -97,17 +97,17 @@ namespace MapLibNET
 
 		public gtPosition([MarshalAs(UnmanagedType.U1)] bool license_ok)
 		{
-			bool flag = false;
+			bool ctor_completed = false;
 			try
 			{
 				m_init();
 				m_pDatumCalc = new gtDatumCalc();
 				m_license_valid = license_ok;
-				flag = true;
+				ctor_completed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!ctor_completed)
 				{
 					__dtor();
 				}
