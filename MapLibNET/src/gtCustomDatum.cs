@@ -191,7 +191,7 @@ namespace MapLibNET
                 m_clear_err0();
             }
             // One arcsecond is 4.848e-6 rad, so 1.0 stores 4.848e-6.
-            m_rot_x = v * 4.84813681109536E-06;
+            m_rot_x = v * Module.SECS_TO_RADS;
         }
 
         public void SetRotYSeconds(double v)
@@ -200,7 +200,7 @@ namespace MapLibNET
             {
                 m_clear_err0();
             }
-            m_rot_y = v * 4.84813681109536E-06;
+            m_rot_y = v * Module.SECS_TO_RADS;
         }
 
         public void SetRotZSeconds(double v)
@@ -209,7 +209,7 @@ namespace MapLibNET
             {
                 m_clear_err0();
             }
-            m_rot_z = v * 4.84813681109536E-06;
+            m_rot_z = v * Module.SECS_TO_RADS;
         }
 
         public double GetScaleFactor()

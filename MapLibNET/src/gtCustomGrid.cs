@@ -226,8 +226,8 @@ internal partial class gtCustomGrid : gtObject
 
 	public void SetLongitudeOfOriginDecDeg(double v)
 	{
-		// 0.0174532925... is pi/180; for example 15 degrees is stored as about 0.261799 rad.
-		SetLongitudeOfOriginRads(v * 0.017453292519943295);
+		// For example 15 degrees is stored as about 0.261799 rad.
+		SetLongitudeOfOriginRads(v * Module.DEGS_TO_RADS);
 	}
 
 	public double GetScaleFactor()

@@ -40,7 +40,7 @@ internal partial class gtNzmg
     // Geodetic Datum 1949, International 1924 ellipsoid: origin 41 S 173 E, false northing
     // 6023150 m, false easting 2510000 m. Complex coefficients stand as real, imaginary pairs.
     const double NZMG_A = 6378388.0, NZMG_N0 = 6023150.0, NZMG_E0 = 2510000.0, NZMG_LAT0 = -41.0;
-    const double NZMG_LON0 = 173.0 * 3.14159265358979323846 / 180.0;
+    const double NZMG_LON0 = 173.0 * Module.M_PI / 180.0;
     static readonly double[] s_a = { 0.6399175073, -0.1358797613, 0.063294409, -0.02526853, 0.0117879, -0.0055161, 0.0026906, -0.001333, 0.00067, -0.00034 };
     static readonly double[] s_b = { 0.7557853228, 0.0, 0.249204646, 0.003371507, -0.001541739, 0.041058560, -0.10162907, 0.01727609, -0.26623489, -0.36249218, -0.6870983, -1.1651967 };
     static readonly double[] s_c = { 1.3231270439, 0.0, -0.577245789, -0.007809598, 0.508307513, -0.112208952, -0.15094762, 0.18200602, 1.01418179, 1.64497696, 1.9660549, 2.5127645 };
@@ -92,7 +92,7 @@ internal partial class gtNzmg
     /// </summary>
     public static unsafe void GeodToNzmg(double lat, double lon, double *northing, double *easting)
     {
-        double dphi = (lat * 180.0 / 3.14159265358979323846 - NZMG_LAT0) * 3600.0e-5;
+        double dphi = (lat * 180.0 / Module.M_PI - NZMG_LAT0) * 3600.0e-5;
         double sum = 0.0, power = dphi;
         for (int i = 0; i < s_a.Length; i++) { sum += s_a[i] * power; power *= dphi; }
         nz_complex z;
@@ -125,7 +125,7 @@ internal partial class gtNzmg
         }
         double sum = 0.0, power = z.real;
         for (int i = 0; i < s_d.Length; i++) { sum += s_d[i] * power; power *= z.real; }
-        *lat = (NZMG_LAT0 + sum * 1.0e5 / 3600.0) * 3.14159265358979323846 / 180.0;
+        *lat = (NZMG_LAT0 + sum * 1.0e5 / 3600.0) * Module.M_PI / 180.0;
         *lon = NZMG_LON0 + z.imaginary;
     }
 }

@@ -55,7 +55,7 @@ namespace MapLibNET
 				gtNmeaSentence.ParseDDMM(lon, ref m_long_degrees, ref m_long_minutes, ref m_long_seconds);
 				// Fields from ParseDDMM are summed as degrees and converted to radians; 51°30'36"
 				// gives 51.51° and about 0.8990 rad.
-				m_pDatumCalc.longitude = (m_long_minutes / 60.0 + (double)m_long_degrees + m_long_seconds / 3600.0) / 180.0 * 3.1415926535897931;
+				m_pDatumCalc.longitude = (m_long_minutes / 60.0 + (double)m_long_degrees + m_long_seconds / 3600.0) / 180.0 * Math.PI;
 				// Only 'W' negates; a null or other hemisphere string leaves the longitude
 				// east-positive.
 				if (hemi_lon != null && hemi_lon.GetChar(0) == 'W')
@@ -63,7 +63,7 @@ namespace MapLibNET
 					m_pDatumCalc.longitude = 0.0 - m_pDatumCalc.longitude;
 				}
 				gtNmeaSentence.ParseDDMM(lat, ref m_lat_degrees, ref m_lat_minutes, ref m_lat_seconds);
-				m_pDatumCalc.latitude = (m_lat_minutes / 60.0 + (double)m_lat_degrees + m_lat_seconds / 3600.0) / 180.0 * 3.1415926535897931;
+				m_pDatumCalc.latitude = (m_lat_minutes / 60.0 + (double)m_lat_degrees + m_lat_seconds / 3600.0) / 180.0 * Math.PI;
 				if (hemi_lat != null && hemi_lat.GetChar(0) == 'S')
 				{
 					m_pDatumCalc.latitude = 0.0 - m_pDatumCalc.latitude;
@@ -176,20 +176,20 @@ namespace MapLibNET
 			double longitude = pDatumCalc.longitude;
 			// The longitude is wrapped into [-π, π] and written back; 7 rad becomes about 0.7168
 			// rad.
-			if (longitude > 3.1415926535897931 || longitude < -3.1415926535897931)
+			if (longitude > Math.PI || longitude < -Math.PI)
 			{
-				longitude -= (double)(int)(longitude / 6.2831853071795862) * 2.0 * 3.1415926535897931;
+				longitude -= (double)(int)(longitude / Module.TWO_PI) * 2.0 * Math.PI;
 			}
-			if (longitude > 3.1415926535897931)
+			if (longitude > Math.PI)
 			{
-				longitude -= 6.2831853071795862;
+				longitude -= Module.TWO_PI;
 			}
-			else if (longitude < -3.1415926535897931)
+			else if (longitude < -Math.PI)
 			{
-				longitude += 6.2831853071795862;
+				longitude += Module.TWO_PI;
 			}
 			pDatumCalc.longitude = longitude;
-			double degrees = m_pDatumCalc.longitude * 180.0 / 3.1415926535897931;
+			double degrees = m_pDatumCalc.longitude * 180.0 / Math.PI;
 			if (degrees < 0.0)
 			{
 				degrees = 0.0 - degrees;
@@ -238,17 +238,17 @@ namespace MapLibNET
 		private double m_mod_pi(double a)
 		{
 			// The whole turns are removed first, then one more step puts the angle in [-π, π].
-			if (a > 3.1415926535897931 || a < -3.1415926535897931)
+			if (a > Math.PI || a < -Math.PI)
 			{
-				a -= (double)(int)(a / 6.2831853071795862) * 2.0 * 3.1415926535897931;
+				a -= (double)(int)(a / Module.TWO_PI) * 2.0 * Math.PI;
 			}
-			if (a > 3.1415926535897931)
+			if (a > Math.PI)
 			{
-				a -= 6.2831853071795862;
+				a -= Module.TWO_PI;
 			}
-			else if (a < -3.1415926535897931)
+			else if (a < -Math.PI)
 			{
-				a += 6.2831853071795862;
+				a += Module.TWO_PI;
 			}
 			return a;
 		}
