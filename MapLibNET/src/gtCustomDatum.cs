@@ -260,24 +260,24 @@ namespace MapLibNET
         /// 0.00669438, sqrt gives 0.99664719, and the result is about 298.257. When e² is 0, the
         /// stored value is returned if valid, else 0.
         /// </summary>
-        public double GetInverseFlattering()
+        public double GetInverseFlattening()
         {
             bool bFlag = true;
             if (m_err_num != 0)
             {
                 m_clear_err0();
             }
-            double flattering = 0.0;
+            double inverse_flattening = 0.0;
             if (m_bInvFlatValid == bFlag)
             {
-                flattering = m_dInverseFlattening;
+                inverse_flattening = m_dInverseFlattening;
             }
             double e2 = GetE2();
             if (e2 != 0.0)
             {
-                flattering = 1.0 / (1.0 - System.Math.Sqrt(1.0 - e2));
+                inverse_flattening = 1.0 / (1.0 - System.Math.Sqrt(1.0 - e2));
             }
-            return flattering;
+            return inverse_flattening;
         }
 
         public bool GetTransformable()
