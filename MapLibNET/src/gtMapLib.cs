@@ -316,15 +316,15 @@ internal partial class gtMapLib : gtObject
             this.m_clear_err0();
         }
         // Lists are indexed from 1 through Count inclusive.
-        int handle = this.m_maps.Count();
+        int map_count = this.m_maps.Count();
         gtMap byIndex = null;
-        for (int i = 1; i <= handle; i++)
+        for (int i = 1; i <= map_count; i++)
         {
             byIndex = (gtMap)this.m_maps.GetByIndex(i);
             gtString name = byIndex.GetName();
             // The comparison result is taken before the temporary name is released, because name
             // must not be used after __dtor.
-            bool flag = name.Compare(mapName);
+            bool names_match = name.Compare(mapName);
             if ((name != null) && !(Environment.HasShutdownStarted))
             {
                 if (name.ReleaseObject() == 0)
@@ -339,7 +339,7 @@ internal partial class gtMapLib : gtObject
             // On a match, the loop exits without releasing byIndex, so the caller receives the
             // reference. Each non-matching item is released, and if nothing matches the method
             // returns null.
-            if (flag)
+            if (names_match)
             {
                 break;
             }
@@ -379,13 +379,13 @@ internal partial class gtMapLib : gtObject
         {
             this.m_clear_err0();
         }
-        int handle = this.m_icons.Count();
+        int icon_count = this.m_icons.Count();
         gtIcon byIndex = null;
-        for (int i = 1; i <= handle; i++)
+        for (int i = 1; i <= icon_count; i++)
         {
             byIndex = (gtIcon)this.m_icons.GetByIndex(i);
             gtString name = byIndex.GetName();
-            bool flag = name.Compare(iconName);
+            bool names_match = name.Compare(iconName);
             if ((name != null) && !(Environment.HasShutdownStarted))
             {
                 if (name.ReleaseObject() == 0)
@@ -397,7 +397,7 @@ internal partial class gtMapLib : gtObject
             {
                 name = null;
             }
-            if (flag)
+            if (names_match)
             {
                 break;
             }
