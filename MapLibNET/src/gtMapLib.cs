@@ -497,13 +497,13 @@ internal partial class gtMapLib : gtObject
     {
         gtChunk chunk;
         // The palette takes 4 bytes per RGBQUAD entry. For example, 256 colours take 1024 bytes.
-        int num = numColors << 2;
+        int byte_count = numColors << 2;
         checked
         {
             chunk = new gtChunk();
             // The chunk header records the payload length. The palette bytes must follow it
-            // immediately, and exactly num bytes are written.
-            chunk.WriteHeader(hMapFile, 0x50494350, (int) num);
+            // immediately, and exactly byte_count bytes are written.
+            chunk.WriteHeader(hMapFile, 0x50494350, byte_count);
             if ((chunk != null) && !(Environment.HasShutdownStarted))
             {
                 if (chunk.ReleaseObject() == 0)
@@ -515,7 +515,7 @@ internal partial class gtMapLib : gtObject
             {
                 chunk = null;
             }
-            hMapFile.Write((void*) pPalette, (int) num);
+            hMapFile.Write((void*) pPalette, byte_count);
         }
     }
 
