@@ -132,7 +132,7 @@ namespace MapLibNET
         {
             if((false)==(m_bitmap_dirty) &&(m_last_background_mod_cnt)!=(m_background.GetModifiedCount()))
             {
-                SetBitmapDirty((bool)(true));
+                SetBitmapDirty(true);
             }
             return this.m_bitmap_dirty;
         }
@@ -147,7 +147,7 @@ namespace MapLibNET
                 }
                 else
                 {
-                    zone = (int)(0);
+                    zone = 0;
                 }
                 this.m_zone_int = (short)zone;
             }
@@ -157,7 +157,7 @@ namespace MapLibNET
         public bool SameSegment(int left1 /*int*/, int top1 /*int*/, int left2 /*int*/, int top2 /*int*/)
         {
             int ret;/*BOOL*/
-            if((int)(left1 / this.GetSegWidth()) == (int)(left2 / this.GetSegWidth()) && (int)(top1 / this.GetSegHeight()) == (int)(top2 / this.GetSegHeight()))
+            if(left1 / this.GetSegWidth() == left2 / this.GetSegWidth() && top1 / this.GetSegHeight() == top2 / this.GetSegHeight())
               {
                 ret = 1;
             }
@@ -170,7 +170,7 @@ namespace MapLibNET
         unsafe public void GetMapBoundingBox(double* minX /*double**/, double* minY /*double**/, double* maxX /*double**/, double* maxY /*double**/)
         {
             gtWindow w;/*gtWindow**/
-            w = this.MakeSegWin((int)(0), (int)(0), this.GetWidth(), this.GetHeight());
+            w = this.MakeSegWin(0, 0, this.GetWidth(), this.GetHeight());
             this.GetViewerBoundingBox(w, minX, minY, maxX, maxY);
             if(null != (w) && !Environment.HasShutdownStarted)
             {
@@ -219,7 +219,7 @@ namespace MapLibNET
             {
                 this.m_metadata = new gtMetaData();
             }
-            return m_metadata.GetMetaData((int)(index + 1));
+            return m_metadata.GetMetaData(index + 1);
         }
         unsafe public int GetMetaDataSize(gtString strName)
         {

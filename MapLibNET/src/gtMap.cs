@@ -164,7 +164,7 @@ namespace MapLibNET
             if (!(v))
             {
                 this.m_bitmap_dirty = false;
-                this.m_last_background_mod_cnt = (int)(this.m_background.GetModifiedCount());
+                this.m_last_background_mod_cnt = this.m_background.GetModifiedCount();
             }
             else
             {
@@ -228,7 +228,7 @@ namespace MapLibNET
             {
                 if (keyValue.GetValue() != null)
                 {
-                    count = (int)(keyValue.GetValueSize());
+                    count = keyValue.GetValueSize();
                     target = pBuffer;
                     source = keyValue.GetValue();
                     if (count != 0)
