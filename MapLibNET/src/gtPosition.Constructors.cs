@@ -21,13 +21,11 @@ namespace MapLibNET
 				m_pDatumCalc = new gtDatumCalc();
 				m_fresh = false;
 				m_license_valid = true;
-				gtDatumCalc pDatumCalc = m_pDatumCalc;
-				pDatumCalc.datumInx = datum_inx;
-				gtDatumCalc pDatumCalc2 = m_pDatumCalc;
-				pDatumCalc2.latitude = lat;
-				pDatumCalc2.longitude = lon;
+				m_pDatumCalc.datumInx = datum_inx;
+				m_pDatumCalc.latitude = lat;
+				m_pDatumCalc.longitude = lon;
 				m_alt_sea_level = alt_sea_level;
-				pDatumCalc2.altitude = alt_elipsoid;
+				m_pDatumCalc.altitude = alt_elipsoid;
 				m_set_lat_dms();
 				m_set_long_dms();
 				ctor_completed = true;
@@ -50,8 +48,7 @@ namespace MapLibNET
 				m_pDatumCalc = new gtDatumCalc();
 				m_fresh = false;
 				m_license_valid = true;
-				gtDatumCalc pDatumCalc = m_pDatumCalc;
-				pDatumCalc.datumInx = datum_inx;
+				m_pDatumCalc.datumInx = datum_inx;
 				gtNmeaSentence.ParseDDMM(lon, ref m_long_degrees, ref m_long_minutes, ref m_long_seconds);
 				// Fields from ParseDDMM are summed as degrees and converted to radians; 51°30'36"
 				// gives 51.51° and about 0.8990 rad.
@@ -172,8 +169,7 @@ namespace MapLibNET
 
 		private void m_set_long_dms()
 		{
-			gtDatumCalc pDatumCalc = m_pDatumCalc;
-			double longitude = pDatumCalc.longitude;
+			double longitude = m_pDatumCalc.longitude;
 			// The longitude is wrapped into [-π, π] and written back; 7 rad becomes about 0.7168
 			// rad.
 			if (longitude > Math.PI || longitude < -Math.PI)
@@ -188,7 +184,7 @@ namespace MapLibNET
 			{
 				longitude += Module.TWO_PI;
 			}
-			pDatumCalc.longitude = longitude;
+			m_pDatumCalc.longitude = longitude;
 			double degrees = m_pDatumCalc.longitude * 180.0 / Math.PI;
 			if (degrees < 0.0)
 			{
