@@ -262,13 +262,12 @@ namespace MapLibNET
         /// </summary>
         public double GetInverseFlattening()
         {
-            bool bFlag = true;
             if (m_err_num != 0)
             {
                 m_clear_err0();
             }
             double inverse_flattening = 0.0;
-            if (m_bInvFlatValid == bFlag)
+            if (m_bInvFlatValid)
             {
                 inverse_flattening = m_dInverseFlattening;
             }

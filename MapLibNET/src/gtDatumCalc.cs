@@ -48,14 +48,12 @@ namespace MapLibNET
         private double m_lambert_t(double lat, double e)
         {
             double sin_temp;
-            double t1;
             double t2  = Math.Tan(Module.M_PI4 - lat * 0.5);
             sin_temp = Math.Sin(lat);
             double con = (1.0 - (e * sin_temp)) / (1.0 + (e * sin_temp));
 
             double h = Math.Pow(con, e * 0.5);
-            t1 = t2 / h;
-            return t1;
+            return t2 / h;
         }
 
 
