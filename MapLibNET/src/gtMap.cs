@@ -296,7 +296,7 @@ namespace MapLibNET
                         }
                         else
                         {
-                            angle = (dy < 0.0) ? 4.71238898038469 : 1.5707963267948966;
+                            angle = (dy < 0.0) ? 4.71238898038469 : Module.M_PI2;
                         }
                         east = angle / m_rot_dvde + m_rot_e0;
                         if (absDx > absDy)
