@@ -15,15 +15,15 @@ namespace MapLibNET
         public const uint ID_END = 0x4D454E44;      // 'MEND' end of the package
         public gtChunk()
         {
-            bool fin_called = false;
+            bool ctor_completed = false;
             try
             {
                 this.m_last_chunk = 0;
-                fin_called = true;
+                ctor_completed = true;
             }
             finally
             {
-                if (!fin_called)
+                if (!ctor_completed)
                     __dtor();
             }
         }

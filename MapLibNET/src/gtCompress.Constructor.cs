@@ -11,10 +11,10 @@ internal partial class gtCompress : gtObject
 
 	public gtCompress(gtFile output)
 	{
-	bool ___rt_b = false;
+	bool ctor_completed = false;
 try {
         m_file = output;
-___rt_b = true;
-} finally { if (!___rt_b) { __dtor(); } }
+ctor_completed = true;
+} finally { if (!ctor_completed) { __dtor(); } }
 }
 }

@@ -6,17 +6,17 @@ namespace MapLibNET
     {
         public unsafe gtDecompress(gtFile input)
         {
-            bool fin_called = false;
+            bool ctor_completed = false;
             try
             {
                 this.m_file = input;
                 this.m_input_buf = (byte*)(0);
                 this.m_input_size = 0;
-                fin_called = true;
+                ctor_completed = true;
             }
             finally
             {
-                if (!fin_called)
+                if (!ctor_completed)
                     __dtor();
             }
         }

@@ -11,7 +11,7 @@ namespace MapLibNET
 		/// </summary>
 		public gtEvent(int source_handle, int type)
 		{
-			bool flag = false;
+			bool ctor_completed = false;
 			try
 			{
 				m_source = 0;
@@ -21,11 +21,11 @@ namespace MapLibNET
 				m_event = new ManualResetEvent(initialState: false);
 				m_source = source_handle;
 				m_type = type;
-				flag = true;
+				ctor_completed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!ctor_completed)
 				{
 					ot();
 				}
@@ -34,17 +34,17 @@ namespace MapLibNET
 
 		public gtEvent()
 		{
-			bool flag = false;
+			bool ctor_completed = false;
 			try
 			{
 				m_source = 0;
 				m_type = 0;
 				m_event = new ManualResetEvent(initialState: false);
-				flag = true;
+				ctor_completed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!ctor_completed)
 				{
 					ot();
 				}

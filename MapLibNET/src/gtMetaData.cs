@@ -6,16 +6,16 @@ namespace MapLibNET
     {
         public gtMetaData()
         {
-            bool bRet = false;
+            bool ctor_completed = false;
             try
             {
                 m_clear_err();
                 m_listMetaData = new gtLinkedList();
-                bRet = true;
+                ctor_completed = true;
             }
             finally
             {
-                if (bRet == false)
+                if (ctor_completed == false)
                     __dtor();
             }
         }

@@ -6,7 +6,7 @@ namespace MapLibNET
     {
         public gtNOPCryptService()
         {
-            bool fin_called = false;
+            bool ctor_completed = false;
             try
             {
                 if (m_err_num != 0)
@@ -14,11 +14,11 @@ namespace MapLibNET
                     this.m_clear_err0();
                 }
                 this.m_strKey = null;
-                fin_called = true;
+                ctor_completed = true;
             }
             finally
             {
-                if (!fin_called)
+                if (!ctor_completed)
                     __dtor();
             }
         }
