@@ -27,7 +27,7 @@ namespace MapLibNET
 			{
 				if (!ctor_completed)
 				{
-					ot();
+					__dtor();
 				}
 			}
 		}
@@ -46,7 +46,7 @@ namespace MapLibNET
 			{
 				if (!ctor_completed)
 				{
-					ot();
+					__dtor();
 				}
 			}
 		}
@@ -58,7 +58,7 @@ namespace MapLibNET
 			return m_event.WaitOne(timeout);
 		}
 
-		public void ot()
+		public void __dtor()
 		{
 			System.GC.SuppressFinalize(this);
 		}

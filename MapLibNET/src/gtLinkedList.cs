@@ -34,7 +34,7 @@
                                 node.@object.Dispose();
                             node.@object = null;
                         }
-                        node.ou();
+                        node.__dtor();
                         node = node_old;
                     }
                     while (node_old != null);
@@ -66,7 +66,7 @@
                         }
                         node_old = node;
                         node = node.next;
-                        node_old.ou();
+                        node_old.__dtor();
                     }
                     while (node != null);
                 }
@@ -723,7 +723,7 @@
                         node.@object = null;
                     }
     
-                    node.ou();
+                    node.__dtor();
                     m_count--;
                     // After a removal the cursor is always reset to the head, so a walk that
                     // removes items must restart or re-seek.

@@ -8,7 +8,7 @@ namespace MapLibNET
 		/// </summary>
 		public int priority;
 
-		public void ou()
+		public void __dtor()
 		{
 			System.GC.SuppressFinalize(this);
 		}
