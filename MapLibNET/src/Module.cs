@@ -336,7 +336,7 @@ internal partial class Module
     /// The one process-wide handle counter: gtHandle.CreateNewHandle and the gtObject
     /// constructors both draw from it.
     /// </summary>
-    public static int im;
+    public static int handle_counter;
 
     // Error texts passed to m_set_err; each stays allocated for the life of the process.
     public static readonly unsafe sbyte* ERRMSG_FILE_ERROR = (sbyte*)Marshal.StringToHGlobalAnsi("File error");

@@ -8,7 +8,7 @@ namespace MapLibNET
         /// </summary>
         public static int CreateNewHandle()
         {
-            return gtInterlocked.Increment(ref Module.im);
+            return gtInterlocked.Increment(ref Module.handle_counter);
         }
 
         public gtHandle() { }
