@@ -17,42 +17,42 @@ internal partial class Module
 	[DllImport("kernel32", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern void Sleep(uint p0);
+	public static extern void Sleep(uint dwMilliseconds);
 
 	[DllImport("msvcrt", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void delete(void* p0);
+	public unsafe static extern void delete(void* block);
 
 	[DllImport("msvcrt", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void* @new(uint p0);
+	public unsafe static extern void* @new(uint byte_count);
 
 	[DllImport("libz.so.1")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int deflateEnd(z_stream_s* p0);
+	public unsafe static extern int deflateEnd(z_stream_s* stream);
 
 	[DllImport("libz.so.1")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int deflate(z_stream_s* p0, int p1);
+	public unsafe static extern int deflate(z_stream_s* stream, int flush);
 
 	[DllImport("libz.so.1")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int inflateEnd(z_stream_s* p0);
+	public unsafe static extern int inflateEnd(z_stream_s* stream);
 
 	[DllImport("libz.so.1")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int inflate(z_stream_s* p0, int p1);
+	public unsafe static extern int inflate(z_stream_s* stream, int flush);
 
 	[DllImport("libz.so.1")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int inflateInit_(z_stream_s* p0, sbyte* p1, int p2);
+	public unsafe static extern int inflateInit_(z_stream_s* stream, sbyte* version, int streamSize);
 
 	internal static void gt_trace_print()
 	{

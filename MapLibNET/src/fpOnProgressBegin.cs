@@ -5,5 +5,5 @@ namespace MapLibNET
     /// <summary>
     /// A native begin callback, which carries a pointer and the top progress value.
     /// </summary>
-    internal unsafe delegate void fpOnProgressBegin(void* __unnamed000, int __unnamed001);
+    internal unsafe delegate void fpOnProgressBegin(void* parent, int progress_max);
 }

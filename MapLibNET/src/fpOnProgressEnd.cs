@@ -5,5 +5,5 @@ namespace MapLibNET
     /// <summary>
     /// A native end callback, which carries only the pointer.
     /// </summary>
-    internal unsafe delegate void fpOnProgressEnd(void* __unnamed000);
+    internal unsafe delegate void fpOnProgressEnd(void* parent);
 }
