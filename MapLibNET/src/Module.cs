@@ -350,7 +350,6 @@ internal partial class Module
     public static readonly unsafe sbyte* ERRMSG_DEGREES_BETWEEN_0_AND_90 = (sbyte*)Marshal.StringToHGlobalAnsi("Degrees must be between 0 and 90");
     public static readonly unsafe sbyte* ERRMSG_INVALID_LATITUDE = (sbyte*)Marshal.StringToHGlobalAnsi("Invalid latitude");
     public static readonly unsafe sbyte* ERRMSG_INVALID_ZONE = (sbyte*)Marshal.StringToHGlobalAnsi("Invalid zone");
-    // Added with the datum and grid engine (gtDatumCalc) and the key check (gtLicense).
     public static readonly unsafe sbyte* ERRMSG_UNKNOWN_GRID = (sbyte*)Marshal.StringToHGlobalAnsi("Unknown grid");
     public static readonly unsafe sbyte* ERRMSG_NO_VALID_LICENSE = (sbyte*)Marshal.StringToHGlobalAnsi("No valid license key");
 
