@@ -40,8 +40,7 @@ namespace MapLibNET
 		}
 		public IntPtr GetNativeHandle()
 		{
-			IntPtr result = this.m_event.Handle;
-			return result;
+			return this.m_event.Handle;
 		}
 		public ManualResetEvent GetNETObject()
 		{

@@ -64,8 +64,7 @@ namespace MapLibNET
                 m_iBufferSize = size;
                 if (size > 0)
                 {
-                    sbyte* numPtr = (sbyte*)Module.@new((uint)size);
-                    m_buffer = numPtr;
+                    m_buffer = (sbyte*)Module.@new((uint)size);
                     if (m_buffer == null)
                     {
                         m_iBufferSize = 0;
@@ -451,8 +450,7 @@ namespace MapLibNET
 
         public static gtString GetFileFolder(gtString strFilePath)
         {
-            gtString str = new gtString(System.IO.Path.GetDirectoryName(strFilePath.NETGetString()));
-            return str;
+            return new gtString(System.IO.Path.GetDirectoryName(strFilePath.NETGetString()));
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -488,8 +486,7 @@ namespace MapLibNET
 
         public static gtString GetTempFileName()
         {
-            gtString str = new gtString(System.IO.Path.GetTempFileName());
-            return str;
+            return new gtString(System.IO.Path.GetTempFileName());
         }
 
         [return: MarshalAs(UnmanagedType.U1)]

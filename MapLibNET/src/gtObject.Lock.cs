@@ -25,8 +25,7 @@ namespace MapLibNET
                 m_refcnt = 1;
                 // Handles come from one process-wide counter, so every object made through these
                 // constructors gets a distinct, increasing handle until the int wraps.
-                int p_iHandle = gtInterlocked.Increment(ref Module.handle_counter);
-                m_handle = p_iHandle;
+                m_handle = gtInterlocked.Increment(ref Module.handle_counter);
                 bInit = true;
             }
             finally
@@ -48,8 +47,7 @@ namespace MapLibNET
             {
                 InitLock();
                 m_refcnt = 1;
-                int p_iHandle = gtInterlocked.Increment(ref Module.handle_counter);
-                m_handle = p_iHandle;
+                m_handle = gtInterlocked.Increment(ref Module.handle_counter);
                 bInit = true;
             }
             finally

@@ -171,7 +171,7 @@ namespace MapLibNET
 				{
 					newCapacity = this.m_iCapacity + 16;
 				}
-				sbyte* pTemp = (sbyte*)(void*)(Module.@new((uint)newCapacity));
+				sbyte* pTemp = (sbyte*)Module.@new((uint)newCapacity);
 				pos = 0;
 				if (0 < this.m_iLength)
 				{
@@ -228,8 +228,7 @@ namespace MapLibNET
 			{
 				this.m_clear_err0();
 			}
-			gtString result = new gtString(this.m_pData, this.m_iLength);
-			return result;
+			return new gtString(this.m_pData, this.m_iLength);
 		}
 		public void __dtor()
 		{
