@@ -52,7 +52,7 @@ namespace MapLibNET
                 return;
             }
             int algorithm = (int)EncryptionAlgorithm.Xor_v2;
-            if (mode == 2)
+            if (mode == InputOutput.omWrite)
             {
                 Write(&algorithm, 4);
             }

@@ -27,13 +27,13 @@ namespace MapLibNET
         public gtFile(gtString FilePath)
         {
             m_init();
-            Open(FilePath, 1);
+            Open(FilePath, InputOutput.omRead);
         }
 
         public unsafe gtFile(sbyte* FilePath)
         {
             m_init();
-            Open(FilePath, 1);
+            Open(FilePath, InputOutput.omRead);
         }
 
         public gtFile(gtString FilePath, short mode)
@@ -90,12 +90,12 @@ namespace MapLibNET
             uint disposition;
             switch (mode)
             {
-                case 1:
+                case InputOutput.omRead:
                     access = 0x80000000;    // GENERIC_READ
                     disposition = 3;        // OPEN_EXISTING
                     break;
 
-                case 2:
+                case InputOutput.omWrite:
                     access = 0x40000000;    // GENERIC_WRITE
                     disposition = 2;        // CREATE_ALWAYS
                     break;
@@ -460,7 +460,7 @@ namespace MapLibNET
             gtFile file = new gtFile();
             if (file != null)
             {
-                file.Open(strFilePath, 1);
+                file.Open(strFilePath, InputOutput.omRead);
                 if (file.GetErrNum() == 0)
                 {
                     flag = true;
