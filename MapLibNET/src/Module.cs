@@ -181,28 +181,28 @@ internal partial class Module
 	/// </summary>
 	public unsafe static gtBitmap ExpandPaletteTo24Bit(gtBitmap image)
 	{
-	    ushort num = *(ushort*)((int)image.GetBitmapInfo() + 14);
+	    ushort bit_count = *(ushort*)((int)image.GetBitmapInfo() + 14);
 	    int colors = *(int*)((int)image.GetBitmapInfo() + 32);
 	
-	    gtBitmap image0;
+	    gtBitmap expanded;
 	    gtBitmap result;
 	
-	    if (num == 8 && colors > 0)
+	    if (bit_count == 8 && colors > 0)
 	    {
 	        RGBQUAD* palette = (RGBQUAD*)((int)image.GetBitmapInfo() + 40);
 	
-	        image0 = new gtBitmap(image.GetWidth(), image.GetHeight(), 24);
+	        expanded = new gtBitmap(image.GetWidth(), image.GetHeight(), 24);
 	        // Requires the 24-bit image size to be exactly three times the 8-bit one, since the
 	        // loop below walks both buffers contiguously. If row padding makes them differ, the
 	        // new bitmap is released and null is returned.
-	        if (image.GetImageSize() * 3 != image0.GetImageSize()) {
-		    if (image0 != null && !System.Environment.HasShutdownStarted && image0.ReleaseObject() == 0) {
-			image0.__dtor();
+	        if (image.GetImageSize() * 3 != expanded.GetImageSize()) {
+		    if (expanded != null && !System.Environment.HasShutdownStarted && expanded.ReleaseObject() == 0) {
+			expanded.__dtor();
 		    }
 		    result = null;
 	        } else {
 	            byte* src = image.GetImage();
-	            byte* dst = image0.GetImage();
+	            byte* dst = expanded.GetImage();
 	            int row = 0;
 	
 	            if (0 < image.GetHeight())
@@ -228,7 +228,7 @@ internal partial class Module
 	                }
 	                while (row < image.GetHeight());
 	            }
-	            result = image0;
+	            result = expanded;
 	        }
 	
 	        return result;

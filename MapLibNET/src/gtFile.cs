@@ -456,21 +456,21 @@ namespace MapLibNET
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool Exists(gtString strFilePath)
         {
-            bool flag = false;
+            bool file_exists = false;
             gtFile file = new gtFile();
             if (file != null)
             {
                 file.Open(strFilePath, InputOutput.omRead);
                 if (file.GetErrNum() == 0)
                 {
-                    flag = true;
+                    file_exists = true;
                 }
                 if (!Environment.HasShutdownStarted && (file.ReleaseObject() == 0))
                 {
                     file.__dtor();
                 }
             }
-            return flag;
+            return file_exists;
         }
 
         public static gtString GetFileExtension(gtString strFilePath)
@@ -492,16 +492,16 @@ namespace MapLibNET
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool Rename(gtString strSrcPath, gtString strDstPath)
         {
-            bool flag = true;
+            bool file_moved = true;
             try
             {
                 System.IO.File.Move(strSrcPath.NETGetString(), strDstPath.NETGetString());
             }
             catch (Exception)
             {
-                flag = false;
+                file_moved = false;
             }
-            return flag;
+            return file_moved;
         }
 
         protected unsafe void m_file_direct()

@@ -248,7 +248,7 @@ namespace MapLibNET
             // Asks for the sentence with the true flag, and the result is released once its length
             // is known.
             gtString sentence = GetSentence(true);
-            short num = sentence.Len();
+            short byte_length = sentence.Len();
             if (sentence != null && !Environment.HasShutdownStarted)
             {
                 if (sentence.ReleaseObject() == 0)
@@ -256,7 +256,7 @@ namespace MapLibNET
                     sentence.__dtor();
                 }
             }
-            return num;
+            return byte_length;
         }
 
         public unsafe void SetCmdStr(sbyte* cmd)
@@ -406,19 +406,19 @@ namespace MapLibNET
         /// </summary>
         public static double ParseDDMM(gtString nmea_str)
         {
-            int num = 0;
-            int num2 = 0;
-            double num3 = 0.0;
+            int whole_degrees = 0;
+            int whole_minutes = 0;
+            double minute_fraction = 0.0;
             if (nmea_str != null)
             {
-                double num4 = nmea_str.ToDouble();
-                int num5 = (int)num4;
-                num2 = num5 % 100;
-                num = (num5 - num2) / 100;
-                num3 = num4 - (double)num5;
+                double ddmm_value = nmea_str.ToDouble();
+                int ddmm_whole = (int)ddmm_value;
+                whole_minutes = ddmm_whole % 100;
+                whole_degrees = (ddmm_whole - whole_minutes) / 100;
+                minute_fraction = ddmm_value - (double)ddmm_whole;
             }
             // 0.016666… is 1/60, which turns minutes into degrees.
-            return ((double)num2 + num3) * 0.016666666666666666 + (double)num;
+            return ((double)whole_minutes + minute_fraction) * 0.016666666666666666 + (double)whole_degrees;
         }
 
         /// <summary>
@@ -427,20 +427,20 @@ namespace MapLibNET
         /// </summary>
         public static void ParseDDMM(gtString nmea_str, ref short degrees, ref short minutes, ref double seconds)
         {
-            int num = 0;
-            int num2 = 0;
-            double num3 = 0.0;
+            int whole_degrees = 0;
+            int whole_minutes = 0;
+            double fraction_seconds = 0.0;
             if (nmea_str != null)
             {
-                double num4 = nmea_str.ToDouble();
-                int num5 = (int)num4;
-                num2 = num5 % 100;
-                num = (num5 - num2) / 100;
-                num3 = (num4 - (double)num5) * 60.0;
+                double ddmm_value = nmea_str.ToDouble();
+                int ddmm_whole = (int)ddmm_value;
+                whole_minutes = ddmm_whole % 100;
+                whole_degrees = (ddmm_whole - whole_minutes) / 100;
+                fraction_seconds = (ddmm_value - (double)ddmm_whole) * 60.0;
             }
-            degrees = (short)num;
-            minutes = (short)num2;
-            seconds = num3;
+            degrees = (short)whole_degrees;
+            minutes = (short)whole_minutes;
+            seconds = fraction_seconds;
         }
 
         /// <summary>
