@@ -199,14 +199,14 @@ namespace MapLibNET
 			int pos = 0;
 			if (0 < this.m_iLength / 2)
 			{
-				int pos_0 = -1;
+				int mirror_pos = -1;
 				do
 				{
 					sbyte a = this.m_pData[pos];
 					this.m_pData[pos] = this.m_pData[this.m_iLength - pos - 1];
-					this.m_pData[this.m_iLength + pos_0] = a;
+					this.m_pData[this.m_iLength + mirror_pos] = a;
 					pos++;
-					pos_0--;
+					mirror_pos--;
 				} while (pos < this.m_iLength / 2);
 			}
 		}
