@@ -98,15 +98,15 @@ namespace MapLibNET
         {
             // SetSentence(gtString) is called while this local still holds its own reference,
             // which is dropped afterwards.
-            gtString gtString = new gtString(sentence);
-            SetSentence(gtString);
-            if (gtString == null || Environment.HasShutdownStarted)
+            gtString sentence_str = new gtString(sentence);
+            SetSentence(sentence_str);
+            if (sentence_str == null || Environment.HasShutdownStarted)
             {
                 return;
             }
-            if (gtString.ReleaseObject() == 0)
+            if (sentence_str.ReleaseObject() == 0)
             {
-                gtString.__dtor();
+                sentence_str.__dtor();
             }
         }
 
@@ -161,29 +161,29 @@ namespace MapLibNET
         /// </summary>
         public void SetField(int inx, double v, int decimals)
         {
-            gtString gtString = new gtString(v, decimals);
-            SetField(inx, gtString);
-            if (gtString == null || Environment.HasShutdownStarted)
+            gtString field_str = new gtString(v, decimals);
+            SetField(inx, field_str);
+            if (field_str == null || Environment.HasShutdownStarted)
             {
                 return;
             }
-            if (gtString.ReleaseObject() == 0)
+            if (field_str.ReleaseObject() == 0)
             {
-                gtString.__dtor();
+                field_str.__dtor();
             }
         }
 
         public void SetField(int inx, int v)
         {
-            gtString gtString = new gtString(v);
-            SetField(inx, gtString);
-            if (gtString == null || Environment.HasShutdownStarted)
+            gtString field_str = new gtString(v);
+            SetField(inx, field_str);
+            if (field_str == null || Environment.HasShutdownStarted)
             {
                 return;
             }
-            if (gtString.ReleaseObject() == 0)
+            if (field_str.ReleaseObject() == 0)
             {
-                gtString.__dtor();
+                field_str.__dtor();
             }
         }
 
@@ -191,15 +191,15 @@ namespace MapLibNET
         {
             // A null pointer becomes a null field, which leaves the list unchanged but can still
             // raise the field count.
-            gtString gtString = ((field == null) ? null : new gtString(field));
-            SetField(inx, gtString);
-            if (gtString == null || Environment.HasShutdownStarted)
+            gtString field_str = ((field == null) ? null : new gtString(field));
+            SetField(inx, field_str);
+            if (field_str == null || Environment.HasShutdownStarted)
             {
                 return;
             }
-            if (gtString.ReleaseObject() == 0)
+            if (field_str.ReleaseObject() == 0)
             {
-                gtString.__dtor();
+                field_str.__dtor();
             }
         }
 
@@ -262,15 +262,15 @@ namespace MapLibNET
         public unsafe void SetCmdStr(sbyte* cmd)
         {
             // A null pointer is passed on to SetCmdStr as a null string.
-            gtString gtString = ((cmd == null) ? null : new gtString(cmd));
-            SetCmdStr(gtString);
-            if (gtString == null || Environment.HasShutdownStarted)
+            gtString cmd_str = ((cmd == null) ? null : new gtString(cmd));
+            SetCmdStr(cmd_str);
+            if (cmd_str == null || Environment.HasShutdownStarted)
             {
                 return;
             }
-            if (gtString.ReleaseObject() == 0)
+            if (cmd_str.ReleaseObject() == 0)
             {
-                gtString.__dtor();
+                cmd_str.__dtor();
             }
         }
 
@@ -316,14 +316,14 @@ namespace MapLibNET
                 m_clear_err0();
             }
             bool result = false;
-            gtString gtString = null;
+            gtString status_field = null;
             // Any other command value returns false before any field is fetched, so nothing needs
             // to be released.
             switch (GetCmd())
             {
                 case 1:
-                    gtString = GetField(2);
-                    if (gtString != null && gtString.GetChar(0) == 65)
+                    status_field = GetField(2);
+                    if (status_field != null && status_field.GetChar(0) == 65)
                     {
                         result = true;
                     }
@@ -333,8 +333,8 @@ namespace MapLibNET
                     }
                     break;
                 case 2:
-                    gtString = GetField(6);
-                    if (gtString != null && gtString.GetChar(0) == 65)
+                    status_field = GetField(6);
+                    if (status_field != null && status_field.GetChar(0) == 65)
                     {
                         result = true;
                     }
@@ -344,8 +344,8 @@ namespace MapLibNET
                     }
                     break;
                 case 3:
-                    gtString = GetField(6);
-                    if (gtString != null && gtString.GetChar(0) == 48)
+                    status_field = GetField(6);
+                    if (status_field != null && status_field.GetChar(0) == 48)
                     {
                         result = false;
                     }
@@ -358,13 +358,13 @@ namespace MapLibNET
                     return result;
             }
             // The status field fetched above is released before the method returns.
-            if (gtString == null || Environment.HasShutdownStarted)
+            if (status_field == null || Environment.HasShutdownStarted)
             {
                 return result;
             }
-            if (gtString.ReleaseObject() == 0)
+            if (status_field.ReleaseObject() == 0)
             {
-                gtString.__dtor();
+                status_field.__dtor();
             }
             return result;
         }
