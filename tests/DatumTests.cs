@@ -5,7 +5,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// MapLibNET job M5: positions, datums and grids (gtDatumCalc). Reference figures come from
+	/// MapLibNET positions, datums and grids (gtDatumCalc). Reference figures come from
 	/// PROJ's cs2cs with the same published parameters.
 	/// </summary>
 	public class DatumTests

@@ -27,7 +27,7 @@ namespace MapLibNET
 
         public void DestroyPredicate()
         {
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }

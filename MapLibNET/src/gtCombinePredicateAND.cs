@@ -43,7 +43,7 @@ namespace MapLibNET
 
         public void DestroyCombinePredicate()
         {
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }

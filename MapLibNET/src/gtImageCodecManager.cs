@@ -406,7 +406,7 @@ namespace MapLibNET
 
         public void DestroyCodecManager()
         {
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }

@@ -260,7 +260,7 @@ namespace MapLibNET
 
         public void DestroyImageIO()
         {
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }

@@ -461,7 +461,7 @@ namespace MapLibNET
 
         public void DestroyImageLoader()
         {
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }

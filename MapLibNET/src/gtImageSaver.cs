@@ -225,7 +225,7 @@ namespace MapLibNET
 
         public void DestroyImageSaver()
         {
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }

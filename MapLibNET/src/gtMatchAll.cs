@@ -17,7 +17,7 @@ namespace MapLibNET
 
         public void DestroyMatchAll()
         {
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }

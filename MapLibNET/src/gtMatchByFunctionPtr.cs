@@ -25,7 +25,7 @@ namespace MapLibNET
         /// </summary>
         public void DestroyMatchByFunctionPtr()
         {
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }

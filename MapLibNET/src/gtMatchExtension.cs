@@ -45,7 +45,7 @@ namespace MapLibNET
 
         public void DestroyMatchExtension()
         {
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }

@@ -33,7 +33,7 @@ namespace MapLibNET
 
         public void DestroyMatchMimeType()
         {
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }

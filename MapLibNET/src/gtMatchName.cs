@@ -34,7 +34,7 @@ namespace MapLibNET
 
         public void DestroyMatchName()
         {
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }

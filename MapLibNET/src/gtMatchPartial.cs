@@ -16,7 +16,7 @@ namespace MapLibNET
 
         public void DestroyMatchPartial()
         {
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }
