@@ -195,7 +195,7 @@ namespace MapLibNET
             }
         }
         /// <summary>
-        /// Suppresses the finalizer and runs the finalization cleanup once, synchronously.
+        /// Suppresses the finalizer.
         /// </summary>
         public new void Dispose()
         {

@@ -503,7 +503,7 @@ internal partial class gtMapLib : gtObject
             chunk = new gtChunk();
             // The chunk header records the payload length. The palette bytes must follow it
             // immediately, and exactly byte_count bytes are written.
-            chunk.WriteHeader(hMapFile, 0x50494350, byte_count);
+            chunk.WriteHeader(hMapFile, gtChunk.ID_PICP, byte_count);
             if ((chunk != null) && !(Environment.HasShutdownStarted))
             {
                 if (chunk.ReleaseObject() == 0)
