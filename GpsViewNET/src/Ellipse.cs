@@ -219,7 +219,7 @@ namespace GpsViewNET
 			set
 			{
 				m_check_disposed();
-				Ellipse_SetBrush(m_handle, value.m_handle);
+				Ellipse_SetBrush(m_handle, value != null ? value.m_handle : 0);
 				m_check_err();
 			}
 		}
@@ -240,7 +240,7 @@ namespace GpsViewNET
 			set
 			{
 				m_check_disposed();
-				Ellipse_SetPen(m_handle, value.m_handle);
+				Ellipse_SetPen(m_handle, value != null ? value.m_handle : 0);
 				m_check_err();
 			}
 		}

@@ -144,8 +144,8 @@ namespace GpsViewNET
 			set
 			{
 				m_check_disposed();
-				// A null brush throws before the native call.
-				IconData_SetBackground(m_handle, value.m_handle);
+				// A null brush passes handle 0 and clears the background.
+				IconData_SetBackground(m_handle, value != null ? value.m_handle : 0);
 				m_check_err();
 			}
 		}

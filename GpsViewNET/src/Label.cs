@@ -284,9 +284,9 @@ namespace GpsViewNET
 			set
 			{
 				m_check_disposed();
-				// A null value fails here before the native call; the same holds for Pen and
+				// A null value passes handle 0 and clears the brush; the same holds for Pen and
 				// TextFont.
-				Label_SetBrush(m_handle, value.m_handle);
+				Label_SetBrush(m_handle, value != null ? value.m_handle : 0);
 				m_check_err();
 			}
 		}
@@ -306,7 +306,7 @@ namespace GpsViewNET
 			set
 			{
 				m_check_disposed();
-				Label_SetPen(m_handle, value.m_handle);
+				Label_SetPen(m_handle, value != null ? value.m_handle : 0);
 				m_check_err();
 			}
 		}
@@ -389,7 +389,7 @@ namespace GpsViewNET
 			set
 			{
 				m_check_disposed();
-				Label_SetTextFont(m_handle, value.m_handle);
+				Label_SetTextFont(m_handle, value != null ? value.m_handle : 0);
 				m_check_err();
 			}
 		}

@@ -209,7 +209,7 @@ namespace GpsViewNET
 			set
 			{
 				m_check_disposed();
-				LabelTemplate_SetBorder(m_handle, value.m_handle);
+				LabelTemplate_SetBorder(m_handle, value != null ? value.m_handle : 0);
 				m_check_err();
 			}
 		}
@@ -232,7 +232,7 @@ namespace GpsViewNET
 			set
 			{
 				m_check_disposed();
-				LabelTemplate_SetTextFont(m_handle, value.m_handle);
+				LabelTemplate_SetTextFont(m_handle, value != null ? value.m_handle : 0);
 				m_check_err();
 			}
 		}

@@ -216,7 +216,7 @@ namespace GpsViewNET
                 m_check_disposed();
 
                 // The pen is passed by handle only. The Pen object is not stored in this Line.
-                Line_SetPen(m_handle, value.m_handle);
+                Line_SetPen(m_handle, value != null ? value.m_handle : 0);
 
                 m_check_err();
             }

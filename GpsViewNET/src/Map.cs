@@ -602,8 +602,8 @@ namespace GpsViewNET
             {
                 m_check_disposed();
 
-                // value must not be null. Its handle is read without a check.
-                Viewer_SetBackground(m_handle, value.m_handle);
+                // A null value passes handle 0 and clears the background.
+                Viewer_SetBackground(m_handle, value != null ? value.m_handle : 0);
                 m_check_err();
             }
         }

@@ -180,7 +180,7 @@ namespace GpsViewNET {
 			}
 			set {
 				m_check_disposed();
- 				MapShape_SetBackground (m_handle, value.m_handle);
+ 				MapShape_SetBackground (m_handle, value != null ? value.m_handle : 0);
 				this.m_check_err();
 			}
 		}
@@ -199,7 +199,7 @@ namespace GpsViewNET {
 			}
 			set {
 				m_check_disposed();
- 				MapShape_SetBorder (m_handle, value.m_handle);
+ 				MapShape_SetBorder (m_handle, value != null ? value.m_handle : 0);
 				this.m_check_err();
 			}
 		}

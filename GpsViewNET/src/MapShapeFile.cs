@@ -171,7 +171,7 @@ namespace GpsViewNET
             {
                 m_check_disposed();
 
-                MapShapeFile_SetBackground(m_handle, value.m_handle);
+                MapShapeFile_SetBackground(m_handle, value != null ? value.m_handle : 0);
 
                 m_check_err();
             }
@@ -200,7 +200,7 @@ namespace GpsViewNET
             {
                 m_check_disposed();
 
-                MapShapeFile_SetBorder(m_handle, value.m_handle);
+                MapShapeFile_SetBorder(m_handle, value != null ? value.m_handle : 0);
 
                 m_check_err();
             }
@@ -281,7 +281,7 @@ namespace GpsViewNET
             {
                 m_check_disposed();
 
-                MapShapeFile_SetLabelTemplate(m_handle, value.m_handle);
+                MapShapeFile_SetLabelTemplate(m_handle, value != null ? value.m_handle : 0);
 
                 m_check_err();
             }

@@ -253,9 +253,8 @@ namespace GpsViewNET {
 			}
 			set {
 				m_check_disposed();
- 				// As with Position, value must not be null, because its handle goes straight to
- 				// native code.
- 				Rectangle_SetBrush (m_handle, value.m_handle);
+ 				// A null value passes handle 0 and clears the brush.
+ 				Rectangle_SetBrush (m_handle, value != null ? value.m_handle : 0);
 				this.m_check_err();
 			}
 		}
@@ -273,7 +272,7 @@ namespace GpsViewNET {
 			}
 			set {
 				m_check_disposed();
- 				Rectangle_SetPen (m_handle, value.m_handle);
+ 				Rectangle_SetPen (m_handle, value != null ? value.m_handle : 0);
 				this.m_check_err();
 			}
 		}

@@ -131,7 +131,7 @@ namespace GpsViewNET
 			set
 			{
 				m_check_disposed();
-				TextFont_SetColor(m_handle, value.m_handle);
+				TextFont_SetColor(m_handle, value != null ? value.m_handle : 0);
 				m_check_err();
 			}
 		}
