@@ -51,7 +51,13 @@ namespace GpsViewNET {
 		public Brush() {
 			// The public constructor creates a new native brush. The internal constructor wraps a
 			// handle returned by a getter such as Rectangle.Brush.
-			m_handle = Brush_New();
+			try {
+				m_handle = Brush_New();
+			} catch {
+				// Without the library there is nothing for the finalizer to delete.
+				GC.SuppressFinalize(this);
+				throw;
+			}
 			m_error = new Error(Brush_GetErrHandle(m_handle));
 		}
 		internal Brush(int handle) {

@@ -49,7 +49,8 @@ namespace GpsViewNET
 			{
 				// Any exception from loading or calling the library is replaced by a plain
 				// Exception saying the library is missing. The original exception is not kept as
-				// the inner exception.
+				// the inner exception. The finalizer is dropped, as there is nothing to delete.
+				GC.SuppressFinalize(this);
 				throw new Exception("GpsLibCE.dll is missing! Visit privitix.example/gpstools for instructions on how to install it.");
 			}
 			m_error = new Error(LabelTemplate_GetErrHandle(m_handle));

@@ -65,7 +65,16 @@ namespace GpsViewNET
         /// </summary>
         public Pen()
         {
-            m_handle = Pen_New();
+            try
+            {
+                m_handle = Pen_New();
+            }
+            catch
+            {
+                // Without the library there is nothing for the finalizer to delete.
+                GC.SuppressFinalize(this);
+                throw;
+            }
 
             m_error = new Error( Pen_GetErrHandle(m_handle));
         }

@@ -26,13 +26,31 @@ namespace GpsViewNET
 
 		public Point()
 		{
-			m_handle = Point_New();
+			try
+			{
+				m_handle = Point_New();
+			}
+			catch
+			{
+				// Without the library there is nothing for the finalizer to delete.
+				GC.SuppressFinalize(this);
+				throw;
+			}
 			m_error = new Error(Point_GetErrHandle(m_handle));
 		}
 
 		public Point(int x, int y)
 		{
-			m_handle = Point_New();
+			try
+			{
+				m_handle = Point_New();
+			}
+			catch
+			{
+				// Without the library there is nothing for the finalizer to delete.
+				GC.SuppressFinalize(this);
+				throw;
+			}
 			m_error = new Error(Point_GetErrHandle(m_handle));
 			// Both coordinates are set through the properties, so each write is checked for a
 			// native error.

@@ -33,7 +33,16 @@ namespace GpsViewNET
 
 		public TextFont()
 		{
-			m_handle = TextFont_New();
+			try
+			{
+				m_handle = TextFont_New();
+			}
+			catch
+			{
+				// Without the library there is nothing for the finalizer to delete.
+				GC.SuppressFinalize(this);
+				throw;
+			}
 			m_error = new Error(TextFont_GetErrHandle(m_handle));
 		}
 
