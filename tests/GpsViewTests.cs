@@ -49,6 +49,10 @@ namespace Tests
 				Assert.True(map.IsDisposed);
 			});
 			File.Delete(file);
+			// A map disposed before the pool runs its refresh worker: the worker ends without a throw.
+			Map early = new Map();
+			early.Dispose();
+			typeof(Map).GetMethod("m_runInvoke", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(early, new object[] { 0 });
 		}
 
 		[Fact]

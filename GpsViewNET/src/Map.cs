@@ -1469,9 +1469,10 @@ namespace GpsViewNET
         /// </summary>
         private void m_runInvoke(object obj)
         {
-            // This runs on a pool thread, so an ObjectDisposedException thrown here is not seen by
-            // any caller.
-            m_check_disposed();
+            // This runs on a pool thread, where a throw would end the process. A map disposed
+            // before the worker started has nothing left to refresh.
+            if (m_disposed)
+                return;
 
             EventHandler refresh_handler = new EventHandler(Map_OnInvoke);
             EventHandler draw_complete_handler = new EventHandler(Map_OnDrawComplete);
