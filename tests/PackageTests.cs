@@ -111,7 +111,7 @@ public class PackageTests
     }
 
     [Fact]
-    public void PolarScaleFromFourPairsMapsOtherPositions()
+    public unsafe void PolarScaleFromFourPairsMapsOtherPositions()
     {
         zMapData map = new zMapLib().NewMapData(Bmp("polar.bmp", 40, 30), "polar");
         map.SetScalePolar(Pos(60, 0), PolarPixel(60, 0), Pos(55, 0), PolarPixel(55, 0),
@@ -120,6 +120,10 @@ public class PackageTests
         gtPoint pt = map.GetGtMap().ToPoint(Pos(57, 12).GetGtPosition());
         Assert.InRange(pt.GetDoubleX(), expected.X - 2, expected.X + 2);
         Assert.InRange(pt.GetDoubleY(), expected.Y - 2, expected.Y + 2);
+        // The column straight below the pole (x = 200) is longitude 0, as atan2 gives it.
+        double minX, minY, maxX, maxY;
+        map.GetGtMap().GetViewerBoundingBox(new gtWindow(200, 0, 40, 30), &minX, &minY, &maxX, &maxY);
+        Assert.InRange(maxX * 180 / Math.PI, 0, 3);
     }
 
     [Fact]

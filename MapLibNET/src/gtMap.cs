@@ -296,7 +296,7 @@ namespace MapLibNET
                         }
                         else
                         {
-                            angle = (dy < 0.0) ? 4.71238898038469 : Module.M_PI2;
+                            angle = (dy < 0.0) ? -Module.M_PI2 : Module.M_PI2;
                         }
                         east = angle / m_rot_dvde + m_rot_e0;
                         if (absDx > absDy)
