@@ -99,15 +99,15 @@ internal partial class Module
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static bool EscapeCommFunction(int handle, int i)
+	internal static bool EscapeCommFunction(int handle, int dwFunc)
 	{
-		return EscapeCommFunctionXP(handle, i);
+		return EscapeCommFunctionXP(handle, dwFunc);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static bool PurgeComm(int handle, int i)
+	internal static bool PurgeComm(int handle, int dwFlags)
 	{
-		return PurgeCommXP(handle, i);
+		return PurgeCommXP(handle, dwFlags);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -171,7 +171,7 @@ internal partial class Module
 			delete(palette);
 		}
 		byte* image = srcImage.GetImage();
-		byte* ptr = result.GetImage();
+		byte* dest_ptr = result.GetImage();
 		int row = 0;
 		if (0 < height)
 		{
@@ -188,8 +188,8 @@ internal partial class Module
 					byte* line = image + rowOffset;
 					do
 					{
-						*ptr = *(line + col);
-						ptr++;
+						*dest_ptr = *(line + col);
+						dest_ptr++;
 						col++;
 					}
 					while (col < result.GetWidthBytes());

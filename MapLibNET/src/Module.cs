@@ -23,7 +23,7 @@ internal partial class Module
     public static extern bool DeleteFile(string FileName);
 
     /// <summary>
-    /// SetLastError = true on each import lets GetLastError below read the Win32 error code through
+    /// SetLastError = true on each import lets GetLastError read the Win32 error code through
     /// Marshal.
     /// </summary>
     [DllImport("kernel32", EntryPoint = "GetOverlappedResult", SetLastError = true)]
@@ -60,7 +60,7 @@ internal partial class Module
     public static unsafe extern bool SetCommStateXP(int hFile, DCB* lpDCB);
 
     [DllImport("kernel32", EntryPoint = "GetCommState", SetLastError = true)]
-    public static unsafe extern bool GetCommStateXP(int fFile, DCB* lpDCB);
+    public static unsafe extern bool GetCommStateXP(int hFile, DCB* lpDCB);
 
     [DllImport("kernel32", EntryPoint = "WriteFile", SetLastError = true)]
     public static unsafe extern int WriteFileXP(int handle, void* bytes, uint numBytesToWrite, uint* numBytesWritten, OVERLAPPED* overlapped);
@@ -69,7 +69,7 @@ internal partial class Module
     public static unsafe extern int ReadFileXP(int handle, void* bytes, uint numBytesToRead, uint* numBytesRead, OVERLAPPED* overlapped);
 
     [DllImport("kernel32", EntryPoint = "CloseHandle", SetLastError = true)]
-    public static extern bool CloseHandleXP(int fFile);
+    public static extern bool CloseHandleXP(int hFile);
 
     /// <summary>
     /// deflateInit_ and inflateInit_ take the zlib version string and the stream struct size so the
