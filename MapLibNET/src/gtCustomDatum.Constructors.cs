@@ -10,7 +10,7 @@ namespace MapLibNET
 
         public gtCustomDatum() //constructor
         {
-            bool bInit = false;
+            bool ctor_completed = false;
             try
             {
                 m_semi_major_axis = 0.0;
@@ -25,18 +25,18 @@ namespace MapLibNET
                 m_strName = null; 
                 m_bInvFlatValid = false;
                 m_bTransformable = true;
-                bInit = true;
+                ctor_completed = true;
             }
             finally
             {
-                if (!bInit) { __dtor(); }
+                if (!ctor_completed) { __dtor(); }
             }
         }
 
 
         public gtCustomDatum(gtCustomDatum a) //copy constructor
         {
-            bool bInit = false;
+            bool ctor_completed = false;
             try
             {
                 m_semi_major_axis = a.m_semi_major_axis;
@@ -52,11 +52,11 @@ namespace MapLibNET
                 m_dInverseFlattening = a.m_dInverseFlattening;
                 m_bInvFlatValid = a.m_bInvFlatValid;
                 m_bTransformable = a.m_bTransformable;
-                bInit = true;
+                ctor_completed = true;
             }
             finally
             {
-                if (!bInit) { __dtor(); }
+                if (!ctor_completed) { __dtor(); }
             }
         }
 
@@ -103,16 +103,16 @@ namespace MapLibNET
             {
                 this.m_clear_err0();
             }
-            double dbl;
+            double abs_e2;
             if (v < 0.0)
             {
-                dbl = -v;
+                abs_e2 = -v;
             }
             else
             {
-                dbl = v;
+                abs_e2 = v;
             }
-            m_e2 = (dbl);
+            m_e2 = (abs_e2);
         }
 
 

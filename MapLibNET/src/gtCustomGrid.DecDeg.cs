@@ -9,7 +9,7 @@ namespace MapLibNET
 
         public gtCustomGrid() //constructor
         {
-            bool bInit = false;
+            bool ctor_completed = false;
             try
             {
                 // 28 is the index that means "use the custom datum held here"; SetCustomDatum sets
@@ -24,18 +24,18 @@ namespace MapLibNET
                 m_scale_factor = 1.0;
                 m_latitude_sp1 = 0.0;
                 m_latitude_sp2 = 0.0;
-                bInit = true;
+                ctor_completed = true;
             }
             finally
             {
-                if (!bInit) { this.__dtor(); }
+                if (!ctor_completed) { this.__dtor(); }
             }
         }
 
 
         public gtCustomGrid(gtCustomGrid a) //copy constructor
         { 
-            bool bInit = false;
+            bool ctor_completed = false;
             try
             {
                 m_datum_inx = a.m_datum_inx;
@@ -52,11 +52,11 @@ namespace MapLibNET
                 m_scale_factor = a.m_scale_factor;
                 m_latitude_sp1 = a.m_latitude_sp1;
                 m_latitude_sp2 = a.m_latitude_sp2;
-                bInit = true;
+                ctor_completed = true;
             }
             finally
             {
-                if (!bInit) { this.__dtor(); }
+                if (!ctor_completed) { this.__dtor(); }
             }
         }
 

@@ -16,7 +16,7 @@ namespace MapLibNET
         // constructor
         public gtDatumCalc()
         {
-            bool bInit = false;
+            bool ctor_completed = false;
             try
             {
                 altitude = 0.0;
@@ -32,11 +32,11 @@ namespace MapLibNET
                 m_last_zone_num = -1;
                 m_custom_datum = null;
                 m_custom_grid = null;
-                bInit = true;
+                ctor_completed = true;
             }
             finally
             {
-                if (!bInit) { this.__dtor(); }
+                if (!ctor_completed) { this.__dtor(); }
             }
         }
 

@@ -15,7 +15,7 @@ namespace MapLibNET
         public unsafe gtObject(int iErrCode, sbyte* strErrDesc)
             : base(iErrCode, strErrDesc)
         {
-            bool bInit = false;
+            bool ctor_completed = false;
 
             try
             {
@@ -26,13 +26,12 @@ namespace MapLibNET
                 // Handles come from one process-wide counter, so every object made through these
                 // constructors gets a distinct, increasing handle until the int wraps.
                 m_handle = gtInterlocked.Increment(ref Module.handle_counter);
-                bInit = true;
+                ctor_completed = true;
             }
             finally
             {
-                // Destroys the half-built object if anything before bInit threw, so a failed
-                // construction leaves no live error state behind.
-                if (!bInit)
+                // Calls __dtor on the half-built object if anything before ctor_completed threw.
+                if (!ctor_completed)
                 {
                     __dtor();
                 }
@@ -42,17 +41,17 @@ namespace MapLibNET
 
         public gtObject()
         {
-            bool bInit = false;
+            bool ctor_completed = false;
             try
             {
                 InitLock();
                 m_refcnt = 1;
                 m_handle = gtInterlocked.Increment(ref Module.handle_counter);
-                bInit = true;
+                ctor_completed = true;
             }
             finally
             {
-                if (!bInit)
+                if (!ctor_completed)
                 {
                     __dtor();
                 }

@@ -1,7 +1,7 @@
 namespace MapLibNET
 {
     /// <summary>
-    /// Reference-counted base; the count starts at 1 in m_init, and Close runs when it drops to 0.
+    /// Reference-counted base; the count starts at 1 in the constructors, and Close runs when it drops to 0.
     /// </summary>
     internal partial class gtObject : gtError
     {
