@@ -20,9 +20,6 @@ internal class gtCodecInfo : gtObject
 	private bool m_bCanSave;
 	private bool m_bCanLoadPartial;
 	/// <summary>
-	/// Adds a reference for the caller, who must release the returned string.
-	/// </summary>
-	/// <summary>
 	/// The codec info a built-in codec keeps in its static field: made on the first call with the
 	/// given texts and flags, then handed out with a reference for the caller to release.
 	/// </summary>
@@ -41,6 +38,9 @@ internal class gtCodecInfo : gtObject
 		info.AddReference ();
 		return info;
 	}
+	/// <summary>
+	/// Adds a reference for the caller, who must release the returned string.
+	/// </summary>
 	public gtString Name () {
 		gtString r = m_strName;
 		if (r != null) { r.AddReference (); }
