@@ -4,11 +4,11 @@ namespace MapLibNET
 {
     internal partial class gtBitmap:gtObject
     {
-        private int m_width_bytes;/*int*/
+        private int m_width_bytes;
         private gt_trans_color m_trans_color;
         private unsafe sbyte* m_pDIB;
         private gtBrush m_background;
-        unsafe public gtBitmap ZoomRotate(int src_left /*int*/, int src_top /*int*/, int dest_width /*int*/, int dest_height /*int*/, float zoom /*float*/, float rotation /*float*/, int dest_depth /*int*/)
+        unsafe public gtBitmap ZoomRotate(int src_left, int src_top, int dest_width, int dest_height, float zoom, float rotation, int dest_depth)
         {
             return this.ZoomRotate((float)src_left, (float)src_top, dest_width, dest_height, zoom, rotation, dest_depth);
         }
@@ -52,7 +52,7 @@ namespace MapLibNET
         unsafe public bool IsInside(int x, int y)
         {
             int ret;/*BOOL*/
-            BITMAPINFOHEADER* bi;/*LPBITMAPINFOHEADER*/
+            BITMAPINFOHEADER* bi;
             if(null == (m_pDIB))
             {
                 return false;
@@ -68,13 +68,13 @@ namespace MapLibNET
             }
             return ret != 0;
         }
-        unsafe public void SetPalette(rgb_color* rgb, int nColors /*int*/)
+        unsafe public void SetPalette(rgb_color* rgb, int nColors)
         {
             byte* rgbq;/*RGBQUAD**/
             byte* r;/*rgb_color**/
-            uint i;/*unsigned int*/
-            int n /*int*/, size /*int*/;
-            BITMAPINFO* bi;/*LPBITMAPINFO*/
+            uint i;
+            int n, size;
+            BITMAPINFO* bi;
             if(!(null != (rgb) && null != (m_pDIB)))
             {
                 return;

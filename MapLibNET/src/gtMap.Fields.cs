@@ -6,11 +6,11 @@ namespace MapLibNET
     {
         public double m_rotation_buf;
         public double m_zoom_buf;
-        public bool m_bScaled;/*BOOL*/
+        public bool m_bScaled;
         public gt_map_header m_header;
         public gt_map_header_polar m_polar;
         public gt_map_header_ex m_header_ex;
-        public int m_projection;/*int*/
+        public int m_projection;
         public gtString m_zone_str;
         public short m_zone_int;
         public gtString m_name;
@@ -19,7 +19,7 @@ namespace MapLibNET
         public gtWindow m_last_viewer_seg;
         public gtWindow m_last_maplib_seg;
         public gtFile m_file;
-        public int m_file_pos;/*int*/
+        public int m_file_pos;
         public double m_zoom;
         public double m_rotation_rads;
         public bool m_zoom_changed;
@@ -40,7 +40,7 @@ namespace MapLibNET
         public gtMetaData m_metadata;
         public gtBrush m_background;
         public int m_last_background_mod_cnt;
-        public bool m_bitmap_dirty;/*BOOL*/
+        public bool m_bitmap_dirty;
         public gtPosition m_template;
         [return: MarshalAs(UnmanagedType.U1)]
         public bool IsBlankmap()
@@ -90,7 +90,7 @@ namespace MapLibNET
         {
             return this.m_rotation_rads;
         }
-        unsafe public void ToPoint(double geo_e, double geo_n, int* pix_x /*int**/, int* pix_y /*int**/)
+        unsafe public void ToPoint(double geo_e, double geo_n, int* pix_x, int* pix_y)
         {
             if(0 != (this).m_err_num)
             {
@@ -154,7 +154,7 @@ namespace MapLibNET
             return this.m_zone_int;
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        public bool SameSegment(int left1 /*int*/, int top1 /*int*/, int left2 /*int*/, int top2 /*int*/)
+        public bool SameSegment(int left1, int top1, int left2, int top2)
         {
             int ret;/*BOOL*/
             if(left1 / this.GetSegWidth() == left2 / this.GetSegWidth() && top1 / this.GetSegHeight() == top2 / this.GetSegHeight())
@@ -167,9 +167,9 @@ namespace MapLibNET
             }
             return ret != 0;
         }
-        unsafe public void GetMapBoundingBox(double* minX /*double**/, double* minY /*double**/, double* maxX /*double**/, double* maxY /*double**/)
+        unsafe public void GetMapBoundingBox(double* minX, double* minY, double* maxX, double* maxY)
         {
-            gtWindow w;/*gtWindow**/
+            gtWindow w;
             w = this.MakeSegWin(0, 0, this.GetWidth(), this.GetHeight());
             this.GetViewerBoundingBox(w, minX, minY, maxX, maxY);
             if(null != (w) && !Environment.HasShutdownStarted)
@@ -182,7 +182,7 @@ namespace MapLibNET
         }
         unsafe public gtString GetMetaDataString(gtString strName)
         {
-            gtKeyValue k;/*gtKeyValue**/
+            gtKeyValue k;
             gtString str_val = null;
             if(0 != (this).m_err_num)
             {
@@ -209,7 +209,7 @@ namespace MapLibNET
             }
             return str_val;
         }
-        public gtKeyValue GetMetaData(int index /*int*/)
+        public gtKeyValue GetMetaData(int index)
         {
             if(0 != (this).m_err_num)
             {
@@ -223,8 +223,8 @@ namespace MapLibNET
         }
         unsafe public int GetMetaDataSize(gtString strName)
         {
-            int ret = -1;/*int*/
-            gtKeyValue k;/*gtKeyValue**/
+            int ret = -1;
+            gtKeyValue k;
             if(0 != (this).m_err_num)
             {
                 m_clear_err0();
@@ -258,7 +258,7 @@ namespace MapLibNET
         [return: MarshalAs(UnmanagedType.U1)]
         public bool RemoveMetaString(gtString strName)
         {
-            bool ret = false;/*BOOL*/
+            bool ret = false;
             if(null != (this.m_metadata))
             {
                 ret = this.m_metadata.Remove(strName);
