@@ -88,10 +88,7 @@ namespace MapLibNET
             gtString strKey = null;
             if (m_strKey != null)
             {
-                if (m_strKey != null)
-                {
-                    m_strKey.AddReference();
-                }
+                m_strKey.AddReference();
                 strKey = m_strKey;
             }
             else if (m_service != null)
