@@ -97,60 +97,60 @@ namespace MapLibNET
                     double sin_rad = System.Math.Sin(rad);
                     double cos_rad = System.Math.Cos(rad);
                     gtBitmap bitmap = m_bitmap;
-                    double bitmap_ysin = (double)bitmap.GetHeight() * sin_rad;
-                    double bitmap_xcos = (double)bitmap.GetHeight() * cos_rad;
-                    double bitmap_xsin = (double)bitmap.GetWidth() * sin_rad;
-                    double bitmap_ycos = (double)bitmap.GetWidth() * cos_rad;
-                    double xr_ysin, yr_ycos, xr_xsin, yr_xcos;
-                    if (bitmap_xsin < 0)
-                        xr_xsin = -bitmap_xsin;
+                    double height_sin = (double)bitmap.GetHeight() * sin_rad;
+                    double height_cos = (double)bitmap.GetHeight() * cos_rad;
+                    double width_sin = (double)bitmap.GetWidth() * sin_rad;
+                    double width_cos = (double)bitmap.GetWidth() * cos_rad;
+                    double abs_height_sin, abs_width_cos, xr_xsin, yr_xcos;
+                    if (width_sin < 0)
+                        xr_xsin = -width_sin;
                     else
-                        xr_xsin = bitmap_xsin;
-                    if (bitmap_xcos < 0)
-                        yr_xcos = -bitmap_xcos;
+                        xr_xsin = width_sin;
+                    if (height_cos < 0)
+                        yr_xcos = -height_cos;
                     else
-                        yr_xcos = bitmap_xcos;
-                    if (bitmap_ysin < 0)
-                        xr_ysin = -bitmap_ysin;
+                        yr_xcos = height_cos;
+                    if (height_sin < 0)
+                        abs_height_sin = -height_sin;
                     else
-                        xr_ysin = bitmap_ysin;
-                    if (bitmap_ycos < 0)
-                        yr_ycos = -bitmap_ycos;
+                        abs_height_sin = height_sin;
+                    if (width_cos < 0)
+                        abs_width_cos = -width_cos;
                     else
-                        yr_ycos = bitmap_ycos;
+                        abs_width_cos = width_cos;
                     // The rotated bounding box, scaled by zoom. Example: a 10 by 20 bitmap at 90
                     // degrees gives 20 by 10 before zoom.
-                    double width = GetZoom() * (yr_ycos + xr_ysin);
+                    double width = GetZoom() * (abs_width_cos + abs_height_sin);
                     double height = GetZoom() * (yr_xcos + xr_xsin);
                     // Each quadrant of the angle gives its own origin offset for the rotated
                     // image. The angle is reduced by the quadrant start before the offset is
                     // computed.
                     if (sin_rad >= 0 && cos_rad >= 0)
                     {
-                        xr_xsin = bitmap_xsin * sin_rad;
-                        yr_xcos = -(bitmap_xsin * cos_rad);
+                        xr_xsin = width_sin * sin_rad;
+                        yr_xcos = -(width_sin * cos_rad);
                     }
                     else if (sin_rad >= 0 && cos_rad <= 0)
                     {
                         rad -= System.Math.PI / 2.0;
                         double cos_rc = System.Math.Cos(rad);
-                        xr_xsin = m_bitmap.GetWidth() - cos_rc * bitmap_xcos;
-                        yr_xcos = -(System.Math.Sin(rad) * bitmap_xcos);
+                        xr_xsin = m_bitmap.GetWidth() - cos_rc * height_cos;
+                        yr_xcos = -(System.Math.Sin(rad) * height_cos);
                     }
                     else if (sin_rad <= 0 && cos_rad <= 0)
                     {
                         rad -= System.Math.PI;
                         double sin_rc = System.Math.Sin(rad);
-                        xr_xsin = m_bitmap.GetWidth() + sin_rc * bitmap_xsin;
+                        xr_xsin = m_bitmap.GetWidth() + sin_rc * width_sin;
                         double cos_rc = System.Math.Cos(rad);
-                        yr_xcos = m_bitmap.GetHeight() - cos_rc * bitmap_xsin;
+                        yr_xcos = m_bitmap.GetHeight() - cos_rc * width_sin;
                     }
                     else
                     {
                         rad -= 3.0 * System.Math.PI / 2.0;
-                        xr_xsin = -(System.Math.Cos(rad) * bitmap_xcos);
+                        xr_xsin = -(System.Math.Cos(rad) * height_cos);
                         double sin_rc = System.Math.Sin(rad);
-                        yr_xcos = m_bitmap.GetHeight() - sin_rc * bitmap_xcos;
+                        yr_xcos = m_bitmap.GetHeight() - sin_rc * height_cos;
                     }
                     if (m_alt_bitmap != null && System.Environment.HasShutdownStarted == false)
                     {
