@@ -48,12 +48,12 @@ namespace MapLibNET
         private double m_lambert_t(double lat, double e)
         {
             double sin_temp;
-            double t2  = Math.Tan(Module.M_PI4 - lat * 0.5);
+            double tan_term  = Math.Tan(Module.M_PI4 - lat * 0.5);
             sin_temp = Math.Sin(lat);
             double con = (1.0 - (e * sin_temp)) / (1.0 + (e * sin_temp));
 
             double h = Math.Pow(con, e * 0.5);
-            return t2 / h;
+            return tan_term / h;
         }
 
 
@@ -64,14 +64,14 @@ namespace MapLibNET
         private double m_transverse_M(double lat, double e2, double a)
         {
 
-            double  n3,  n4,  n5,  n6;
+            double  sin_2lat,  sin_4lat,  three_e4,  e6_term;
             double e4 = (e2 * e2);
             double e6 = e4 * e2;
-            n3 = Math.Sin(2.0 * lat);
-            n4 = Math.Sin(4.0 * lat);
-            n5 = e4 * 3.0;
-            n6 = e6 * 45.0 * (1.0 / 1024.0);
-            return (((1.0 - (e2 / 4.0) - e4 * (3.0 / 64.0) - e6 * (5.0 / 256.0)) * lat - ((e2 * 3.0 / 8.0) + n5 * (1.0 / 32.0) + n6) * n3 + ((e4 * 15.0 / 256.0) + n6) * n4 - Math.Sin(6.0 * lat) * (e6 * 35.0 / 3072.0)) * a);
+            sin_2lat = Math.Sin(2.0 * lat);
+            sin_4lat = Math.Sin(4.0 * lat);
+            three_e4 = e4 * 3.0;
+            e6_term = e6 * 45.0 * (1.0 / 1024.0);
+            return (((1.0 - (e2 / 4.0) - e4 * (3.0 / 64.0) - e6 * (5.0 / 256.0)) * lat - ((e2 * 3.0 / 8.0) + three_e4 * (1.0 / 32.0) + e6_term) * sin_2lat + ((e4 * 15.0 / 256.0) + e6_term) * sin_4lat - Math.Sin(6.0 * lat) * (e6 * 35.0 / 3072.0)) * a);
         }
 
 
