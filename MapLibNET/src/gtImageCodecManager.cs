@@ -195,7 +195,7 @@ namespace MapLibNET
             // Each lookup builds a temporary predicate and releases it afterwards; the found codec
             // is returned whether or not one matched.
             gtMatchName predicate = new gtMatchName(strName);
-            gtImageDecoder decoder = GetDecoder((gtCodecPredicate)predicate);
+            gtImageDecoder decoder = GetDecoder(predicate);
             if (predicate != null && !System.Environment.HasShutdownStarted && predicate.ReleaseObject() == 0)
             {
                 predicate.DestroyMatchName();
@@ -210,7 +210,7 @@ namespace MapLibNET
                 m_clear_err0();
             }
             gtMatchExtension predicate = new gtMatchExtension(strPathOrExtension);
-            gtImageDecoder decoder = GetDecoder((gtCodecPredicate)predicate);
+            gtImageDecoder decoder = GetDecoder(predicate);
             if (predicate != null && !System.Environment.HasShutdownStarted && predicate.ReleaseObject() == 0)
             {
                 predicate.DestroyMatchExtension();
@@ -225,7 +225,7 @@ namespace MapLibNET
                 m_clear_err0();
             }
             gtMatchMimeType predicate = new gtMatchMimeType(strMimeType);
-            gtImageDecoder decoder = GetDecoder((gtCodecPredicate)predicate);
+            gtImageDecoder decoder = GetDecoder(predicate);
             if (predicate != null && !System.Environment.HasShutdownStarted && predicate.ReleaseObject() == 0)
             {
                 predicate.DestroyMatchMimeType();
@@ -240,7 +240,7 @@ namespace MapLibNET
                 m_clear_err0();
             }
             gtMatchName predicate = new gtMatchName(strName);
-            gtImageEncoder encoder = GetEncoder((gtCodecPredicate)predicate);
+            gtImageEncoder encoder = GetEncoder(predicate);
             if (predicate != null && !System.Environment.HasShutdownStarted && predicate.ReleaseObject() == 0)
             {
                 predicate.DestroyMatchName();
@@ -255,7 +255,7 @@ namespace MapLibNET
                 m_clear_err0();
             }
             gtMatchExtension predicate = new gtMatchExtension(strPathOrExtension);
-            gtImageEncoder encoder = GetEncoder((gtCodecPredicate)predicate);
+            gtImageEncoder encoder = GetEncoder(predicate);
             if (predicate != null && !System.Environment.HasShutdownStarted && predicate.ReleaseObject() == 0)
             {
                 predicate.DestroyMatchExtension();
@@ -270,7 +270,7 @@ namespace MapLibNET
                 m_clear_err0();
             }
             gtMatchMimeType predicate = new gtMatchMimeType(strMimeType);
-            gtImageEncoder encoder = GetEncoder((gtCodecPredicate)predicate);
+            gtImageEncoder encoder = GetEncoder(predicate);
             if (predicate != null && !System.Environment.HasShutdownStarted && predicate.ReleaseObject() == 0)
             {
                 predicate.DestroyMatchMimeType();
@@ -321,7 +321,7 @@ namespace MapLibNET
             // Match-all leaves the choice to the file contents, so the first decoder that accepts
             // the file is returned.
             gtMatchAll predicate = new gtMatchAll();
-            gtImageDecoder decoder = FindDecoder(hFile, (gtCodecPredicate)predicate);
+            gtImageDecoder decoder = FindDecoder(hFile, predicate);
             if (predicate != null && !System.Environment.HasShutdownStarted && predicate.ReleaseObject() == 0)
             {
                 predicate.DestroyMatchAll();
