@@ -9,12 +9,10 @@ using System;
 internal partial class gtImageInfo : gtObject {
 
 	public unsafe gtImageInfo () {
-		BITMAPINFOHEADER* t;
 		bool ctor_completed = false;
 try {
-		t = (BITMAPINFOHEADER*) mapnative.nm_new((uint) sizeof (
+		m_header = (BITMAPINFOHEADER*) mapnative.nm_new((uint) sizeof (
 						BITMAPINFOHEADER ));
-		m_header = t;
 		m_palette = null;
 ctor_completed = true;
 } finally { if (!ctor_completed) { __dtor (); } }
@@ -34,11 +32,9 @@ ctor_completed = true;
 	/// (240+31)&gt;&gt;3 = 33, masked to 32.
 	/// </summary>
 	public unsafe int GetByteWidth () {
-		BITMAPINFOHEADER *t;
 		int w;
 		
-		t = m_header;
-		w = ((t)->biWidth * ((t)->biBitCount));
+		w = m_header->biWidth * m_header->biBitCount;
 		return (int) ((uint) (w + 31) >> 3) & ~(0x3);
 	}
 	/// <summary>
@@ -60,7 +56,7 @@ ctor_completed = true;
 			}
 			temp = mapnative.nm_new ((uint) sizeof (BITMAPINFOHEADER));
 			m_header = (BITMAPINFOHEADER*) temp;
-			mapnative.nm_memcpy ((BITMAPINFOHEADER*) temp, header, 
+			mapnative.nm_memcpy (temp, header, 
 							sizeof (BITMAPINFOHEADER));
 		}
 	}
@@ -71,8 +67,8 @@ ctor_completed = true;
 		int ret;
 		uint palSize;
 		palSize = m_header->biClrUsed;
-			if (palSize == 0 && m_header->biBitCount <= (ushort) 8) {
-				ret = 1 << (int) m_header->biBitCount;
+			if (palSize == 0 && m_header->biBitCount <= 8) {
+				ret = 1 << m_header->biBitCount;
 			}
 			else {
 				ret = (int) palSize;
