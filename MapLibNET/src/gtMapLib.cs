@@ -170,7 +170,7 @@ internal partial class gtMapLib : gtObject
     public unsafe gtMapLib()
     {
         // If either list allocation throws, the finally block calls __dummyfinalizer so that a half-built
-        // object is torn down before the exception propagates.
+        // object is not finalized.
         bool ctor_completed = false;
         try
         {
@@ -179,7 +179,7 @@ internal partial class gtMapLib : gtObject
             this.CallbackProgress = null;
             this.CallbackProgressBegin = null;
             this.CallbackProgressEnd = null;
-            this.Parent = (void*) new IntPtr(0);
+            this.Parent = null;
             ctor_completed = true;
         }
         finally
@@ -205,7 +205,7 @@ internal partial class gtMapLib : gtObject
 
     public gtMap NewMap(gtString strImagePath, gtString strName)
     {
-        // The default size is 256 x 256, the same default that zMapLib.NewMapData uses.
+        // The default segment size is 256 x 256, the same default that zMapLib.NewMapData uses.
         return this.NewMap(strImagePath, strName, 0x100, 0x100);
     }
     
@@ -282,8 +282,6 @@ internal partial class gtMapLib : gtObject
         {
             this.m_clear_err0();
         }
-        // GetByHandle may set an error when the handle is unknown. That error is cleared so a
-        // missing icon is a silent no-op rather than a reported failure.
         gtIcon icon = (gtIcon)this.m_icons.GetByHandle(handle);
         if (this.m_err_num != 0)
         {
@@ -317,11 +315,11 @@ internal partial class gtMapLib : gtObject
         }
         // Lists are indexed from 1 through Count inclusive.
         int map_count = this.m_maps.Count();
-        gtMap byIndex = null;
+        gtMap candidate_map = null;
         for (int i = 1; i <= map_count; i++)
         {
-            byIndex = (gtMap)this.m_maps.GetByIndex(i);
-            gtString name = byIndex.GetName();
+            candidate_map = (gtMap)this.m_maps.GetByIndex(i);
+            gtString name = candidate_map.GetName();
             // The comparison result is taken before the temporary name is released, because name
             // must not be used after __dtor.
             bool names_match = name.Compare(mapName);
@@ -336,23 +334,23 @@ internal partial class gtMapLib : gtObject
             {
                 name = null;
             }
-            // On a match, the loop exits without releasing byIndex, so the caller receives the
+            // On a match, the loop exits without releasing candidate_map, so the caller receives the
             // reference. Each non-matching item is released, and if nothing matches the method
             // returns null.
             if (names_match)
             {
                 break;
             }
-            if ((byIndex != null) && !(Environment.HasShutdownStarted))
+            if ((candidate_map != null) && !(Environment.HasShutdownStarted))
             {
-                if (byIndex.ReleaseObject() == 0)
+                if (candidate_map.ReleaseObject() == 0)
                 {
-                    byIndex.__dtor();
+                    candidate_map.__dtor();
                 }
-                byIndex = null;
+                candidate_map = null;
             }
         }
-        return byIndex;
+        return candidate_map;
     }
 
     public int GetMapCount()
@@ -380,11 +378,11 @@ internal partial class gtMapLib : gtObject
             this.m_clear_err0();
         }
         int icon_count = this.m_icons.Count();
-        gtIcon byIndex = null;
+        gtIcon candidate_icon = null;
         for (int i = 1; i <= icon_count; i++)
         {
-            byIndex = (gtIcon)this.m_icons.GetByIndex(i);
-            gtString name = byIndex.GetName();
+            candidate_icon = (gtIcon)this.m_icons.GetByIndex(i);
+            gtString name = candidate_icon.GetName();
             bool names_match = name.Compare(iconName);
             if ((name != null) && !(Environment.HasShutdownStarted))
             {
@@ -401,16 +399,16 @@ internal partial class gtMapLib : gtObject
             {
                 break;
             }
-            if ((byIndex != null) && !(Environment.HasShutdownStarted))
+            if ((candidate_icon != null) && !(Environment.HasShutdownStarted))
             {
-                if (byIndex.ReleaseObject() == 0)
+                if (candidate_icon.ReleaseObject() == 0)
                 {
-                    byIndex.__dtor();
+                    candidate_icon.__dtor();
                 }
-                byIndex = null;
+                candidate_icon = null;
             }
         }
-        return byIndex;
+        return candidate_icon;
     }
 
     public int GetIconCount()
@@ -520,9 +518,9 @@ internal partial class gtMapLib : gtObject
     }
 
     /// <summary>
-    /// Loads the image as NewIcon does. width and height are the segment size of the map.
+    /// Loads the image as NewIcon does. seg_width and seg_height are the segment size of the map.
     /// </summary>
-    public gtMap NewMap(gtString strImagePath, gtString strName, int width, int height)
+    public gtMap NewMap(gtString strImagePath, gtString strName, int seg_width, int seg_height)
     {
         if (this.m_err_num != 0)
         {
@@ -533,7 +531,7 @@ internal partial class gtMapLib : gtObject
         gtBitmap bitmap = loader.Load(strImagePath);
         if (this.m_copy_err(loader) == 0)
         {
-            map.SetBitmap(bitmap, width, height);
+            map.SetBitmap(bitmap, seg_width, seg_height);
             this.AddMap(map);
         }
         if ((bitmap != null) && !(Environment.HasShutdownStarted) && (bitmap.ReleaseObject() == 0))
@@ -645,7 +643,7 @@ internal partial class gtMapLib : gtObject
         {
             this.m_clear_err0();
         }
-        gtFile file = this.m_open_file(FilePath, key, 2);
+        gtFile file = this.m_open_file(FilePath, key, InputOutput.omWrite);
         if (this.m_err_num == 0)
         {
             int map_count = this.m_maps.Count();
@@ -722,7 +720,7 @@ internal partial class gtMapLib : gtObject
         {
             this.Close();
         }
-        gtFile file = this.m_open_file(FilePath, key, 1);
+        gtFile file = this.m_open_file(FilePath, key, InputOutput.omRead);
         gtChunk chunk = new gtChunk();
         if (this.m_err_num == 0)
         {
