@@ -13,7 +13,7 @@ namespace MapLibNET
 				this.m_clear_err0();
 			}
 			gtKeyValue pMetaData;
-			int pSize = 0;
+			int total_size = 0;
 			pMetaData = (gtKeyValue)this.m_listMetaData.First();
 			if (pMetaData != null)
 			{
@@ -24,8 +24,8 @@ namespace MapLibNET
 						gtString key = pMetaData.GetKey();
 						if (key != null)
 						{
-							pSize = pMetaData.GetValueSize() + pSize + 8;
-							pSize = key.Len() + pSize;
+							total_size = pMetaData.GetValueSize() + total_size + 8;
+							total_size = key.Len() + total_size;
 							if ((key != null) && (!Environment.HasShutdownStarted) && (key.ReleaseObject() == 0))
 							{
 								key.__dtor();
@@ -39,7 +39,7 @@ namespace MapLibNET
 					pMetaData = (gtKeyValue)this.m_listMetaData.Next();
 				} while (pMetaData != null);
 			}
-			return pSize;
+			return total_size;
 		}
 		public gtKeyValue GetMetaData(int index)
 		{
@@ -47,9 +47,9 @@ namespace MapLibNET
 			{
 				this.m_clear_err0();
 			}
-			gtObject object_ = this.m_listMetaData.GetByIndex(index);
+			gtObject meta_entry = this.m_listMetaData.GetByIndex(index);
 			this.m_copy_err(this.m_listMetaData);
-			return (gtKeyValue)object_;
+			return (gtKeyValue)meta_entry;
 		}
 		public int GetCount()
 		{

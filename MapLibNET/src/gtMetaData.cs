@@ -76,12 +76,12 @@ namespace MapLibNET
         {
             m_clear_err();
             file.Read(pHeader, 4);
-            int *pAfterHeader = (int*) (((sbyte*) pHeader) + sizeof(int));
-            file.Read(pAfterHeader, 4);
+            int *pValueSize = &pHeader->value_size;
+            file.Read(pValueSize, 4);
             if (m_copy_err(file) != 0)
             {
-                *pAfterHeader = -1;
-                *(int*)pHeader = -1;
+                *pValueSize = -1;
+                pHeader->key_size = -1;
             }
             return pHeader;
         }
