@@ -15,7 +15,7 @@
     
             public override void Close()
             {
-                gt_node node, node_old;
+                gt_node node, next_node;
     
                 // Close and Clear both release and drop every item. During process shutdown,
                 // release is skipped so no disposal runs on objects that may already be finalized.
@@ -27,7 +27,7 @@
                     {
                         // The successor is read before the node is disposed, because the loop
                         // cannot use node.next afterwards.
-                        node_old = node.next;
+                        next_node = node.next;
                         if (node.@object != null && System.Environment.HasShutdownStarted == false)
                         {
                             if (node.@object.ReleaseObject() == 0)
@@ -35,9 +35,9 @@
                             node.@object = null;
                         }
                         node.__dtor();
-                        node = node_old;
+                        node = next_node;
                     }
-                    while (node_old != null);
+                    while (next_node != null);
                 }
                 m_first = null;
                 m_last = null;
@@ -50,7 +50,7 @@
             // removes all objects in the list, retains base instance
             public void Clear()
             {
-                gt_node node, node_old;
+                gt_node node, prev_node;
     
                 if (m_csList != null) m_csList.Lock();
     
@@ -64,9 +64,9 @@
                                 node.@object.Dispose();
                             node.@object = null;
                         }
-                        node_old = node;
+                        prev_node = node;
                         node = node.next;
-                        node_old.__dtor();
+                        prev_node.__dtor();
                     }
                     while (node != null);
                 }
@@ -645,8 +645,7 @@
             /// </summary>
             public void SetThreadSafe(bool v)
             {
-                bool a=true;
-                if(v==a)
+                if(v)
                 {
                     if(m_csList==null)
                         m_csList=new gtCriticalSection();
