@@ -4,8 +4,8 @@ namespace MapLibNET
 	{
 		private unsafe static nz_complex* csub(nz_complex* cr, nz_complex* c1, nz_complex* c2)
 		{
-			*(double*)cr = *(double*)c1 - *(double*)c2;
-			*(double*)(((long)cr) + 8) = *(double*)(((long)c1) + 8) - *(double*)(((long)c2) + 8);
+			cr->real = c1->real - c2->real;
+			cr->imaginary = c1->imaginary - c2->imaginary;
 			return cr;
 		}
 	}
