@@ -130,7 +130,7 @@ namespace MapLibNET
         [return: MarshalAs(UnmanagedType.U1)]
         public bool GetBitmapDirty()
         {
-            if((false)==(m_bitmap_dirty) &&(m_last_background_mod_cnt)!=(m_background.GetModifiedCount()))
+            if(!m_bitmap_dirty && m_last_background_mod_cnt != m_background.GetModifiedCount())
             {
                 SetBitmapDirty(true);
             }
