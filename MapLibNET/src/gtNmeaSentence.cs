@@ -415,10 +415,10 @@ namespace MapLibNET
                 int ddmm_whole = (int)ddmm_value;
                 whole_minutes = ddmm_whole % 100;
                 whole_degrees = (ddmm_whole - whole_minutes) / 100;
-                minute_fraction = ddmm_value - (double)ddmm_whole;
+                minute_fraction = ddmm_value - ddmm_whole;
             }
             // 0.016666… is 1/60, which turns minutes into degrees.
-            return ((double)whole_minutes + minute_fraction) * 0.016666666666666666 + (double)whole_degrees;
+            return (whole_minutes + minute_fraction) * 0.016666666666666666 + whole_degrees;
         }
 
         /// <summary>
@@ -436,7 +436,7 @@ namespace MapLibNET
                 int ddmm_whole = (int)ddmm_value;
                 whole_minutes = ddmm_whole % 100;
                 whole_degrees = (ddmm_whole - whole_minutes) / 100;
-                fraction_seconds = (ddmm_value - (double)ddmm_whole) * 60.0;
+                fraction_seconds = (ddmm_value - ddmm_whole) * 60.0;
             }
             degrees = (short)whole_degrees;
             minutes = (short)whole_minutes;
@@ -644,7 +644,7 @@ namespace MapLibNET
         }
 
         /// <summary>
-        /// Runs the finalizer logic now and keeps the GC from running it a second time.
+        /// Keeps the garbage collector from running the finalizer.
         /// </summary>
         public void __dtor()
         {
