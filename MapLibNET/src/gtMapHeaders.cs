@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-// The package tests (tests/PackageTests.cs) check a map's scale through gtMap.
+// The tests use the library's internal classes (gtString, gtFile, gtBitmap, gtMap, ...).
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
 
 namespace MapLibNET

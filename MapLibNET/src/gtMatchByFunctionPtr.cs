@@ -21,7 +21,7 @@ namespace MapLibNET
         }
 
         /// <summary>
-        /// Releases this predicate without waiting for the garbage collector.
+        /// Keeps the garbage collector from running the finalizer.
         /// </summary>
         public void DestroyMatchByFunctionPtr()
         {

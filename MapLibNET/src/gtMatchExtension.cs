@@ -5,7 +5,7 @@ namespace MapLibNET
 {
     /// <summary>
     /// Matches against the codec's extensions string, which may list more than one extension, using
-    /// the stored path or extension.
+    /// the stored extension.
     /// </summary>
     internal class gtMatchExtension : gtCodecPredicate
     {
