@@ -160,15 +160,6 @@ namespace MapLibNET
 		}
 	} // zPosition
 
-	public partial class zMapData
-	{
-
-		// Properties 
-
-		// Methods 
-
-	} // zMapData
-
 	public partial class zMapLib
 	{
 		// Event declarations 
@@ -222,32 +213,32 @@ namespace MapLibNET
 		
 		public void Open(string FilePath, string EncryptionKey)
 		{
-			gtString FilePath2 = new gtString(FilePath);
-			gtString EncryptionKey2 = new gtString(EncryptionKey);
+			gtString path_str = new gtString(FilePath);
+			gtString key_str = new gtString(EncryptionKey);
             // Open and Merge share one native call. The merge flag decides whether the file
             // replaces the current content or is added to it.
-            m_gtMapLib.Open(FilePath2, false, EncryptionKey2);
-            if (EncryptionKey2 != null && !(Environment.HasShutdownStarted))
+            m_gtMapLib.Open(path_str, false, key_str);
+            if (key_str != null && !(Environment.HasShutdownStarted))
             {
-                if (EncryptionKey2.ReleaseObject() == 0)
+                if (key_str.ReleaseObject() == 0)
                 {
-                    EncryptionKey2.__dtor();
+                    key_str.__dtor();
                 }
             }
             else
             {
-                EncryptionKey2 = null;
+                key_str = null;
             }
-            if (FilePath2 != null && !(Environment.HasShutdownStarted))
+            if (path_str != null && !(Environment.HasShutdownStarted))
             {
-                if (FilePath2.ReleaseObject() == 0)
+                if (path_str.ReleaseObject() == 0)
                 {
-                    FilePath2.__dtor();
+                    path_str.__dtor();
                 }
             }
             else
             {
-                FilePath2 = null;
+                path_str = null;
             }
             // Temporary strings are released before the error check, because m_check_error may
             // throw and would otherwise skip their release.
@@ -256,106 +247,106 @@ namespace MapLibNET
 		
 		public void Open(string FilePath)
 		{
-			gtString FilePath2 = new gtString(FilePath);
-            m_gtMapLib.Open(FilePath2, false, null);
-            if (FilePath2 != null && !(Environment.HasShutdownStarted))
+			gtString path_str = new gtString(FilePath);
+            m_gtMapLib.Open(path_str, false, null);
+            if (path_str != null && !(Environment.HasShutdownStarted))
             {
-                if (FilePath2.ReleaseObject() == 0)
+                if (path_str.ReleaseObject() == 0)
                 {
-                    FilePath2.__dtor();
+                    path_str.__dtor();
                 }
             }
             else
             {
-                FilePath2 = null;
+                path_str = null;
             }
             m_check_error();
 		}
 		
 		public void Save(string FilePath, string EncryptionKey)
 		{
-			gtString FilePath2 = new gtString(FilePath);
-			gtString EncryptionKey2 = new gtString(EncryptionKey);
-            m_gtMapLib.Save(FilePath2, EncryptionKey2);
-            if (EncryptionKey2 != null && !(Environment.HasShutdownStarted))
+			gtString path_str = new gtString(FilePath);
+			gtString key_str = new gtString(EncryptionKey);
+            m_gtMapLib.Save(path_str, key_str);
+            if (key_str != null && !(Environment.HasShutdownStarted))
             {
-                if (EncryptionKey2.ReleaseObject() == 0)
+                if (key_str.ReleaseObject() == 0)
                 {
-                    EncryptionKey2.__dtor();
+                    key_str.__dtor();
                 }
             }
             else
             {
-                EncryptionKey2 = null;
+                key_str = null;
             }
-            if (FilePath2 != null && !(Environment.HasShutdownStarted))
+            if (path_str != null && !(Environment.HasShutdownStarted))
             {
-                if (FilePath2.ReleaseObject() == 0)
+                if (path_str.ReleaseObject() == 0)
                 {
-                    FilePath2.__dtor();
+                    path_str.__dtor();
                 }
             }
             else
             {
-                FilePath2 = null;
+                path_str = null;
             }
             m_check_error();
 		}
 		
 		public void Save(string FilePath)
 		{
-			gtString FilePath2 = new gtString(FilePath);
+			gtString path_str = new gtString(FilePath);
             // A null key means the package is saved without encryption.
-            m_gtMapLib.Save(FilePath2, null);
+            m_gtMapLib.Save(path_str, null);
             m_check_error();
 		}
 		
 		public void Merge(string FilePath, string EncryptionKey)
 		{
-			gtString FilePath2 = new gtString(FilePath);
-			gtString EncryptionKey2 = new gtString(EncryptionKey);
+			gtString path_str = new gtString(FilePath);
+			gtString key_str = new gtString(EncryptionKey);
             // Merge opens the file with merge set to true, which adds its content to what is
             // already loaded.
-            m_gtMapLib.Open(FilePath2, true, EncryptionKey2);
-            if (EncryptionKey2 != null && !(Environment.HasShutdownStarted))
+            m_gtMapLib.Open(path_str, true, key_str);
+            if (key_str != null && !(Environment.HasShutdownStarted))
             {
-                if (EncryptionKey2.ReleaseObject() == 0)
+                if (key_str.ReleaseObject() == 0)
                 {
-                    EncryptionKey2.__dtor();
+                    key_str.__dtor();
                 }
             }
             else
             {
-                EncryptionKey2 = null;
+                key_str = null;
             }
-            if (FilePath2 != null && !(Environment.HasShutdownStarted))
+            if (path_str != null && !(Environment.HasShutdownStarted))
             {
-                if (FilePath2.ReleaseObject() == 0)
+                if (path_str.ReleaseObject() == 0)
                 {
-                    FilePath2.__dtor();
+                    path_str.__dtor();
                 }
             }
             else
             {
-                FilePath2 = null;
+                path_str = null;
             }
             m_check_error();
 		}
 		
 		public void Merge(string FilePath)
 		{
-			gtString FilePath2= new gtString(FilePath);
-            m_gtMapLib.Open(FilePath2, true, null);
-            if (FilePath2 != null && !(Environment.HasShutdownStarted))
+			gtString path_str= new gtString(FilePath);
+            m_gtMapLib.Open(path_str, true, null);
+            if (path_str != null && !(Environment.HasShutdownStarted))
             {
-                if (FilePath2.ReleaseObject() == 0)
+                if (path_str.ReleaseObject() == 0)
                 {
-                    FilePath2.__dtor();
+                    path_str.__dtor();
                 }
             }
             else
             {
-                FilePath2 = null;
+                path_str = null;
             }
             m_check_error();
 		}
@@ -369,12 +360,12 @@ namespace MapLibNET
 		public zMapData NewMapData(string FilePath, string Name, int Width, int Height)
 		{
 			gtMap map;
-			gtString FilePath2;
-			gtString Name2;
+			gtString path_str;
+			gtString name_str;
 
-			FilePath2 = new gtString(FilePath);
-			Name2 = new gtString(Name);
-			map = m_gtMapLib.NewMap(FilePath2, Name2, Width, Height);
+			path_str = new gtString(FilePath);
+			name_str = new gtString(Name);
+			map = m_gtMapLib.NewMap(path_str, name_str, Width, Height);
             m_check_error();
             zMapData result;
             // A null native result means creation failed. m_check_error is expected to have thrown
@@ -389,12 +380,12 @@ namespace MapLibNET
 		public zMapData NewMapData(string FilePath, string Name)
 		{
 			gtMap map;
-			gtString FilePath2;
-			gtString Name2;
+			gtString path_str;
+			gtString name_str;
 
-			FilePath2 = new gtString(FilePath);
-			Name2 = new gtString(Name);
-			map = m_gtMapLib.NewMap(FilePath2, Name2, 256, 256);
+			path_str = new gtString(FilePath);
+			name_str = new gtString(Name);
+			map = m_gtMapLib.NewMap(path_str, name_str, 256, 256);
             m_check_error();
             zMapData result;
             if (map != null)
@@ -407,12 +398,12 @@ namespace MapLibNET
 		public zIconData NewIconData(string FilePath, string Name)
 		{
 			gtIcon icon;
-			gtString FilePath2;
-			gtString Name2;
+			gtString path_str;
+			gtString name_str;
 
-			FilePath2 = new gtString(FilePath);
-			Name2 = new gtString(Name);
-			icon = m_gtMapLib.NewIcon(FilePath2, Name2);
+			path_str = new gtString(FilePath);
+			name_str = new gtString(Name);
+			icon = m_gtMapLib.NewIcon(path_str, name_str);
             m_check_error();
             zIconData result;
             if (icon != null)
@@ -546,12 +537,12 @@ namespace MapLibNET
 			    OnProgress(Value);
 		}
 		
-		internal unsafe void CallbackProgressBegin(void* dummy, int Value)
+		internal unsafe void CallbackProgressBegin(void* dummy, int Max)
 		{
 			// The begin callback forwards the total, Max, together with this wrapper, so handlers
 			// can tell which library is reporting progress.
 			if (this.OnProgressBegin != null)
-			    OnProgressBegin(Value, this);
+			    OnProgressBegin(Max, this);
 		}
 		
 		internal unsafe void CallbackProgressEnd(void* dummy)
