@@ -4,7 +4,8 @@ namespace MapLibNET
 	{
 
 		/// <summary>
-		/// The node carries priority, but nothing shown here reads or orders by it.
+		/// The insert priority: gtLinkedList.Insert with use_priority puts the node before the first
+		/// node of greater priority.
 		/// </summary>
 		public int priority;
 
