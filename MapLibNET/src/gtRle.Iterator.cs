@@ -14,9 +14,8 @@ internal partial class gtRle
     // iterators
     public int ItOK()
     {
-        gtBitmap temp = (ima);
-        if (temp != null)
-            return temp.IsInside(Itx, Ity) ? 1 : 0;
+        if (ima != null)
+            return ima.IsInside(Itx, Ity) ? 1 : 0;
         else
             return 0;
     }

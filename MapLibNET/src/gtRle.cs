@@ -46,7 +46,7 @@ namespace MapLibNET
 		}
 		public unsafe void SetByte(byte b)
 		{
-			*(((long)this.Itx) + this.IterImage) = b;
+			*(this.Itx + this.IterImage) = b;
 		}
 		public unsafe int NextRow()
 		{
@@ -55,7 +55,7 @@ namespace MapLibNET
 			{
 				return 0;
 			}
-			this.IterImage = ((long)this.ima.GetWidthBytes()) + this.IterImage;
+			this.IterImage = this.ima.GetWidthBytes() + this.IterImage;
 			return 1;
 		}
 		public unsafe int PrevRow()
@@ -78,7 +78,7 @@ namespace MapLibNET
 			this.Ity++;
 			if (this.Ity < this.ima.GetHeight())
 			{
-				this.IterImage = ((long)this.ima.GetWidthBytes()) + this.IterImage;
+				this.IterImage = this.ima.GetWidthBytes() + this.IterImage;
 				this.Itx = 0;
 				return 1;
 			}
@@ -161,11 +161,11 @@ namespace MapLibNET
 		}
 		public unsafe int GetBitmapWidth()
 		{
-			return *(int*)(((long)this.ima.GetBitmapInfo()) + 4);
+			return this.ima.GetBitmapInfo()->bmiHeader.biWidth;
 		}
 		public unsafe short GetBitmapDepth()
 		{
-			return (short)(*(ushort*)(((long)this.ima.GetBitmapInfo()) + 14));
+			return (short)this.ima.GetBitmapInfo()->bmiHeader.biBitCount;
 		}
 
 		public void __dtor()
