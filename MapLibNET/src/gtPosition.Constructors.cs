@@ -111,6 +111,14 @@ namespace MapLibNET
 			}
 		}
 
+		/// <summary>
+		/// This function gets the Easting.
+		/// </summary>
+		/// <returns>Returns the <em>Easting</em>.</returns>
+		/*! \fn double GetEasting( );
+		    \brief This function gets the Easting.
+		    \return Returns the <em>Easting</em>.
+		*/ 
 		public double GetEasting()
 		{
 			EnterLock();
@@ -134,6 +142,14 @@ namespace MapLibNET
 			return easting;
 		}
 
+		/// <summary>
+		/// This function gets the Northing.
+		/// </summary>
+		/// <returns>Returns the <em>Northing</em>.</returns>
+		/*! \fn double GetNorthing( );
+		    \brief This function gets the Northing.
+		    \return Returns the <em>Northing</em>.
+		*/ 
 		public double GetNorthing()
 		{
 			EnterLock();
@@ -174,7 +190,7 @@ namespace MapLibNET
 			// rad.
 			if (longitude > Math.PI || longitude < -Math.PI)
 			{
-				longitude -= (double)(int)(longitude / Module.TWO_PI) * 2.0 * Math.PI;
+				longitude -= (int)(longitude / Module.TWO_PI) * Module.TWO_PI;
 			}
 			if (longitude > Math.PI)
 			{
@@ -236,7 +252,7 @@ namespace MapLibNET
 			// The whole turns are removed first, then one more step puts the angle in [-π, π].
 			if (a > Math.PI || a < -Math.PI)
 			{
-				a -= (double)(int)(a / Module.TWO_PI) * 2.0 * Math.PI;
+				a -= (int)(a / Module.TWO_PI) * Module.TWO_PI;
 			}
 			if (a > Math.PI)
 			{

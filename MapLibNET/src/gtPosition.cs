@@ -469,24 +469,6 @@ public short GetDatum()
 }//end GetDatum
 
 /// <summary>
-/// This function gets the Easting.
-/// </summary>
-/// <returns>Returns the <em>Easting</em>.</returns>
-/*! \fn double GetEasting( );
-    \brief This function gets the Easting.
-    \return Returns the <em>Easting</em>.
-*/ 
-
-/// <summary>
-/// This function gets the Northing.
-/// </summary>
-/// <returns>Returns the <em>Northing</em>.</returns>
-/*! \fn double GetNorthing( );
-    \brief This function gets the Northing.
-    \return Returns the <em>Northing</em>.
-*/ 
-
-/// <summary>
 /// This function sets the Easting.
 /// </summary>
 /// <param name="v">The new Easting</param>
