@@ -80,7 +80,7 @@ namespace GpsViewNET {
 				if (disposing) {
 					m_error = null;
 				}
-				// The native library is deleted on both the Dispose and finalizer paths. The flag
+				// The native MapLib is deleted on both the Dispose and finalizer paths. The flag
 				// and the zeroed handle prevent a second delete.
 				MapLib_Delete (m_handle); m_handle = 0;
 			}

@@ -122,7 +122,7 @@ namespace GpsViewNET
 
 		/// <summary>
 		/// The colour is read and written as a Pen handle. Zero reads as null, and a null value
-		/// throws before the native call.
+		/// is passed as handle 0.
 		/// </summary>
 		public Pen Color
 		{
