@@ -23,7 +23,7 @@ enum { ICON = 1, LINE, ELLIPSE, RECTANGLE, LABEL, MAP_SHAPE, MAP_SHAPE_FILE };
 
 typedef struct prop { char key[24]; int t; union { int64_t i; double d; u16 *s; } v; struct prop *next; } prop;
 typedef struct list { int n, cap; int32_t *h; } list;
-typedef struct obj { int refs, err; char desc[300]; prop *props; list a, b; } obj;
+typedef struct obj { int refs, err; char desc[300]; prop *props; list items, icons; } obj;
 
 static obj **tab;
 static int ntab = 1;	/* handle 0 is "none" */
@@ -68,9 +68,9 @@ static void rel(int32_t h)
 			if (p->t == T_H) rel((int32_t)p->v.i);
 			free(p);
 		}
-		for (int i = 0; i < o->a.n; i++) rel(o->a.h[i]);
-		for (int i = 0; i < o->b.n; i++) rel(o->b.h[i]);
-		free(o->a.h); free(o->b.h); free(o);
+		for (int i = 0; i < o->items.n; i++) rel(o->items.h[i]);
+		for (int i = 0; i < o->icons.n; i++) rel(o->icons.h[i]);
+		free(o->items.h); free(o->icons.h); free(o);
 	}
 	unlock();
 }
@@ -136,8 +136,8 @@ static int32_t get_h(int32_t h, const char *k, int make)	/* make: an unset style
 	return r;
 }
 
-/* ---- lists (viewer: draw objects; Layers: layers; MapLib: maps in a, icons in b); each entry holds a reference ---- */
-static list *lst(int32_t h, int b) { obj *o = find(h); return o ? (b ? &o->b : &o->a) : NULL; }
+/* ---- lists (items: the viewer's draw objects, Layers' layers, MapLib's maps; icons: MapLib's icons); each entry holds a reference ---- */
+static list *lst(int32_t h, int icons) { obj *o = find(h); return o ? (icons ? &o->icons : &o->items) : NULL; }
 static int indexof(list *l, int32_t v) { for (int i = 0; l && i < l->n; i++) if (l->h[i] == v) return i; return -1; }
 static void append(list *l, int32_t v)
 {
@@ -153,15 +153,15 @@ static void moveto(list *l, int i, int to)
 	memmove(l->h + to + 1, l->h + to, sizeof(int32_t) * (l->n - 1 - to));
 	l->h[to] = v;
 }
-static int32_t item(int32_t h, int b, int i) { lock(); use(h); list *l = lst(h, b); int32_t r = l && i >= 0 && i < l->n ? ref(l->h[i]) : 0; unlock(); return r; }
-static int32_t byname(int32_t h, int b, const u16 *name)
+static int32_t item(int32_t h, int icons, int i) { lock(); use(h); list *l = lst(h, icons); int32_t r = l && i >= 0 && i < l->n ? ref(l->h[i]) : 0; unlock(); return r; }
+static int32_t byname(int32_t h, int icons, const u16 *name)
 {
-	lock(); use(h); list *l = lst(h, b); int32_t r = 0;
+	lock(); use(h); list *l = lst(h, icons); int32_t r = 0;
 	for (int i = 0; l && i < l->n && !r; i++) if (ueq(peek_s(l->h[i], "Name"), name)) r = ref(l->h[i]);
 	unlock(); return r;
 }
-static int32_t count(int32_t h, int b) { lock(); use(h); list *l = lst(h, b); int r = l ? l->n : 0; unlock(); return r; }
-static void drop(int32_t h, int b, int32_t v) { lock(); use(h); list *l = lst(h, b); int i = indexof(l, v); if (i >= 0) removeat(l, i); unlock(); }
+static int32_t count(int32_t h, int icons) { lock(); use(h); list *l = lst(h, icons); int r = l ? l->n : 0; unlock(); return r; }
+static void drop(int32_t h, int icons, int32_t v) { lock(); use(h); list *l = lst(h, icons); int i = indexof(l, v); if (i >= 0) removeat(l, i); unlock(); }
 static int32_t index_in(int32_t h, int32_t v) { lock(); use(h); int r = indexof(lst(h, 0), v); unlock(); return r; }
 static void move_in(int32_t h, int32_t v, int32_t i) { lock(); use(h); list *l = lst(h, 0); if (l) moveto(l, indexof(l, v), i); unlock(); }
 /* the object of that name in the list under list_key becomes active_key; the active one is given */
@@ -273,7 +273,7 @@ void MapLib_RemoveMap(int32_t h, int32_t m) { drop(h, 0, m); }
 int32_t MapLib_GetMapByIndex(int32_t h, int32_t i) { return item(h, 0, i); }
 int32_t MapLib_GetMapByName(int32_t h, const u16 *name) { return byname(h, 0, name); }
 int32_t MapLib_GetMapCount(int32_t h) { return count(h, 0); }
-void MapLib_RemoveIcon(int32_t h, int32_t m) { drop(h, 1, m); }
+void MapLib_RemoveIcon(int32_t h, int32_t icon) { drop(h, 1, icon); }
 int32_t MapLib_GetIconByIndex(int32_t h, int32_t i) { return item(h, 1, i); }
 int32_t MapLib_GetIconByName(int32_t h, const u16 *name) { return byname(h, 1, name); }
 int32_t MapLib_GetIconCount(int32_t h) { return count(h, 1); }
